@@ -1,0 +1,48 @@
+using UnityEngine;
+
+public class WallPoint {
+	public Vector2 currentPos;
+	public int circleAreaToSplit;
+	public Vector2 attackPointInside;
+	public Vector2 attackPointOutside;
+	General general;
+	public Circle circle;
+	public Thing thing;
+
+	public WallPoint (Circle tcircle, int ca) {
+		float attackPointOffset = 0.3f;
+		float edgeInset = 0.05f;
+		general = GameObject.Find ("Manager").GetComponent<General> ();
+		float distanceFromCenter = general.circleSizeInNodes / 2 - edgeInset;
+		circle = tcircle;
+		circleAreaToSplit = ca;
+		thing = null;
+
+		switch (circleAreaToSplit) {
+		case 0:
+			currentPos = new Vector2 (circle.currentPos.x + distanceFromCenter, circle.currentPos.y);
+			attackPointInside = new Vector2 (currentPos.x - 2f * attackPointOffset, currentPos.y);
+			attackPointOutside = new Vector2 (currentPos.x + attackPointOffset, currentPos.y);
+			break;
+		case 1:
+			currentPos = new Vector2 (circle.currentPos.x, circle.currentPos.y + distanceFromCenter);
+			attackPointInside = new Vector2 (currentPos.x, currentPos.y - 2f * attackPointOffset);
+			attackPointOutside = new Vector2 (currentPos.x, currentPos.y + attackPointOffset);
+			break;
+		case 2:
+			currentPos = new Vector2 (circle.currentPos.x - distanceFromCenter, circle.currentPos.y);
+			attackPointInside = new Vector2 (currentPos.x + 2f * attackPointOffset, currentPos.y);
+			attackPointOutside = new Vector2 (currentPos.x - attackPointOffset, currentPos.y);
+			break;
+		case 3:
+			currentPos = new Vector2 (circle.currentPos.x, circle.currentPos.y - distanceFromCenter);
+			attackPointInside = new Vector2 (currentPos.x, currentPos.y + 2f * attackPointOffset);
+			attackPointOutside = new Vector2 (currentPos.x, currentPos.y - attackPointOffset);
+			break;
+		}
+	}
+
+	public int HasConnection () {
+		return circle.ConnectionInDirectionExists (circleAreaToSplit);
+	}
+}

@@ -1,0 +1,26 @@
+using UnityEngine;
+
+
+public class Prop : MonoBehaviour {
+
+	SpriteRenderer spriteRenderer;
+	GameObject manager;
+	General general;
+	ManageContent manageContent;
+
+	// Use this for initialization
+	void Awake () {
+		manager = GameObject.Find ("Manager");
+		general = manager.GetComponent<General> ();
+		manageContent = general.manageContent;
+
+		spriteRenderer = GetComponent<SpriteRenderer> ();
+	}
+
+	public void Init(Circle tcircle, int ttype){
+		int asdasd = ttype;//to remove unused warning atm
+		spriteRenderer.sprite = manageContent.stoneSprites [Mathf.FloorToInt (Random.Range (0, manageContent.stoneSprites.Count-0.001f))];
+
+
+	}
+}
