@@ -353,7 +353,7 @@ public class Saving : MonoBehaviour {
 
 
 		for (int i = 0; i < d.circleDatas.Count; i++) {
-			Circle tc = generateMap.CreateCircle (d.circleDatas [i].x, d.circleDatas [i].y, manageContent.terrainTypes [d.circleDatas [i].terrainTypeId], d.circleDatas [i].difficulty, d.circleDatas [i].richness, shouldInitVisuals:1);
+			Circle tc = generateMap.CreateCircle (d.circleDatas [i].x, d.circleDatas [i].y, manageContent.terrainTypes [d.circleDatas [i].terrainTypeId], d.circleDatas [i].difficulty, d.circleDatas [i].richness, dontUnDiscover:1);
 
 		}
 
@@ -421,7 +421,7 @@ public class Saving : MonoBehaviour {
 				}
 
 			}
-			Thing tthing = generateMap.CreateThing (d.thingDatas [i].x, d.thingDatas [i].y, manageContent.thingTypes [d.thingDatas [i].thingTypeId], tc, general.players [d.thingDatas [i].playerId], twp, constructionProgressFactor:1f, shouldInitVisuals: 0);
+			Thing tthing = generateMap.CreateThing (d.thingDatas [i].x, d.thingDatas [i].y, manageContent.thingTypes [d.thingDatas [i].thingTypeId], tc, general.players [d.thingDatas [i].playerId], twp, ignoreFreePlaceFinding:1, wasBought:0);
 		}
 
 		for (int i = 0; i < d.thingDatas.Count; i++) {

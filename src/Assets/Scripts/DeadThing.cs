@@ -78,7 +78,7 @@ public class DeadThing : MonoBehaviour {
 						if ( thingType != killingThingType.fragCreateThingType ) {
 							fragCreateThingDelay = -999;
 							for ( int i = 0; i < killingThingType.fragCreateThingAmount; i++) {
-								generateMap.CreateThing ( transform.position.x, transform.position.y, killingThingType.fragCreateThingType, circle, killingPlayer );
+								generateMap.CreateThing ( transform.position.x, transform.position.y, killingThingType.fragCreateThingType, circle, killingPlayer, null, 0, 0 );
 							}
 							DestroyDetailed ();
 						}

@@ -332,48 +332,4 @@ public partial class ManageContent : MonoBehaviour
             }
         }
     }
-
-    public Sprite terrainGrass4;
-    public Sprite terrainGrass0;
-    public Sprite terrainGrass1;
-    public Sprite terrainGrass2;
-    public Sprite terrainGrass3;
-    public Sprite terrainGrassBottom;
-    public Sprite terrainForest4;
-    public Sprite terrainForest0;
-    public Sprite terrainForest1;
-    public Sprite terrainForest2;
-    public Sprite terrainForest3;
-    public Sprite terrainForestBottom;
-    public Sprite terrainJungle4;
-    public Sprite terrainJungle0;
-    public Sprite terrainJungle1;
-    public Sprite terrainJungle2;
-    public Sprite terrainJungle3;
-    public Sprite terrainJungleBottom;
-    public Sprite terrainSand4;
-    public Sprite terrainSand0;
-    public Sprite terrainSand1;
-    public Sprite terrainSand2;
-    public Sprite terrainSand3;
-    public Sprite terrainSandBottom;
-    public Sprite terrainSnow4;
-    public Sprite terrainSnow0;
-    public Sprite terrainSnow1;
-    public Sprite terrainSnow2;
-    public Sprite terrainSnow3;
-    public Sprite terrainSnowBottom;
-    public Sprite terrainWasteLand4;
-    public Sprite terrainWasteLand0;
-    public Sprite terrainWasteLand1;
-    public Sprite terrainWasteLand2;
-    public Sprite terrainWasteLand3;
-    public Sprite terrainWastelandBottom;
-    public Sprite terrainWater4;
-    public Sprite terrainWater0;
-    public Sprite terrainWater1;
-    public Sprite terrainWater2;
-    public Sprite terrainWater3;
-    public Sprite terrainWaterBottom;
-    public List<TerrainType> terrainTypes;
 }
