@@ -14,33 +14,43 @@ public static class Program {
 	}
 
 	public static void Run (TextReader input, TextWriter output) {
+		Start();
+		string line;
+		while (!Engine.quitRequested && (line = input.ReadLine()) != null) {
+			Do(line, output);
+		}
+		output.Flush();
+	}
+
+	// Unity's part at start: the scene is built and loaded, the first frame runs
+	public static void Start () {
 		Engine.Reset();
 		Scene.Build();
 		Engine.LoadScene();
 		Engine.Frame();
-		string line;
-		while (!Engine.quitRequested && (line = input.ReadLine()) != null) {
-			string[] words = line.Trim().Split(new char[] { ' ', '\t' }, System.StringSplitOptions.RemoveEmptyEntries);
-			if (words.Length == 0) {
-				continue;
-			}
-			string rest = line.Trim().Substring(words[0].Length).Trim();
-			try {
-				switch (words[0]) {
-				case "click": Click(rest, output); break;
-				case "mouse": Mouse(Number(words, 1), Number(words, 2)); break;
-				case "press": Press((int)Number(words, 1)); break;
-				case "key": Keys(words, output); break;
-				case "wait": Wait(Number(words, 1)); break;
-				case "screen": ShowScreen(output); break;
-				case "quit": Application.Quit(); break;
-				default: output.WriteLine("unknown command: " + line.Trim()); break;
-				}
-			} catch (System.FormatException) {
-				output.WriteLine("not a number in: " + line.Trim());
-			}
+	}
+
+	// One input line
+	public static void Do (string line, TextWriter output) {
+		string[] words = line.Trim().Split(new char[] { ' ', '\t' }, System.StringSplitOptions.RemoveEmptyEntries);
+		if (words.Length == 0) {
+			return;
 		}
-		output.Flush();
+		string rest = line.Trim().Substring(words[0].Length).Trim();
+		try {
+			switch (words[0]) {
+			case "click": Click(rest, output); break;
+			case "mouse": Mouse(Number(words, 1), Number(words, 2)); break;
+			case "press": Press((int)Number(words, 1)); break;
+			case "key": Keys(words, output); break;
+			case "wait": Wait(Number(words, 1)); break;
+			case "screen": ShowScreen(output); break;
+			case "quit": Application.Quit(); break;
+			default: output.WriteLine("unknown command: " + line.Trim()); break;
+			}
+		} catch (System.FormatException) {
+			output.WriteLine("not a number in: " + line.Trim());
+		}
 	}
 
 	static float Number (string[] words, int i) {

@@ -10,11 +10,24 @@ public static class Play {
 
 	// Runs the host on the input lines; returns all it printed (the host's and the engine's lines)
 	public static string Run (params string[] lines) {
+		return Capture(() => Host.Program.Run(new StringReader(string.Join("\n", lines)), Console.Out));
+	}
+
+	// More input lines for the game that is running (no new start)
+	public static string Do (params string[] lines) {
+		return Capture(() => {
+			foreach (string line in lines) {
+				Host.Program.Do(line, Console.Out);
+			}
+		});
+	}
+
+	static string Capture (Action run) {
 		StringWriter output = new StringWriter();
 		TextWriter console = Console.Out;
 		Console.SetOut(output);
 		try {
-			Host.Program.Run(new StringReader(string.Join("\n", lines)), output);
+			run();
 		}
 		finally {
 			Console.SetOut(console);
