@@ -41,8 +41,9 @@ public static class Program {
 			switch (words[0]) {
 			case "click": Click(rest, output); break;
 			case "mouse": Mouse(Number(words, 1), Number(words, 2)); break;
-			case "press": Press((int)Number(words, 1)); break;
+			case "press": Press((int)Number(words, 1), words); break;
 			case "key": Keys(words, output); break;
+			case "scroll": Input.scroll = Number(words, 1); Engine.Frame(); break;
 			case "wait": Wait(Number(words, 1)); break;
 			case "screen": ShowScreen(output); break;
 			case "quit": Application.Quit(); break;
@@ -106,9 +107,13 @@ public static class Program {
 		Engine.Frame();
 	}
 
-	static void Press (int button) {
+	// `press N X Y` drags: the button goes down here, the pointer moves with it held to world point X, Y, and it goes up there
+	static void Press (int button, string[] words) {
 		Input.SetMouseButton(button, true);
 		Engine.Frame();
+		if (words.Length > 3) {
+			Mouse(Number(words, 2), Number(words, 3));
+		}
 		Input.SetMouseButton(button, false);
 		Engine.Frame();
 	}
@@ -129,6 +134,10 @@ public static class Program {
 		Engine.Frame();
 		foreach (KeyCode key in keys) {
 			Input.SetKey(key, false);
+		}
+		// A mouse button among the keys (Mouse0-2) goes up the next frame, as with `press`
+		if (keys.Exists(k => k >= KeyCode.Mouse0 && k <= KeyCode.Mouse2)) {
+			Engine.Frame();
 		}
 	}
 

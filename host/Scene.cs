@@ -368,6 +368,8 @@ public static class Scene {
 			go.tag = tag;
 		}
 		go.GetComponent<MainMenuButtons>().nr = nr;
+		// The scene's EventTrigger (PointerDown → CustomMouseDown, the click sound) comes before the button's onClick
+		OnClick(go.GetComponent<Button>(), go.GetComponent<MainMenuButtons>(), "CustomMouseDown");
 		OnClick(go.GetComponent<Button>(), go.GetComponent<MainMenuButtons>(), method);
 		Txt(go.transform, "Text", label, x, y, 150, 40);
 		return go;

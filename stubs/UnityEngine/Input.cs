@@ -13,6 +13,7 @@ namespace UnityEngine {
 		F2 = 283,
 		RightShift = 303, LeftShift = 304, RightControl = 305, LeftControl = 306,
 		RightCommand = 309, LeftCommand = 310,
+		Mouse0 = 323, Mouse1 = 324, Mouse2 = 325,
 	}
 
 	public static class Input {
@@ -36,14 +37,17 @@ namespace UnityEngine {
 		public static Vector3 mousePosition { get; set; }
 		public static float scroll;
 
+		// KeyCode.Mouse0-2 are the mouse buttons, as in Unity
 		public static void SetKey (KeyCode k, bool isHeld) {
 			if (isHeld) held.Add(k);
 			else held.Remove(k);
+			if (k >= KeyCode.Mouse0 && k <= KeyCode.Mouse2) SetMouseButton(k - KeyCode.Mouse0, isHeld);
 		}
 
 		public static void PressKey (KeyCode k) {
 			held.Add(k);
 			down.Add(k);
+			if (k >= KeyCode.Mouse0 && k <= KeyCode.Mouse2) SetMouseButton(k - KeyCode.Mouse0, true);
 		}
 
 		public static void SetMouseButton (int b, bool isHeld) {

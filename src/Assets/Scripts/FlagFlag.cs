@@ -14,7 +14,7 @@ public class FlagFlag : MonoBehaviour {
 
 	void OnMouseDown () {
 		if ( circle.circleBadge == null) {
-			circle.manageUI.CreateCircleBadge( circle );
+			circle.circleBadge = circle.manageUI.CreateCircleBadge( circle );
 		}
 	}
 	void OnMouseEnter () {
