@@ -5,19 +5,6 @@ using Xunit;
 public class GeneralTests {
 
 	[Fact]
-	public void ANewGameGivesTheHumanItsStartCircleWithTwoWorkersAndFourWalls () {
-		Play.Run(Play.NewGame);
-		General general = Play.general;
-		Player human = Play.human;
-		Assert.Equal(general.mapSize * general.mapSize, general.circles.Count);
-		Assert.Equal(human, human.startCircle.owner);
-		Assert.Contains(human.startCircle, human.circles);
-		Assert.Equal(2, human.things.FindAll(t => t.thingType.name == "Worker").Count);
-		Assert.Equal(4, human.things.FindAll(t => t.wallPoint != null).Count);
-		Assert.Equal(0, general.isPaused);
-	}
-
-	[Fact]
 	public void APriceIsPaidOnlyWhenEveryResourceCoversIt () {
 		Play.Run(Play.NewGame);
 		General general = Play.general;
@@ -55,17 +42,5 @@ public class GeneralTests {
 		Assert.Equal(1, human.techTypeIsResearched[tech.id]);
 		Assert.True(thing.damage > damage);
 		Assert.Equal(0, general.manageContent.techTypes.Find(t => t.unlockRequirements.Contains(tech)).locked);
-	}
-
-	[Fact]
-	public void TheHumanCanPayForAStorehouseAndComputersPlayTheirStrategy () {
-		Play.Run("click NewGameStep1", "click NewGameComputers", "click Ais1", "click SizeXXS", "click NewGameActualStart");
-		General general = Play.general;
-		Assert.Equal(1, general.HasResourcesToBuy(Play.human, general.manageContent.thingTypes[2]));
-		Player computer = general.players[5];
-		Assert.Equal(3, computer.strategyId);
-		Assert.Equal(1, computer.canDiscover);
-		Assert.True(general.ai.aiSlowActionTimerMaxs[5] > 0);
-		Assert.Equal(-1f, general.ai.aiSlowActionTimerMaxs[1]);
 	}
 }

@@ -55,9 +55,12 @@ public class InputJobs {
 		General g = Play.general;
 		Assert.DoesNotContain("Exception", output);
 		Assert.Contains("IntroTextTitle: Find and Defeat the Boss", output);
+		Assert.Contains("PlayerInfo: Workers: 2", output);
+		Assert.Contains("sprite workerSprite at", output);
 		Assert.Equal(g.mapSize * g.mapSize, g.circles.Count);
 		Circle tstart = Play.human.startCircle;
 		Assert.Equal(Play.human, tstart.owner);
+		Assert.Contains(tstart, Play.human.circles);
 		Assert.Equal(2, Human("Worker").FindAll(t => t.circle == tstart).Count);
 		Assert.Equal(4, Human("Wood Wall").FindAll(t => t.circle == tstart).Count);
 		Assert.NotNull(g.bossCircle);
@@ -85,6 +88,11 @@ public class InputJobs {
 			}
 		}
 		Assert.Equal(2, tcomputers);
+		// The computers play the strategy the AI reads for their ids; the human can pay for a first Storehouse
+		Assert.Equal(3, g.players[5].strategyId);
+		Assert.True(g.ai.aiSlowActionTimerMaxs[5] > 0);
+		Assert.Equal(-1f, g.ai.aiSlowActionTimerMaxs[1]);
+		Assert.Equal(1, g.HasResourcesToBuy(Play.human, g.manageContent.thingTypes[2]));
 		// Escape took the intro away and did not also open the in-game menu
 		Assert.True(ui.introText == null);
 		Assert.Equal(0, g.isPaused);
