@@ -439,7 +439,6 @@ public class Saving : MonoBehaviour {
 			tthing.visualScale = d.thingDatas [i].visualScale;
 			tthing.targetVisualScale = d.thingDatas [i].targetVisualScale;
 
-			tthing.hp = d.thingDatas [i].hp;
 			if (d.thingDatas [i].carringResourceTypeId >= 0) {
 				tthing.carringResourceType = manageContent.resourceTypes [d.thingDatas [i].carringResourceTypeId];
 			}
@@ -523,6 +522,9 @@ public class Saving : MonoBehaviour {
 			tthing.traitPoisonDamageFactor = d.thingDatas [i].traitPoisonDamageFactor;
 			tthing.traitTerrainPenaltyFactor = d.thingDatas [i].traitTerrainPenaltyFactor;
 			tthing.ApplyTraitEffects ();
+			// The saved hp is of the max hp with traits: set after the traits, or their hp-ratio keeping raises it
+			tthing.hp = d.thingDatas [i].hp;
+			tthing.UpdateHealthBar ();
 		}
 
 		for (int i = 0; i < d.circleDatas.Count; i++) {

@@ -453,43 +453,27 @@ public class General : MonoBehaviour {
 	}
 
 	public List<Circle> ListCircleShuffled (List<Circle> tlist) {
-		List<Circle> tshuffled = new List<Circle>(tlist);
-		for (int ti = tshuffled.Count - 1; ti > 0; ti--) {
-			int tj = UnityEngine.Random.Range(0, ti + 1);
-			Circle ttemp = tshuffled[ti];
-			tshuffled[ti] = tshuffled[tj];
-			tshuffled[tj] = ttemp;
-		}
-		return tshuffled;
+		return ListShuffled(tlist);
 	}
 
 	public List<Thing> ListThingShuffled (List<Thing> tlist) {
-		List<Thing> tshuffled = new List<Thing>(tlist);
-		for (int ti = tshuffled.Count - 1; ti > 0; ti--) {
-			int tj = UnityEngine.Random.Range(0, ti + 1);
-			Thing ttemp = tshuffled[ti];
-			tshuffled[ti] = tshuffled[tj];
-			tshuffled[tj] = ttemp;
-		}
-		return tshuffled;
+		return ListShuffled(tlist);
 	}
 
 	public List<int> ListIntShuffled (List<int> tlist) {
-		List<int> tshuffled = new List<int>(tlist);
-		for (int ti = tshuffled.Count - 1; ti > 0; ti--) {
-			int tj = UnityEngine.Random.Range(0, ti + 1);
-			int ttemp = tshuffled[ti];
-			tshuffled[ti] = tshuffled[tj];
-			tshuffled[tj] = ttemp;
-		}
-		return tshuffled;
+		return ListShuffled(tlist);
 	}
 
 	public List<ThingType> ListThingTypeShuffled (List<ThingType> tlist) {
-		List<ThingType> tshuffled = new List<ThingType>(tlist);
+		return ListShuffled(tlist);
+	}
+
+	// A shuffled copy: the list passed stays as it is (callers pass lists parallel to others)
+	List<T> ListShuffled<T> (List<T> tlist) {
+		List<T> tshuffled = new List<T>(tlist);
 		for (int ti = tshuffled.Count - 1; ti > 0; ti--) {
 			int tj = UnityEngine.Random.Range(0, ti + 1);
-			ThingType ttemp = tshuffled[ti];
+			T ttemp = tshuffled[ti];
 			tshuffled[ti] = tshuffled[tj];
 			tshuffled[tj] = ttemp;
 		}
