@@ -20,20 +20,26 @@ public class EconomyJobs {
 		return "mouse " + Num(t.currentPos.x) + " " + Num(t.currentPos.y);
 	}
 
-	// The pointer onto the part of a thing that no neighbour covers, as a person aims at what the screen shows
+	// The pointer onto the part of a thing that its neighbours cover least, as a person aims at what the screen shows
 	static string Aim (Thing t) {
-		Thing tnearest = null;
-		foreach (Thing tother in g.allThings) {
-			if (tother != t && (tnearest == null || Vector2.Distance(tother.currentPos, t.currentPos) < Vector2.Distance(tnearest.currentPos, t.currentPos))) {
-				tnearest = tother;
+		Vector2 tbest = t.currentPos;
+		float tbestRoom = float.MinValue;
+		for (int ti = 0; ti < 64; ti++) {
+			double tangle = ti * Math.PI / 8;
+			float tr = t.thingType.colliderRadius * (ti / 16 + 1) / 5f;
+			Vector2 tpoint = t.currentPos + new Vector2((float)Math.Cos(tangle) * tr, (float)Math.Sin(tangle) * tr);
+			float troom = float.MaxValue;
+			foreach (Thing tother in g.allThings) {
+				if (tother != t) {
+					troom = Mathf.Min(troom, Vector2.Distance(tpoint, tother.currentPos) - tother.thingType.colliderRadius);
+				}
+			}
+			if (troom > tbestRoom) {
+				tbest = tpoint;
+				tbestRoom = troom;
 			}
 		}
-		Vector2 tpoint = t.currentPos;
-		if (tnearest != null && Vector2.Distance(tnearest.currentPos, t.currentPos) < 1f) {
-			Vector2 taway = t.currentPos - tnearest.currentPos;
-			tpoint += taway * (0.4f / Mathf.Max(0.01f, taway.magnitude));
-		}
-		return "mouse " + Num(tpoint.x) + " " + Num(tpoint.y);
+		return "mouse " + Num(tbest.x) + " " + Num(tbest.y);
 	}
 
 	// The pointer onto a thing where it is now, then a click of that mouse button
@@ -410,7 +416,7 @@ public class EconomyJobs {
 		// One Worker is sent to a Tree (wood); the first Workers go for food by themselves
 		Thing tworker = Find("Worker", 1);
 		Press(tworker, 0);
-		Press(Find("Tree", 0), 1);
+		Press(Play.human.startCircle.things.FindLast(t => t.thingType.name == "Tree"), 1);
 		int tbushes = tgaia.thingsOfTypeCreatedEver[TypeId("Berrie Bush")];
 		Assert.Equal(150, h.resources[1]);
 

@@ -29,13 +29,17 @@ public class InputJobs {
 		return tfound;
 	}
 
-	static Thing Gaia (string tname, int tskip = 0) {
-		foreach (Thing t in Play.general.allThings) {
-			if (t.thingType.name == tname && t.player == Play.general.players[0] && tskip-- <= 0) {
-				return t;
+	// A thing of nature in the human's start circle, the one farthest from its middle (where the workers stand)
+	static Thing Gaia (string tname) {
+		Circle tstart = Play.human.startCircle;
+		Thing tfound = null;
+		foreach (Thing t in tstart.things) {
+			if (t.thingType.name == tname && t.player == Play.general.players[0]
+				&& (tfound == null || Vector2.Distance(t.currentPos, tstart.currentPos) > Vector2.Distance(tfound.currentPos, tstart.currentPos))) {
+				tfound = t;
 			}
 		}
-		return null;
+		return tfound;
 	}
 
 	static Circle CircleAt (float x, float y) {
@@ -43,10 +47,16 @@ public class InputJobs {
 	}
 
 	// A unit for the human where a person would have trained one (the training itself is another job's)
-	static Thing Make (string tname, float x, float y) {
+	static Thing Make (string tname, float x, float y, int tplayer = 1) {
 		General g = Play.general;
 		ThingType ttype = g.manageContent.thingTypes.Find(t => t.name == tname);
-		return g.generateMap.CreateThing(x, y, ttype, CircleAt(x, y), Play.human, null, 0, 0);
+		return g.generateMap.CreateThing(x, y, ttype, CircleAt(x, y), g.players[tplayer], null, 0, 0);
+	}
+
+	// A training dummy of nature in the start circle (whether the map has one depends on its luck)
+	static Thing Dummy () {
+		Vector2 tstart = Play.human.startCircle.currentPos;
+		return Make("Training dummy", tstart.x + 2.5f, tstart.y - 2.5f, 0);
 	}
 
 	[Fact]
@@ -133,7 +143,7 @@ public class InputJobs {
 	[Fact]
 	public void ClicksSelectNothingThatIsNotYoursOrWhilePaused () {
 		Play.Run(Play.NewGame);
-		Play.Do(At(Gaia("Training dummy")), "press 0");
+		Play.Do("wait 0.1", At(Dummy()), "press 0");
 		Assert.Empty(ui.selectedThings);
 
 		Play.Do("key Escape");
@@ -218,14 +228,14 @@ public class InputJobs {
 	public void RightClickOnAThingHarvestsOrAttacksIt () {
 		Play.Run(Play.NewGame);
 		Thing tworker = Human("Worker")[1];
-		Thing ttree = Gaia("Tree", 1);
+		Thing ttree = Gaia("Tree");
 		Play.Do(At(tworker), "press 0", At(ttree), "press 1");
 		Assert.Equal(ttree, tworker.preferredTargetThing);
-		Play.Do("wait 1");
+		Play.Do("wait 3");
 		Assert.Equal("Wood", tworker.carringResourceType.name);
 
-		Thing tdummy = Gaia("Training dummy");
-		Play.Do(At(tdummy), "press 1");
+		Thing tdummy = Dummy();
+		Play.Do("wait 0.1", At(tdummy), "press 1");
 		Assert.Equal(tdummy, tworker.targetThing);
 		Assert.True(tworker.movementList.Count > 0);
 	}
@@ -321,7 +331,7 @@ public class InputJobs {
 		Assert.False(tstart.circleBadge.visualObject.activeSelf);
 
 		// Holding the left button on a thing not yours shows its details
-		Thing ttree = Gaia("Tree", 1);
+		Thing ttree = Gaia("Tree");
 		Play.Do(At(ttree), $"press 0 {Num(ttree.currentPos.x)} {Num(ttree.currentPos.y)}");
 		Assert.True(ui.toolTipGroup.activeSelf);
 		Assert.StartsWith("Tree", ui.toolTipTextComponent.text);
