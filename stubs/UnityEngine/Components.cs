@@ -58,34 +58,19 @@ namespace UnityEngine {
 	public class Transform : Component {
 		internal Transform parentT;
 		internal readonly List<Transform> children = new List<Transform>();
-		Vector3 localPos;
-		Vector3 localSca = Vector3.one;
-		Quaternion rot = Quaternion.identity;
-
-		public Vector3 localPosition {
-			get { return localPos; }
-			set { localPos = value; }
-		}
-
-		public Vector3 localScale {
-			get { return localSca; }
-			set { localSca = value; }
-		}
-
+		public Vector3 localPosition;
+		public Vector3 localScale = Vector3.one;
 		// Rotation is only stored: it turns Translate but not the children.
-		public Quaternion rotation {
-			get { return rot; }
-			set { rot = value; }
-		}
+		public Quaternion rotation = Quaternion.identity;
 
 		internal Vector3 lossyScale {
-			get { return parentT == null ? localSca : Mul(parentT.lossyScale, localSca); }
+			get { return parentT == null ? localScale : Mul(parentT.lossyScale, localScale); }
 		}
 
 		// world position = parent position + parent scale × local position
 		public Vector3 position {
-			get { return parentT == null ? localPos : parentT.position + Mul(parentT.lossyScale, localPos); }
-			set { localPos = parentT == null ? value : Div(value - parentT.position, parentT.lossyScale); }
+			get { return parentT == null ? localPosition : parentT.position + Mul(parentT.lossyScale, localPosition); }
+			set { localPosition = parentT == null ? value : Div(value - parentT.position, parentT.lossyScale); }
 		}
 
 		public Transform parent {
@@ -104,7 +89,7 @@ namespace UnityEngine {
 			if (parent != null) parent.children.Add(this);
 			if (worldPositionStays) {
 				position = pos;
-				localSca = parent == null ? scale : Div(scale, parent.lossyScale);
+				localScale = parent == null ? scale : Div(scale, parent.lossyScale);
 			}
 			if (Engine.sceneLoaded && !go.prefab && go.activeInHierarchy) Engine.AwakeTree(go);
 		}
@@ -120,7 +105,7 @@ namespace UnityEngine {
 		}
 
 		public void Translate (Vector3 translation) {
-			position = position + rot.Rotate(translation);
+			position = position + rotation.Rotate(translation);
 		}
 
 		public Vector3 InverseTransformPoint (Vector3 position) {
@@ -128,9 +113,9 @@ namespace UnityEngine {
 		}
 
 		internal void CopyFrom (Transform src) {
-			localPos = src.localPos;
-			localSca = src.localSca;
-			rot = src.rot;
+			localPosition = src.localPosition;
+			localScale = src.localScale;
+			rotation = src.rotation;
 		}
 
 		static Vector3 Mul (Vector3 a, Vector3 b) {

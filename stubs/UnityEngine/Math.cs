@@ -212,64 +212,44 @@ namespace UnityEngine {
 	}
 
 	public struct Rect {
-		float xMin;
-		float yMin;
-		float w;
-		float h;
+		public float x;
+		public float y;
+		public float width;
+		public float height;
 
 		public Rect (float x, float y, float width, float height) {
-			xMin = x;
-			yMin = y;
-			w = width;
-			h = height;
+			this.x = x;
+			this.y = y;
+			this.width = width;
+			this.height = height;
 		}
 
 		public Rect (Vector2 position, Vector2 size) : this(position.x, position.y, size.x, size.y) {
 		}
 
-		public float x {
-			get { return xMin; }
-			set { xMin = value; }
-		}
-
-		public float y {
-			get { return yMin; }
-			set { yMin = value; }
-		}
-
-		public float width {
-			get { return w; }
-			set { w = value; }
-		}
-
-		public float height {
-			get { return h; }
-			set { h = value; }
-		}
-
 		public float xMax {
-			get { return xMin + w; }
-			set { w = value - xMin; }
+			get { return x + width; }
+			set { width = value - x; }
 		}
 
 		public float yMax {
-			get { return yMin + h; }
-			set { h = value - yMin; }
+			get { return y + height; }
+			set { height = value - y; }
 		}
 
 		public Vector2 size {
-			get { return new Vector2(w, h); }
+			get { return new Vector2(width, height); }
 		}
 
 		public void Set (float x, float y, float width, float height) {
-			xMin = x;
-			yMin = y;
-			w = width;
-			h = height;
+			this.x = x;
+			this.y = y;
+			this.width = width;
+			this.height = height;
 		}
 
 		public bool Contains (Vector2 point) {
-			return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
+			return point.x >= x && point.x < xMax && point.y >= y && point.y < yMax;
 		}
 
 		public bool Contains (Vector3 point) {
@@ -278,13 +258,13 @@ namespace UnityEngine {
 
 		public bool Contains (Vector3 point, bool allowInverse) {
 			if (!allowInverse) return Contains(point);
-			bool inX = w < 0 ? point.x <= xMin && point.x > xMax : point.x >= xMin && point.x < xMax;
-			bool inY = h < 0 ? point.y <= yMin && point.y > yMax : point.y >= yMin && point.y < yMax;
+			bool inX = width < 0 ? point.x <= x && point.x > xMax : point.x >= x && point.x < xMax;
+			bool inY = height < 0 ? point.y <= y && point.y > yMax : point.y >= y && point.y < yMax;
 			return inX && inY;
 		}
 
 		public override string ToString () {
-			return "(x:" + Vector2.F(xMin, "F2") + ", y:" + Vector2.F(yMin, "F2") + ", width:" + Vector2.F(w, "F2") + ", height:" + Vector2.F(h, "F2") + ")";
+			return "(x:" + Vector2.F(x, "F2") + ", y:" + Vector2.F(y, "F2") + ", width:" + Vector2.F(width, "F2") + ", height:" + Vector2.F(height, "F2") + ")";
 		}
 	}
 
