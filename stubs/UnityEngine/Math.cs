@@ -61,13 +61,6 @@ namespace UnityEngine {
 			return new Vector2(v.x, v.y);
 		}
 
-		public override bool Equals (object other) {
-			return other is Vector2 && x.Equals(((Vector2)other).x) && y.Equals(((Vector2)other).y);
-		}
-
-		public override int GetHashCode () {
-			return x.GetHashCode() ^ (y.GetHashCode() << 2);
-		}
 
 		public override string ToString () {
 			return "(" + F(x, "F1") + ", " + F(y, "F1") + ")";
@@ -126,15 +119,6 @@ namespace UnityEngine {
 			return !(lhs == rhs);
 		}
 
-		public override bool Equals (object other) {
-			if (!(other is Vector3)) return false;
-			Vector3 o = (Vector3)other;
-			return x.Equals(o.x) && y.Equals(o.y) && z.Equals(o.z);
-		}
-
-		public override int GetHashCode () {
-			return x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2);
-		}
 
 		public override string ToString () {
 			return "(" + Vector2.F(x, "F1") + ", " + Vector2.F(y, "F1") + ", " + Vector2.F(z, "F1") + ")";
@@ -178,19 +162,7 @@ namespace UnityEngine {
 			return !(lhs == rhs);
 		}
 
-		public override bool Equals (object other) {
-			if (!(other is Color)) return false;
-			Color o = (Color)other;
-			return r.Equals(o.r) && g.Equals(o.g) && b.Equals(o.b) && a.Equals(o.a);
-		}
 
-		public override int GetHashCode () {
-			return r.GetHashCode() ^ (g.GetHashCode() << 2) ^ (b.GetHashCode() >> 2) ^ (a.GetHashCode() >> 1);
-		}
-
-		public override string ToString () {
-			return "RGBA(" + Vector2.F(r, "F3") + ", " + Vector2.F(g, "F3") + ", " + Vector2.F(b, "F3") + ", " + Vector2.F(a, "F3") + ")";
-		}
 	}
 
 	public struct Color32 {
