@@ -61,7 +61,6 @@ namespace UnityEngine {
 			return new Vector2(v.x, v.y);
 		}
 
-
 		public override string ToString () {
 			return "(" + F(x, "F1") + ", " + F(y, "F1") + ")";
 		}
@@ -119,7 +118,6 @@ namespace UnityEngine {
 			return !(lhs == rhs);
 		}
 
-
 		public override string ToString () {
 			return "(" + Vector2.F(x, "F1") + ", " + Vector2.F(y, "F1") + ", " + Vector2.F(z, "F1") + ")";
 		}
@@ -161,8 +159,6 @@ namespace UnityEngine {
 		public static bool operator != (Color lhs, Color rhs) {
 			return !(lhs == rhs);
 		}
-
-
 	}
 
 	public struct Color32 {
