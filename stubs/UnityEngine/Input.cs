@@ -22,15 +22,9 @@ namespace UnityEngine {
 		static readonly bool[] buttonHeld = new bool[3];
 		static readonly bool[] buttonDown = new bool[3];
 		static readonly bool[] buttonUp = new bool[3];
+		// Unity's key names that the game asks for
 		static readonly Dictionary<string, KeyCode> names = new Dictionary<string, KeyCode> {
-			{ "escape", KeyCode.Escape }, { "up", KeyCode.UpArrow }, { "down", KeyCode.DownArrow },
-			{ "left", KeyCode.LeftArrow }, { "right", KeyCode.RightArrow }, { "f2", KeyCode.F2 },
-			{ "left shift", KeyCode.LeftShift }, { "right shift", KeyCode.RightShift },
-			{ "left ctrl", KeyCode.LeftControl }, { "right ctrl", KeyCode.RightControl },
-			{ "left cmd", KeyCode.LeftCommand }, { "right cmd", KeyCode.RightCommand },
-			{ "a", KeyCode.A }, { "d", KeyCode.D }, { "g", KeyCode.G }, { "p", KeyCode.P }, { "s", KeyCode.S }, { "w", KeyCode.W },
-			{ "0", KeyCode.Alpha0 }, { "1", KeyCode.Alpha1 }, { "2", KeyCode.Alpha2 }, { "3", KeyCode.Alpha3 }, { "4", KeyCode.Alpha4 },
-			{ "5", KeyCode.Alpha5 }, { "6", KeyCode.Alpha6 }, { "7", KeyCode.Alpha7 }, { "8", KeyCode.Alpha8 }, { "9", KeyCode.Alpha9 },
+			{ "escape", KeyCode.Escape },
 		};
 
 		// Host side (stand-in only).
