@@ -189,7 +189,7 @@ public class EconomyJobs {
 	public void LoadWithoutASavesFolderLeavesAFreshGameAndWarns () {
 		InTempDir(() => {
 			string output = Play.Run("click LoadFromMainMenu", "wait 1");
-			Assert.Matches("Warning: (?!Christmas)", output);
+			Assert.Contains("Warning: Saves directory not existing", output);
 			Assert.DoesNotContain("Exception", output);
 			Assert.False(Directory.Exists("Saves"));
 			Assert.Equal(8, g.players.Count);

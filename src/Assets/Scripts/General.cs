@@ -272,8 +272,9 @@ public class General : MonoBehaviour {
 	}
 
 	void LoadSavedGame () {
-		if (System.IO.File.Exists("Saves/savegame.sav") == false) {
-			Debug.LogWarning("No savegame to load");
+		// Without a Saves folder Saving.Load warns and loads nothing: the running game stays as it is
+		if (System.IO.Directory.Exists("Saves") == false) {
+			saving.Load();
 			return;
 		}
 
