@@ -332,35 +332,28 @@ public class General : MonoBehaviour {
 	}
 
 	public float EasierDifficulty () {
-		int ti = difficultyLevelMultipliers.IndexOf(difficulty);
-		if (ti < 0) {
-			ti = 2;
-		}
-		return difficultyLevelMultipliers[Mathf.Max(0, ti - 1)];
+		return LevelStepAway(difficultyLevelMultipliers, difficulty, -1);
 	}
 
 	public float HarderDifficulty () {
-		int ti = difficultyLevelMultipliers.IndexOf(difficulty);
-		if (ti < 0) {
-			ti = 2;
-		}
-		return difficultyLevelMultipliers[Mathf.Min(difficultyLevelMultipliers.Count - 1, ti + 1)];
+		return LevelStepAway(difficultyLevelMultipliers, difficulty, 1);
 	}
 
 	public float EasierAIDifficulty () {
-		int ti = aiDifficultyLevelMultipliers.IndexOf(activeAIStrength);
-		if (ti < 0) {
-			ti = 1;
-		}
-		return aiDifficultyLevelMultipliers[Mathf.Max(0, ti - 1)];
+		return LevelStepAway(aiDifficultyLevelMultipliers, activeAIStrength, -1);
 	}
 
 	public float HarderAIDifficulty () {
-		int ti = aiDifficultyLevelMultipliers.IndexOf(activeAIStrength);
+		return LevelStepAway(aiDifficultyLevelMultipliers, activeAIStrength, 1);
+	}
+
+	// The level a step away in the list, kept within it; a value not in the list counts as the middle level
+	float LevelStepAway (List<float> tlevels, float tcurrent, int tstep) {
+		int ti = tlevels.IndexOf(tcurrent);
 		if (ti < 0) {
-			ti = 1;
+			ti = (tlevels.Count - 1) / 2;
 		}
-		return aiDifficultyLevelMultipliers[Mathf.Min(aiDifficultyLevelMultipliers.Count - 1, ti + 1)];
+		return tlevels[Mathf.Clamp(ti + tstep, 0, tlevels.Count - 1)];
 	}
 
 	public string DifficultyNameFromMultiplier (float tmultiplier) {
