@@ -129,10 +129,12 @@ public class AStar : MonoBehaviour {
 			WallPoint ourWallpoint = tpoint.circle.WallPointTowardsAPointOutsideOfTheInnerCircle(tpoint.currentPos);
 			if(ourWallpoint == null){
 				Debug.LogError("Ourwallpoint null!");
+				return;
 			}
 			APoint otherPoint = FindAPointWithPos(ourWallpoint.attackPointOutside);
 			if(otherPoint == null){
 				Debug.LogError ("P = null. ourWallpoint: " + ourWallpoint.currentPos + " attpointOutside: " + ourWallpoint.attackPointOutside + "  tpoint: " + tpoint.currentPos);
+				return;
 			}
 
 			float otherDist = Vector2.Distance(tpoint.currentPos, otherPoint.currentPos);
@@ -311,10 +313,10 @@ public class AStar : MonoBehaviour {
 
 	private void CleanStartAndTargetPoints(APoint startPoint, APoint targetPoint){
 		foreach(APoint n in startPoint.neighbours){
-			n.neighbours.Remove(startPoint);
+			n.RemoveNeighbour(startPoint);
 		}
 		foreach(APoint n in targetPoint.neighbours){
-			n.neighbours.Remove(targetPoint);
+			n.RemoveNeighbour(targetPoint);
 		}
 	}
 
@@ -401,5 +403,13 @@ public class APoint{ //Wallpoints and Circlepoints - all points the operate on.
 		neighbours.Add(tpoint);
 		neighbourDistancesOurSide.Add(distOurSide);
 		neighbourDistancesTheirSide.Add(distTheirSide);
+	}
+	public void RemoveNeighbour(APoint tpoint){ // with its distances, so that the indexes keep matching
+		int tindex = neighbours.IndexOf(tpoint);
+		if(tindex >= 0){
+			neighbours.RemoveAt(tindex);
+			neighbourDistancesOurSide.RemoveAt(tindex);
+			neighbourDistancesTheirSide.RemoveAt(tindex);
+		}
 	}
 }

@@ -40,15 +40,15 @@ public class Saving : MonoBehaviour {
 		
 		// Serialize game state
 		System.Runtime.Serialization.Formatters.Binary.BinaryFormatter bf = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter ();
-		System.IO.FileStream file = System.IO.File.Create ("Saves/savegame.sav");
 		
 		var gameState = new GameState();
 
 		RefreshAllDatas ();
 		TransferDataToGameState (gameState);
 
-		bf.Serialize(file, gameState);
-		file.Close();
+		using (System.IO.FileStream file = System.IO.File.Create ("Saves/savegame.sav")) {
+			bf.Serialize(file, gameState);
+		}
 
 		Debug.Log ("Successfully saved");
 
@@ -63,6 +63,14 @@ public class Saving : MonoBehaviour {
 		}
 		Debug.Log ("Loading..");
 
+		// Dererialize game state, of the save's own types only, before the running game is destroyed
+		System.Runtime.Serialization.Formatters.Binary.BinaryFormatter bf = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter ();
+		bf.Binder = new SaveTypesBinder ();
+		GameState gameState;
+		using (System.IO.FileStream file = System.IO.File.Open ("Saves/savegame.sav", System.IO.FileMode.Open)) {
+			gameState = (GameState) bf.Deserialize (file);
+		}
+
 		general.noMoreIntro = 1;
 		loadingIsInProgress = 1;
 
@@ -70,18 +78,12 @@ public class Saving : MonoBehaviour {
 		DestroyEverythingSavable ();
 		
 
-		// Dererialize game state
-		System.Runtime.Serialization.Formatters.Binary.BinaryFormatter bf = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter ();
-		System.IO.FileStream file = System.IO.File.Open ("Saves/savegame.sav", System.IO.FileMode.Open);
-		
-		GameState gameState = (GameState) bf.Deserialize (file);
-
-		ReCreateEverythingFromLoad (gameState);
-		
-		
-		file.Close();
-
-		loadingIsInProgress = 0;
+		try {
+			ReCreateEverythingFromLoad (gameState);
+		}
+		finally {
+			loadingIsInProgress = 0;
+		}
 
 		general.manageAnalytics.LevelLoaded ();
 
@@ -299,6 +301,7 @@ public class Saving : MonoBehaviour {
 
 		general.RefreshPlayersNr ();
 
+		general.startPositions.Clear ();
 		for (int i = 0; i < general.playersNr; i++) {
 			general.startPositions.Add (new Vector2 (d.startPositionsX [i], d.startPositionsY [i]));
 		}
@@ -626,4 +629,19 @@ public class Saving : MonoBehaviour {
 	}
 
 
+}
+
+// Reads back only the types that a save holds, so that a save file can make no other object
+class SaveTypesBinder : System.Runtime.Serialization.SerializationBinder {
+
+	static List<System.Type> saveTypes = new List<System.Type> { typeof(GameState), typeof(ThingData), typeof(CircleData), typeof(ArrowData), typeof(ConnectionData), typeof(PlayerData),
+		typeof(List<ThingData>), typeof(List<CircleData>), typeof(List<ArrowData>), typeof(List<ConnectionData>), typeof(List<PlayerData>), typeof(List<int>), typeof(List<float>) };
+
+	public override System.Type BindToType (string assemblyName, string typeName) {
+		System.Type ttype = System.Type.GetType (typeName + ", " + assemblyName);
+		if (saveTypes.Contains (ttype) == false) {
+			throw new System.Runtime.Serialization.SerializationException ("A save holds no " + typeName);
+		}
+		return ttype;
+	}
 }

@@ -177,6 +177,7 @@ public class EconomyJobs {
 			Assert.Contains("Log: Successfully loaded", output);
 			Assert.DoesNotContain("Exception", output);
 			Assert.Equal(saved, World());
+			Assert.Equal(new List<Vector2> { Vector2.zero, Play.human.startCircle.currentPos, Vector2.zero, Vector2.zero, Vector2.zero }, g.startPositions);
 			Assert.Equal(0, g.activeAIPlayersNr);
 			Assert.False(g.manageUI.introText.activeSelf);
 			float tloadedTime = g.levelDuration;
@@ -186,7 +187,7 @@ public class EconomyJobs {
 	}
 
 	[Fact]
-	public void LoadWithoutASavesFolderLeavesAFreshGameAndWarns () {
+	public void LoadWithoutASavesFolderOrOfACutSaveLeavesTheGameAndWarns () {
 		InTempDir(() => {
 			string output = Play.Run("click LoadFromMainMenu", "wait 1");
 			Assert.Contains("Warning: Saves directory not existing", output);
@@ -196,6 +197,20 @@ public class EconomyJobs {
 			Assert.Equal(g.mapSize * g.mapSize, g.circles.Count);
 			Assert.Equal(0, g.isPaused);
 			Assert.InRange(g.levelDuration, 0.5f, 1.5f);
+
+			// A save cut short (a copy broken off) fails to load: the running game stays, and saves again
+			NewGameWithStorehouse();
+			Play.Do("click ShowIngameMenu", "click SaveGame");
+			byte[] tbytes = File.ReadAllBytes("Saves/savegame.sav");
+			File.WriteAllBytes("Saves/savegame.sav", tbytes[..(tbytes.Length / 2)]);
+			string running = World();
+			output = Play.Do("click ShowIngameMenu", "click LoadGame");
+			output += UntilLoaded();
+			Assert.Contains("Exception: SerializationException", output);
+			Assert.DoesNotContain("Log: Successfully loaded", output);
+			Assert.Equal(running, World());
+			Assert.Equal(0, g.saving.loadingIsInProgress);
+			Assert.Contains("Log: Successfully saved", Play.Do("click ShowIngameMenu", "click SaveGame"));
 		});
 	}
 

@@ -219,6 +219,11 @@ public class InputJobs {
 		Assert.NotNull(GameObject.Find("MovingHere"));
 		Assert.True(tworker.movementList.Count > 1);
 		Assert.Equal(1, tworker.ignoreTargetSeekingUntilStop);
+		// The path's own target is unlinked again with its distances, so the next search reads the right ones
+		foreach (WallPoint w in tnext.wallPoints) {
+			APoint tpoint = Play.general.aStar.FindAPointWithPos(w.attackPointInside);
+			Assert.Equal(tpoint.neighbours.Count, tpoint.neighbourDistancesOurSide.Count);
+		}
 		Play.Do("wait 8");
 		Assert.Equal(tnext, tworker.circle);
 		Assert.Equal(1, tbeyond.hasEverBeenDiscovered);

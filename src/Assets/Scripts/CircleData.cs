@@ -42,10 +42,12 @@ public class CircleData {
 		contentIsCreated = circle.contentIsCreated;
 		reUnDiscoverTimer = circle.reUnDiscoverTimer;
 
+		connectedCirclesIds.Clear ();
 		foreach (Circle circle2 in circle.connectedCircles) {
 			connectedCirclesIds.Add(general.circles.IndexOf(circle2));
 		}
 		connectedCircleDirections = circle.connectedCircleDirections;
+		connectionsIds.Clear ();
 		foreach (Connection connection in circle.connections) {
 			connectionsIds.Add(general.connections.IndexOf(connection));
 		}
@@ -55,6 +57,7 @@ public class CircleData {
 		difficulty = circle.difficulty;
 		richness = circle.richness;
 
+		hasBeenOwnedByPlayers.Clear ();
 		foreach (Player player in general.players) {
 			if (player == null) {
 				Debug.LogError ("p null");

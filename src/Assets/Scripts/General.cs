@@ -285,12 +285,9 @@ public class General : MonoBehaviour {
 			}
 		}
 		deadThings.Clear();
-		startPositions.Clear();
 		System.Array.Clear(circlesGrid, 0, circlesGrid.Length);
-		bossCircle = null;
 		levelIsFinished = 0;
 		levelFinishResult = 0;
-		certainVictoryDelay = -999f;
 		ResetContentForNewMap();
 
 		saving.Load();

@@ -108,6 +108,8 @@ public class ThingData{
 		regenCoolDown = _thing.regenCoolDown;
 		preferredResourceId = _thing.preferredResource.id;
 		preferredTargetThingId = general.allThings.IndexOf(_thing.preferredTargetThing);
+		movementListX.Clear();
+		movementListY.Clear();
 		foreach(Vector2 _movement in _thing.movementList){
 			movementListX.Add(_movement.x);
 			movementListY.Add(_movement.y);
@@ -129,6 +131,7 @@ public class ThingData{
 		knockBackTargetPosX = _thing.knockBackTargetPos.x;
 		knockBackTargetPosY = _thing.knockBackTargetPos.y;
 		transportingThingId = general.allThings.IndexOf(_thing.transportingThing);
+		noTargetSpawnedThingsIds.Clear();
 		for(int i = 0; i < _thing.noTargetSpawnedThings.Count; i++){
 			if(_thing.noTargetSpawnedThings[i] != null){ // Made to prevent null ref exception (will skip the null ref and continue with the next one)
 				noTargetSpawnedThingsIds.Add(general.allThings.IndexOf(_thing.noTargetSpawnedThings[i]));
