@@ -106,6 +106,7 @@ public class Saving : MonoBehaviour {
 		general.manageUI.creatingThing.thingType = null;
 
 		ClearListsOfDatas ();
+		general.ResetContentForNewMap ();
 		// Destroy all the things!!
 
 		List<GameObject> tobeDestroyeds = new List<GameObject>(GameObject.FindGameObjectsWithTag ("Thing"));

@@ -209,6 +209,7 @@ public class EconomyJobs {
 			Assert.Contains("Exception: SerializationException", output);
 			Assert.DoesNotContain("Log: Successfully loaded", output);
 			Assert.Equal(running, World());
+			Assert.Equal(0, g.manageContent.thingTypes.Find(t => t.name == "Worker").locked);
 			Assert.Equal(0, g.saving.loadingIsInProgress);
 			Assert.Contains("Log: Successfully saved", Play.Do("click ShowIngameMenu", "click SaveGame"));
 		});

@@ -186,7 +186,7 @@ public class General : MonoBehaviour {
 		}
 	}
 
-	void ResetContentForNewMap () {
+	public void ResetContentForNewMap () {
 		if (thingTypesLockedOriginally.Count == 0) {
 			foreach (ThingType tthingType in manageContent.thingTypes) {
 				thingTypesLockedOriginally.Add(tthingType.locked);
@@ -288,7 +288,6 @@ public class General : MonoBehaviour {
 		System.Array.Clear(circlesGrid, 0, circlesGrid.Length);
 		levelIsFinished = 0;
 		levelFinishResult = 0;
-		ResetContentForNewMap();
 
 		saving.Load();
 
