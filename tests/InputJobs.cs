@@ -238,6 +238,18 @@ public class InputJobs {
 		Play.Do("wait 0.1", At(tdummy), "press 1");
 		Assert.Equal(tdummy, tworker.targetThing);
 		Assert.True(tworker.movementList.Count > 0);
+
+		// An Archer's arrow hits its dummy once: one arrow's damage, one fight's XP
+		Vector2 tstart = Play.human.startCircle.currentPos;
+		Thing tarcher = Make("Archer", tstart.x - 3, tstart.y + 2);
+		Thing tfar = Make("Training dummy", tstart.x + 3, tstart.y + 3, 0);
+		Play.Do("wait 0.1", At(tarcher), "press 0", At(tfar), "press 1");
+		Assert.Equal(tfar, tarcher.targetThing);
+		for (int i = 0; i < 200 && tfar.hp == tfar.hpMax; i++) {
+			Play.Do("wait 0.02");
+		}
+		Assert.Equal(tarcher.damage * tfar.damageTakeFactor, tfar.hpMax - tfar.hp, 3);
+		Assert.Equal(tfar.thingType.xpForFight, tarcher.xp);
 	}
 
 	[Fact]

@@ -288,8 +288,8 @@ public class Arrow : MonoBehaviour {
 	}
 
 	public void Remove() {
-		//Do damage to target.
-		if (shootingThing != null && targetThing != null) {
+		//Do damage to target (lasers hit when they end; other arrows have hit at their target point).
+		if (thingType.attackIsLazer > 0 && shootingThing != null && targetThing != null) {
 			HitTargetPoint(1, 1.0f);
 			shootingThing.GainXp(targetThing.thingType.xpForFight);
 		}
