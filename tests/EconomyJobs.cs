@@ -374,6 +374,16 @@ public class EconomyJobs {
 		Play.Do("click Unload", "wait 0.1");
 		Assert.Null(tcart.transportingThing);
 		Assert.Null(tworker.transportedBy);
+		// Ordered onto it again at once, the cart waits out its pick-up pause and then takes it
+		Press(tworker, 1);
+		Assert.True(tcart.nonFightActivityCoolDown > 0);
+		for (int i = 0; i < 10 && tcart.transportingThing == null; i++) {
+			Play.Do("wait 0.5");
+		}
+		Assert.Equal(tworker, tcart.transportingThing);
+		Press(tcart, 0);
+		Play.Do("click Unload", "wait 0.1");
+		Assert.Null(tcart.transportingThing);
 
 		// Life Control sells an Extra Life; the Master Worker that breaks it carries that life
 		Press(tlife, 0);

@@ -2288,6 +2288,11 @@ public class Thing : MonoBehaviour {
 
         if (transportingThing == null)
         {
+            // Not ready to pick up yet: keep the target and try again
+            if (nonFightActivityCoolDown > 0)
+            {
+                return;
+            }
             StartTransportingThing();
             
             if (transportingThing == null)
