@@ -250,6 +250,17 @@ public class InputJobs {
 		}
 		Assert.Equal(tarcher.damage * tfar.damageTakeFactor, tfar.hpMax - tfar.hp, 3);
 		Assert.Equal(tfar.thingType.xpForFight, tarcher.xp);
+
+		// A Goblin King rallies its Goblin away from the dummy, and itself keeps fighting
+		Thing tking = Make("Goblin King", tstart.x - 2, tstart.y - 3);
+		Thing tgoblin = Make("Goblin", tstart.x - 4, tstart.y - 1);
+		Play.Do("wait 0.1", At(tgoblin), "press 0", At(tdummy), "press 1", At(tking), "press 0", At(tdummy), "press 1");
+		Assert.Equal(tdummy, tgoblin.targetThing);
+		Assert.Equal(tdummy, tking.targetThing);
+		Play.Do("wait 1.2");
+		Assert.Null(tgoblin.targetThing);
+		Assert.Equal(1, tgoblin.ignoreTargetSeekingUntilStop);
+		Assert.Equal(tdummy, tking.targetThing);
 	}
 
 	[Fact]

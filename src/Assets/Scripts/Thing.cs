@@ -3480,9 +3480,9 @@ public class Thing : MonoBehaviour {
             {
                 if (tthing.thingType.groupId == thingType.rallyToMeGroupId)
                 {
-                    if (ignoreTargetSeekingUntilStop == 0)
+                    if (tthing.ignoreTargetSeekingUntilStop == 0)
                     {
-                        ResetTargetThing();
+                        tthing.ResetTargetThing();
                         tthing.MoveToThing(thing);
                         tthing.ignoreTargetSeekingUntilStop = 1;
                     }
