@@ -568,6 +568,15 @@ public class EconomyJobs {
 		// Attacking: a circle that a kingdom or computer held is now another's
 		Assert.Contains(g.circles, c => towners[c].id >= 2 && c.owner != towners[c]);
 		Assert.Contains(tais, p => g.PlayerTotalFraggedUnits(p) > 0);
+
+		// A retry: the computers know only the new map's circles, one entry a player
+		output += Play.Do("click Menu", "click Quit Game", "click Retry", "click IntroText", "wait 3");
+		Assert.DoesNotContain("Exception", output);
+		foreach (List<Circle> tlist in new[] { g.ai.mainGatherCircles, g.ai.mainSafeCircles }) {
+			Assert.Equal(g.players.Count, tlist.Count);
+			Assert.All(tlist, c => Assert.True((object)c == null || g.circles.Contains(c)));
+		}
+		Assert.Equal(g.players.Count, g.ai.aiSlowActionTimerMaxs.Count);
 	}
 
 	[Fact]

@@ -67,9 +67,12 @@ public class AI : MonoBehaviour
 	{
 		this.aiUpdateTimers.Clear();
 		this.aiSlowActionTimers.Clear();
+		this.aiSlowActionTimerMaxs.Clear();
 		this.aiAttackTimers.Clear();
 		this.aiAttackTimerMaxs.Clear();
 		this.targetCircles.Clear();
+		this.mainGatherCircles.Clear();
+		this.mainSafeCircles.Clear();
 	}
 
 	public void StarAIs()
