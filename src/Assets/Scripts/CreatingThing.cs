@@ -51,7 +51,10 @@ public class CreatingThing : MonoBehaviour {
 			screenCenter = new Vector3( mouseWorldPosX, mouseWorldPosY, 0);
 		} else {
 
-			WallPoint wallPointClosestToMouse = manageUI.currentClosestCircle.WallPointClosestToPoint( mouseWorldPosX, mouseWorldPosY );
+			WallPoint wallPointClosestToMouse = null;
+			if ( manageUI.currentClosestCircle != null ) {
+				wallPointClosestToMouse = manageUI.currentClosestCircle.WallPointClosestToPoint( mouseWorldPosX, mouseWorldPosY );
+			}
 
 			if (wallPointClosestToMouse != null) {
 				if ( wallPointClosestToMouse.thing == null ) {
