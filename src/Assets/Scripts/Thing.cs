@@ -615,7 +615,7 @@ public class Thing : MonoBehaviour {
                     }
                     else
                     {
-                        TakeDamage(realRegen, null, 0, 1, Vector2.zero, 0, 0, 0);  
+                        TakeDamage(-realRegen, null, 0, 1, Vector2.zero, 0, 0, 0);  
                     }
                 }
             }
