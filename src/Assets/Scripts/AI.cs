@@ -234,7 +234,7 @@ public class AI : MonoBehaviour
 						{
 							this.removeOneSentAttackTimer = this.removeOneSentAttackTimerMax;
 						}
-						if (this.sentAttacks > this.maxAttacks)
+						if (this.sentAttacks >= this.maxAttacks)
 						{
 							break;
 						}
