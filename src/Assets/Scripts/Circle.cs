@@ -158,7 +158,7 @@ public class Circle : MonoBehaviour
 		hasEverBeenDiscovered = 0;
 		circleBadge = null;
 		
-		debugColor = new Color (UnityEngine.Random.Range(0,1), UnityEngine.Random.Range(0,1), UnityEngine.Random.Range(0,1));
+		debugColor = new Color (UnityEngine.Random.Range(0f,1f), UnityEngine.Random.Range(0f,1f), UnityEngine.Random.Range(0f,1f));
 		shortTimerDuration = 2f;
 		shortTimer = 0.5f*shortTimerDuration;
 		reservationsGridSize = Mathf.CeilToInt(2f*(general.circleSizeInNodes + 2f*general.halfConnectionLength));
