@@ -250,7 +250,7 @@ public class Arrow : MonoBehaviour {
 		float aDamage = damage * damageFactor;
 		if(thingType.splashRadius <= 0) {
 			if(targetThing != null && targetThing.thingType.canBeAttacked > 0 && Vector2.Distance(currentPos, targetThing.currentPos) < realSpeed * 1.7) { // 1.7, i dont know why I needed it (a problem with update and fixed update number), but this is a fix to at least work. The connected z-issue might be somewhere else!
-				targetThing.PlaySound(targetThing.manageSound.arrowHitSounds[Mathf.RoundToInt(Random.Range(0, targetThing.manageSound.arrowHitSounds.Count - 1))]);
+				targetThing.PlaySound(targetThing.manageSound.arrowHitSounds[Mathf.RoundToInt(Random.Range(0, targetThing.manageSound.arrowHitSounds.Count))]);
 				ApplyPoisonsAndOthers(targetThing);
 				if(targetThing.player != player) {
 					targetThing.TakeDamage(aDamage, shootingThing, 0, 0, currentPos - (realSpeed * unitVector), thingType.knockBackDistance, dontGainXp, 1.0f);
@@ -262,7 +262,7 @@ public class Arrow : MonoBehaviour {
 			}
 			//I left the i attack if-clause, because you never know if you want to remove exceptions in splash damage and test how it plays then.
 			if (thingType.lineAttackRadius <= 0) {
-				manageSound.PlaySoundInWorld(manageSound.explosionSounds[Mathf.RoundToInt(Random.Range(0, manageSound.explosionSounds.Count - 1))], currentPos);
+				manageSound.PlaySoundInWorld(manageSound.explosionSounds[Mathf.RoundToInt(Random.Range(0, manageSound.explosionSounds.Count))], currentPos);
 			}
 			//current circle:
 			for (int i = 0; i < circle.things.Count; i++) {

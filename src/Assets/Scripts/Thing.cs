@@ -2429,7 +2429,7 @@ public class Thing : MonoBehaviour {
 
                 if (circle.isVisible == 1)
                 {
-                    PlaySound(manageSound.hitSounds[Mathf.RoundToInt(UnityEngine.Random.Range(0, manageSound.hitSounds.Count - 1))]);
+                    PlaySound(manageSound.hitSounds[Mathf.RoundToInt(UnityEngine.Random.Range(0, manageSound.hitSounds.Count))]);
                 }
 
                 //Melee attack
@@ -2474,7 +2474,7 @@ public class Thing : MonoBehaviour {
 
                 if (circle.isVisible == 1)
                 {
-                    PlaySound(manageSound.arrowFlySounds[Mathf.RoundToInt(UnityEngine.Random.Range(0, manageSound.arrowFlySounds.Count - 1))]);
+                    PlaySound(manageSound.arrowFlySounds[Mathf.RoundToInt(UnityEngine.Random.Range(0, manageSound.arrowFlySounds.Count))]);
                 }
 
                 CreateArrow(0f, 0f, thing, null, damage);     
@@ -2528,7 +2528,7 @@ public class Thing : MonoBehaviour {
 
             if (circle.isVisible > 0)
             {
-                PlaySound(manageSound.arrowFlySounds[Mathf.RoundToInt(UnityEngine.Random.Range(0, manageSound.arrowFlySounds.Count - 1))]);
+                PlaySound(manageSound.arrowFlySounds[Mathf.RoundToInt(UnityEngine.Random.Range(0, manageSound.arrowFlySounds.Count))]);
             }          
 
             Thing lastTransportedThing = transportingThing;
@@ -2577,7 +2577,7 @@ public class Thing : MonoBehaviour {
 
             if (circle.isVisible > 0)
             {
-                PlaySound(manageSound.hitSounds[Mathf.RoundToInt(UnityEngine.Random.Range(0, manageSound.hitSounds.Count - 1))]);
+                PlaySound(manageSound.hitSounds[Mathf.RoundToInt(UnityEngine.Random.Range(0, manageSound.hitSounds.Count))]);
             }
 
             for (int i = 0; i < circle.things.Count; i++)
