@@ -1667,12 +1667,12 @@ public class Thing : MonoBehaviour {
     public void MoveToRandomNearbyPoint()
     {
 
-        float ttargetPosX = 0;
-        float ttargetPosY = 0;
+        float ttargetPosX = currentPos.x;
+        float ttargetPosY = currentPos.y;
 
         int safety = 20;
 
-        while (ttargetPosX == 0 && ttargetPosY == 0 && safety > 0)
+        while (ttargetPosX == currentPos.x && ttargetPosY == currentPos.y && safety > 0)
         {
             safety--;
             ttargetPosX = currentPos.x + Mathf.RoundToInt(UnityEngine.Random.Range(-1f, 1f));
