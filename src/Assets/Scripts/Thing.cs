@@ -3594,7 +3594,7 @@ public class Thing : MonoBehaviour {
             else
             {
                 AnimatorStateInfo asi = animator.GetCurrentAnimatorStateInfo(0);
-                if (asi.IsName("Moving") == false)
+                if (asi.IsName(thingType.mobileAnimation) == false)
                 {
                     animator.CrossFade(thingType.mobileAnimation, 0); 
                 }
