@@ -390,6 +390,16 @@ public class EconomyJobs {
 		Play.Do("click Unload", "wait 0.1");
 		Assert.Null(tcart.transportingThing);
 		Assert.Null(tworker.transportedBy);
+		// Ordered onto it again at once, the cart waits out its pick-up pause and then takes it
+		Press(tworker, 1);
+		Assert.True(tcart.nonFightActivityCoolDown > 0);
+		for (int i = 0; i < 10 && tcart.transportingThing == null; i++) {
+			Play.Do("wait 0.5");
+		}
+		Assert.Equal(tworker, tcart.transportingThing);
+		Press(tcart, 0);
+		Play.Do("click Unload", "wait 0.1");
+		Assert.Null(tcart.transportingThing);
 
 		// Life Control sells an Extra Life; the Master Worker that breaks it carries that life
 		Press(tlife, 0);
@@ -574,6 +584,15 @@ public class EconomyJobs {
 		// Attacking: a circle that a kingdom or computer held is now another's
 		Assert.Contains(g.circles, c => towners[c].id >= 2 && c.owner != towners[c]);
 		Assert.Contains(tais, p => g.PlayerTotalFraggedUnits(p) > 0);
+
+		// A retry: the computers know only the new map's circles, one entry a player
+		output += Play.Do("click Menu", "click Quit Game", "click Retry", "click IntroText", "wait 3");
+		Assert.DoesNotContain("Exception", output);
+		foreach (List<Circle> tlist in new[] { g.ai.mainGatherCircles, g.ai.mainSafeCircles }) {
+			Assert.Equal(g.players.Count, tlist.Count);
+			Assert.All(tlist, c => Assert.True((object)c == null || g.circles.Contains(c)));
+		}
+		Assert.Equal(g.players.Count, g.ai.aiSlowActionTimerMaxs.Count);
 	}
 
 	[Fact]

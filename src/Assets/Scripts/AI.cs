@@ -67,9 +67,12 @@ public class AI : MonoBehaviour
 	{
 		this.aiUpdateTimers.Clear();
 		this.aiSlowActionTimers.Clear();
+		this.aiSlowActionTimerMaxs.Clear();
 		this.aiAttackTimers.Clear();
 		this.aiAttackTimerMaxs.Clear();
 		this.targetCircles.Clear();
+		this.mainGatherCircles.Clear();
+		this.mainSafeCircles.Clear();
 	}
 
 	public void StarAIs()
@@ -231,7 +234,7 @@ public class AI : MonoBehaviour
 						{
 							this.removeOneSentAttackTimer = this.removeOneSentAttackTimerMax;
 						}
-						if (this.sentAttacks > this.maxAttacks)
+						if (this.sentAttacks >= this.maxAttacks)
 						{
 							break;
 						}

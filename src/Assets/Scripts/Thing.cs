@@ -615,7 +615,7 @@ public class Thing : MonoBehaviour {
                     }
                     else
                     {
-                        TakeDamage(realRegen, null, 0, 1, Vector2.zero, 0, 0, 0);  
+                        TakeDamage(-realRegen, null, 0, 1, Vector2.zero, 0, 0, 0);  
                     }
                 }
             }
@@ -1667,12 +1667,12 @@ public class Thing : MonoBehaviour {
     public void MoveToRandomNearbyPoint()
     {
 
-        float ttargetPosX = 0;
-        float ttargetPosY = 0;
+        float ttargetPosX = currentPos.x;
+        float ttargetPosY = currentPos.y;
 
         int safety = 20;
 
-        while (ttargetPosX == 0 && ttargetPosY == 0 && safety > 0)
+        while (ttargetPosX == currentPos.x && ttargetPosY == currentPos.y && safety > 0)
         {
             safety--;
             ttargetPosX = currentPos.x + Mathf.RoundToInt(UnityEngine.Random.Range(-1f, 1f));
@@ -2288,6 +2288,11 @@ public class Thing : MonoBehaviour {
 
         if (transportingThing == null)
         {
+            // Not ready to pick up yet: keep the target and try again
+            if (nonFightActivityCoolDown > 0)
+            {
+                return;
+            }
             StartTransportingThing();
             
             if (transportingThing == null)
@@ -2424,7 +2429,7 @@ public class Thing : MonoBehaviour {
 
                 if (circle.isVisible == 1)
                 {
-                    PlaySound(manageSound.hitSounds[Mathf.RoundToInt(UnityEngine.Random.Range(0, manageSound.hitSounds.Count - 1))]);
+                    PlaySound(manageSound.hitSounds[Mathf.RoundToInt(UnityEngine.Random.Range(0, manageSound.hitSounds.Count))]);
                 }
 
                 //Melee attack
@@ -2469,7 +2474,7 @@ public class Thing : MonoBehaviour {
 
                 if (circle.isVisible == 1)
                 {
-                    PlaySound(manageSound.arrowFlySounds[Mathf.RoundToInt(UnityEngine.Random.Range(0, manageSound.arrowFlySounds.Count - 1))]);
+                    PlaySound(manageSound.arrowFlySounds[Mathf.RoundToInt(UnityEngine.Random.Range(0, manageSound.arrowFlySounds.Count))]);
                 }
 
                 CreateArrow(0f, 0f, thing, null, damage);     
@@ -2523,7 +2528,7 @@ public class Thing : MonoBehaviour {
 
             if (circle.isVisible > 0)
             {
-                PlaySound(manageSound.arrowFlySounds[Mathf.RoundToInt(UnityEngine.Random.Range(0, manageSound.arrowFlySounds.Count - 1))]);
+                PlaySound(manageSound.arrowFlySounds[Mathf.RoundToInt(UnityEngine.Random.Range(0, manageSound.arrowFlySounds.Count))]);
             }          
 
             Thing lastTransportedThing = transportingThing;
@@ -2572,7 +2577,7 @@ public class Thing : MonoBehaviour {
 
             if (circle.isVisible > 0)
             {
-                PlaySound(manageSound.hitSounds[Mathf.RoundToInt(UnityEngine.Random.Range(0, manageSound.hitSounds.Count - 1))]);
+                PlaySound(manageSound.hitSounds[Mathf.RoundToInt(UnityEngine.Random.Range(0, manageSound.hitSounds.Count))]);
             }
 
             for (int i = 0; i < circle.things.Count; i++)
@@ -3475,9 +3480,9 @@ public class Thing : MonoBehaviour {
             {
                 if (tthing.thingType.groupId == thingType.rallyToMeGroupId)
                 {
-                    if (ignoreTargetSeekingUntilStop == 0)
+                    if (tthing.ignoreTargetSeekingUntilStop == 0)
                     {
-                        ResetTargetThing();
+                        tthing.ResetTargetThing();
                         tthing.MoveToThing(thing);
                         tthing.ignoreTargetSeekingUntilStop = 1;
                     }
@@ -3589,7 +3594,7 @@ public class Thing : MonoBehaviour {
             else
             {
                 AnimatorStateInfo asi = animator.GetCurrentAnimatorStateInfo(0);
-                if (asi.IsName("Moving") == false)
+                if (asi.IsName(thingType.mobileAnimation) == false)
                 {
                     animator.CrossFade(thingType.mobileAnimation, 0); 
                 }
