@@ -241,7 +241,7 @@ public class MenuJobs {
 		string output = Play.Run(Play.With(Play.NewGame, "wait 1", "click Menu", "click Quit Game"));
 		General general = Play.general;
 		Assert.StartsWith("Analytics: SetUserId stand-in-device\nAnalytics: applicationStart user id=stand-in-device\n", output);
-		Assert.Contains("Analytics: levelQuitted user id=stand-in-device, difficulty=1, mapSize=2, levelDuration=1,", output);
+		Assert.Matches("Analytics: levelQuitted difficulty=1, mapSize=2, levelDuration=1, lastAiNumber=0, lastAiDifficulty=1, version=1\\.0, endWood=\\d+, endFood=\\d+, endGold=\\d+, endDiamonds=\\d+\n", output);
 		Assert.Equal(2, general.levelFinishResult);
 		Assert.Equal(1, general.isPaused);
 		Assert.True(ui.levelFinishedMenu.activeSelf);
@@ -273,7 +273,7 @@ public class MenuJobs {
 		string output = Play.Do("wait 2.5");
 		Assert.False(ui.levelFinishedMenu.activeSelf);
 		output += Play.Do("wait 1", "screen");
-		Assert.Contains("Analytics: levelWon user id=stand-in-device", output);
+		Assert.Matches("Analytics: levelWon difficulty=1, mapSize=2, levelDuration=\\d+, lastAiNumber=0, lastAiDifficulty=1, version=1\\.0, endWood=\\d+, endFood=\\d+, endGold=\\d+, endDiamonds=\\d+\n", output);
 		Assert.Contains("FinishedTitle: Victory!", output);
 		Assert.Equal(1, general.levelIsFinished);
 		Assert.Equal(1, general.isPaused);
@@ -311,7 +311,7 @@ public class MenuJobs {
 		Assert.Equal(0, general.levelIsFinished);
 		general.ignoreLossCondition = 0;
 		string output = Play.Do("wait 0.1", "screen");
-		Assert.Contains("Analytics: levelLost user id=stand-in-device", output);
+		Assert.Matches("Analytics: levelLost difficulty=1, mapSize=2, levelDuration=\\d+, lastAiNumber=0, lastAiDifficulty=1, version=1\\.0, endWood=\\d+, endFood=\\d+, endGold=\\d+, endDiamonds=\\d+\n", output);
 		Assert.Contains("FinishedTitle: You died", output);
 		Assert.DoesNotContain("Circles discovered", output);
 		Assert.Equal(1, general.levelIsFinished);

@@ -48,10 +48,13 @@ namespace UnityEngine {
 namespace UnityEngine.Analytics {
 	public enum AnalyticsResult {
 		Ok,
+		TooManyItems,
 	}
 
 	public static class Analytics {
+		// As the engine: an event of more than 10 parameters is refused and not recorded
 		public static AnalyticsResult CustomEvent (string customEventName, IDictionary<string, object> eventData) {
+			if (eventData != null && eventData.Count > 10) return AnalyticsResult.TooManyItems;
 			List<string> parts = new List<string>();
 			if (eventData != null)
 				foreach (KeyValuePair<string, object> kv in eventData) parts.Add(kv.Key + "=" + Debug.Text(kv.Value));

@@ -92,7 +92,7 @@ public class ManageAnalytics : MonoBehaviour
 
 		string name = "levelLost";
         var parameters = new Dictionary<string, object> ();
-        parameters.Add ("user id", deviceId);
+        // No "user id" here: SetUserId in Awake sends it with every event, and an event takes 10 parameters at most
         parameters.Add ("difficulty",  levelDifficulty);
         parameters.Add ("mapSize",  levelMapSize);
         parameters.Add ("levelDuration", levelduration );	
@@ -124,7 +124,7 @@ public class ManageAnalytics : MonoBehaviour
 
 		string name = "levelWon";
         var parameters = new Dictionary<string, object> ();
-        parameters.Add ("user id", deviceId);
+        // No "user id" here: SetUserId in Awake sends it with every event, and an event takes 10 parameters at most
         parameters.Add ("difficulty",  levelDifficulty);
         parameters.Add ("mapSize",  levelMapSize);
         parameters.Add ("levelDuration", levelduration );		
@@ -156,7 +156,7 @@ public class ManageAnalytics : MonoBehaviour
 
 		string name = "levelQuitted";
         var parameters = new Dictionary<string, object> ();
-        parameters.Add ("user id", deviceId);
+        // No "user id" here: SetUserId in Awake sends it with every event, and an event takes 10 parameters at most
         parameters.Add ("difficulty",  levelDifficulty);
         parameters.Add ("mapSize",  levelMapSize);
         parameters.Add ("levelDuration", levelduration );		
