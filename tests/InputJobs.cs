@@ -138,6 +138,20 @@ public class InputJobs {
 		Play.Do(At(tother), "press 0");
 		Assert.Equal(new List<Thing> { tother }, ui.selectedThings);
 		Assert.True(tother.doubleClickTimer > 0.4f);
+
+		// Shift-click takes off a wall (its own buttons) while a Storehouse stays selected: the Storehouse's buttons come back, for it
+		Vector2 tstart = Play.human.startCircle.currentPos;
+		Thing tstore = Make("Storehouse", tstart.x + 2, tstart.y + 2);
+		Thing twall = Human("Wood Wall")[0];
+		Play.Do("wait 0.6", At(tstore), "press 0", At(twall), "key LeftShift Mouse0");
+		Assert.Equal(new List<Thing> { tstore, twall }, ui.selectedThings);
+		Assert.Equal(6, ui.activeButtonsGroup);
+		output = Play.Do(At(twall), "key LeftShift Mouse0", "screen");
+		Assert.Equal(new List<Thing> { tstore }, ui.selectedThings);
+		Assert.Equal(7, ui.activeButtonsGroup);
+		Assert.Contains("Text: Sharper Swords\n", output);
+		Assert.DoesNotContain("Text: Un-Build", output);
+		Assert.All(GameObject.FindGameObjectsWithTag("InGameActionButton"), b => Assert.Equal(tstore, b.GetComponent<InGameActionButton>().owningThing));
 	}
 
 	[Fact]

@@ -1029,7 +1029,7 @@ public class ManageUI : MonoBehaviour {
 		
 		foreach(Thing t in selectedThings) { 
 			if(t.thingType.ownsButtonGroup > 0) {
-				if(activeButtonsGroup != t.thingType.ownsButtonGroup) {
+				if(activeButtonsGroup == t.thingType.ownsButtonGroup && refreshIfDefaultGroupIsActive == 0) {
 					List<GameObject> actionButtons = new List<GameObject>(GameObject.FindGameObjectsWithTag("InGameActionButton"));
 					
 					foreach(GameObject go in actionButtons) { // Update the owningThing of the cancel button 
