@@ -331,6 +331,13 @@ public class InputJobs {
 		Assert.Equal(14, Camera.main.transform.position.x, 3);
 		Assert.Equal(0, Camera.main.transform.position.y, 3);
 		Assert.Empty(ui.eventBadges);
+		// What counts as in view is centred on the camera, wherever it stands
+		Rect tview = ui.cameraMoves.visibleRectWorld;
+		Assert.Equal(14, (tview.x + tview.xMax) / 2, 3);
+		Assert.Equal(0, (tview.y + tview.yMax) / 2, 3);
+		tview = ui.cameraMoves.visibleRectWorldSmall;
+		Assert.Equal(14, (tview.x + tview.xMax) / 2, 3);
+		Assert.Equal(0, (tview.y + tview.yMax) / 2, 3);
 	}
 
 	[Fact]

@@ -137,8 +137,8 @@ public class CameraMoves : MonoBehaviour {
 		Vector2 camV2 = (Vector2)camTrans.position;
 		Rect r;
 		r = new Rect();
-		r.x = camV2.x - extend;
-		r.y = camV2.y - extend;
+		r.x = -extend;
+		r.y = -extend;
 		r.width = Screen.width + 2* extend;
 		r.height = Screen.height + 2 * extend;
 		
@@ -152,8 +152,8 @@ public class CameraMoves : MonoBehaviour {
 
 
 		r = new Rect();
-		r.x = camV2.x - extendSmall;
-		r.y = camV2.y - extendSmall;
+		r.x = -extendSmall;
+		r.y = -extendSmall;
 		r.width = Screen.width + 2* extendSmall;
 		r.height = Screen.height + 2 * extendSmall;
 		
