@@ -4,6 +4,16 @@ using System.Collections.Generic; // So that we can use List
 public partial class ManageContent : MonoBehaviour {
 
 	void CreateThingTexts () {
+		// The defaults first: a tooltip names the improvement of its next level, which may come later in the list
+		foreach (ThingType t in thingTypes) {
+			if (t.ownsButtonGroup > -1) {
+				if (t.previousLevelThingType == null || t.ownsButtonGroup != t.previousLevelThingType.ownsButtonGroup) {
+					if (t.levelupImprovementText == string.Empty && t.isWall == 0) {
+						t.levelupImprovementText = "new recipes";
+					}
+				}
+			}
+		}
 		foreach (ThingType t in thingTypes) {
 			t.toolTip = t.name;
 			if (t.description != string.Empty) {
@@ -83,13 +93,6 @@ public partial class ManageContent : MonoBehaviour {
 				t.toolTip = t.toolTip + " Next level: " + t.nextLevelThingType.name;
 				if (t.nextLevelThingType.levelupImprovementText != string.Empty) {
 					t.toolTip = t.toolTip + " <color=#7fcf20>(" + t.nextLevelThingType.levelupImprovementText + ")</color>";
-				}
-			}
-			if (t.ownsButtonGroup > -1) {
-				if (t.previousLevelThingType == null || t.ownsButtonGroup != t.previousLevelThingType.ownsButtonGroup) {
-					if (t.levelupImprovementText == string.Empty && t.isWall == 0) {
-						t.levelupImprovementText = "new recipes";
-					}
 				}
 			}
 		}
