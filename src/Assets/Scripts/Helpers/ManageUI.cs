@@ -1061,10 +1061,10 @@ public class ManageUI : MonoBehaviour {
 	}
 	
 	public void ShowToolTip(float tx, float ty, string str) {
-		toolTipTextComponent.text = lastToolTip;
 		if(lastToolTip != str) {
 			lastToolTip = StringMaxWidth(str, tooltipMaxLineLength);
 		}
+		toolTipTextComponent.text = lastToolTip;
 		
 		float xx = Mathf.Clamp(tx, 0, Screen.width - toolTipWidth);
 		float yy = ty; 
@@ -1835,8 +1835,8 @@ public class ManageUI : MonoBehaviour {
 		if(numberLength > 3) {
 			formattedNumber = formattedNumber.Insert(numberLength - 3, " ");
 		}
-		if(numberLength > 7) {
-			formattedNumber = formattedNumber.Insert(numberLength - 7, "");
+		if(numberLength > 6) {
+			formattedNumber = formattedNumber.Insert(numberLength - 6, " ");
 		}
 		
 		return formattedNumber;
