@@ -318,13 +318,13 @@ public class InGameActionButton : MonoBehaviour {
         toolTip = "Fixes all damage done to that thing.";
         int price;
         string s;
-        s = manageContent.PricesString (prices);
-        if (s != string.Empty) {
-            toolTip = toolTip + "\n" + s;
-        }
         for (int i = 0; i < manageContent.resourceTypes.Count; i++) {
             price = Mathf.RoundToInt (Mathf.Ceil (0.5f * owningThing.thingType.prices [i] * (owningThing.hpMax - owningThing.hp) / owningThing.hpMax));
             prices [i] = price;
+        }
+        s = manageContent.PricesString (prices);
+        if (s != string.Empty) {
+            toolTip = toolTip + "\n" + s;
         }
     }
 
