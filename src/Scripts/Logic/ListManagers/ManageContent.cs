@@ -477,7 +477,7 @@ void AddApplicableTechsToThingTypes(){
 
 		            case 1: //BUILDINGS
 
-						if (tt.isBuilding <= 0){
+						if (tt.isBuilding > 0){
 							
 							if (!tt.applicableTechs.Contains (techType))
 				               	 tt.applicableTechs.Add (techType);
