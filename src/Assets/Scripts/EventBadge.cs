@@ -61,6 +61,7 @@ public class EventBadge : MonoBehaviour {
 	}
 
 	public void Init ( int ttype, Vector2 teventPos ) {
+		type = ttype;
 		eventPos = teventPos;
 	}
 
