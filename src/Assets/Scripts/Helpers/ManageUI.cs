@@ -1029,7 +1029,7 @@ public class ManageUI : MonoBehaviour {
 		
 		foreach(Thing t in selectedThings) { 
 			if(t.thingType.ownsButtonGroup > 0) {
-				if(activeButtonsGroup != t.thingType.ownsButtonGroup) {
+				if(activeButtonsGroup == t.thingType.ownsButtonGroup && refreshIfDefaultGroupIsActive == 0) {
 					List<GameObject> actionButtons = new List<GameObject>(GameObject.FindGameObjectsWithTag("InGameActionButton"));
 					
 					foreach(GameObject go in actionButtons) { // Update the owningThing of the cancel button 
@@ -1061,10 +1061,10 @@ public class ManageUI : MonoBehaviour {
 	}
 	
 	public void ShowToolTip(float tx, float ty, string str) {
-		toolTipTextComponent.text = lastToolTip;
 		if(lastToolTip != str) {
 			lastToolTip = StringMaxWidth(str, tooltipMaxLineLength);
 		}
+		toolTipTextComponent.text = lastToolTip;
 		
 		float xx = Mathf.Clamp(tx, 0, Screen.width - toolTipWidth);
 		float yy = ty; 
@@ -1835,8 +1835,8 @@ public class ManageUI : MonoBehaviour {
 		if(numberLength > 3) {
 			formattedNumber = formattedNumber.Insert(numberLength - 3, " ");
 		}
-		if(numberLength > 7) {
-			formattedNumber = formattedNumber.Insert(numberLength - 7, "");
+		if(numberLength > 6) {
+			formattedNumber = formattedNumber.Insert(numberLength - 6, " ");
 		}
 		
 		return formattedNumber;
