@@ -134,7 +134,6 @@ public class CameraMoves : MonoBehaviour {
 		extend = 1600.0f / Mathf.Pow(general.cameraDistance, 0.5f);
 
 		float extendSmall = 000.0f / Mathf.Pow(general.cameraDistance, 0.5f);
-		Vector2 camV2 = (Vector2)camTrans.position;
 		Rect r;
 		r = new Rect();
 		r.x = -extend;
