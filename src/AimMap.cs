@@ -10,19 +10,19 @@ public class AimMap {
 
 	private int size; //if this changes things after the first canaim loop need to change too
 	private int radius;
-	private float errorTimerX;
+	private float errorTimerStart;
 	private float speed;
 
 	//Rectangle with a circular cutoff
 	public bool[,] oneCircleWalls;
 	public bool[,] walls;
-	public List<bool [,]> ms = new List<bool[,]>();
+	public List<bool [,]> canAimMaps = new List<bool[,]>();
 
 	public AimMap(int tx, int ty) { //for better performance we should make this static, but would cost a lot of memory
 		size = 12;
 		radius = 5;
 		speed = 0.1F;
-		errorTimerX = 4 * size / speed;
+		errorTimerStart = 4 * size / speed;
 		x = tx;
 		y = ty;
 
@@ -78,17 +78,17 @@ public class AimMap {
 			}
 		}
 		int n = 0;
-		ms.Add(new bool[size, size]);
+		canAimMaps.Add(new bool[size, size]);
 		for(int i = 0; i < size; i++){
 			for(int k = 0; k < size; k++){
-				ms[n][i, k] = CanAim(x, y, n, size + i, k);
+				canAimMaps[n][i, k] = CanAim(x, y, n, size + i, k);
 			}
 		}
 		n = 1;
-		ms.Add(new bool[size, size]);
+		canAimMaps.Add(new bool[size, size]);
 		for(int i = 0; i < size; i++){
 			for(int k = 0; k < size; k++){
-				ms[n][i, k] = CanAim(x, y, n, i, size + k);
+				canAimMaps[n][i, k] = CanAim(x, y, n, i, size + k);
 			}
 		}
 
@@ -98,26 +98,22 @@ public class AimMap {
 		
 
 
-		float x1 = x;
-		float y1 = y;
 		Vector2 bulletTarget = new Vector2(i, k);
 		
-		Vector2 testV;
-		Vector2 end = new Vector2(x1, y1);
-		Vector2 delta = bulletTarget - end;
+		Vector2 bulletPos = new Vector2(x, y);
+		Vector2 delta = bulletTarget - bulletPos;
 		Vector2 step = delta / delta.magnitude * speed;
 		
-		float errorTimer = errorTimerX;
-		while(Vector2.Distance(bulletTarget, end) > 1F){
+		float errorTimer = errorTimerStart;
+		while(Vector2.Distance(bulletTarget, bulletPos) > 1F){
 			errorTimer += 1;
 			if(errorTimer < 0){
 				Debug.LogError("Aimmap error");
 				return true;
 			}
 			
-			end += step;
-			testV = new Vector2(end.x, end.y);
-			if(walls[Mathf.FloorToInt(testV.x), Mathf.FloorToInt (testV.y)]){
+			bulletPos += step;
+			if(walls[Mathf.FloorToInt(bulletPos.x), Mathf.FloorToInt (bulletPos.y)]){
 				return false;
 			}
 
