@@ -99,13 +99,11 @@ public class AStar : MonoBehaviour {
 
 			//Outer to outer case
 
-			Vector2 v2;
 			Circle otherOuterCircle = tpoint.circle.ConnectedCircleInDirection(tpoint.wallpoint.circleAreaToSplit);
 			WallPoint otherOuterWallPoint = otherOuterCircle.wallPoints[general.OppositeDirection(tpoint.wallpoint.circleAreaToSplit)];
 			
-			v2 = otherOuterWallPoint.attackPointOutside; 
 			
-			otherPoint = FindAPointWithPos(v2);
+			otherPoint = FindAPointWithPos(otherOuterWallPoint.attackPointOutside);
 			otherDist = Vector2.Distance(tpoint.currentPos, otherPoint.currentPos);
 			tpoint.AddNeighbour(otherPoint, otherDist * 0.5F, otherDist * 0.5F);
 		}
@@ -143,13 +141,11 @@ public class AStar : MonoBehaviour {
 
 			//Outer to outer case
 
-			Vector2 v2;
 			Circle otherOuterCircle = tpoint.circle.ConnectedCircleInDirection(ourWallpoint.circleAreaToSplit);
 			WallPoint otherOuterWallPoint = otherOuterCircle.wallPoints[general.OppositeDirection(ourWallpoint.circleAreaToSplit)];
 			
-			v2 = otherOuterWallPoint.attackPointOutside; 
 			
-			otherPoint = FindAPointWithPos(v2);
+			otherPoint = FindAPointWithPos(otherOuterWallPoint.attackPointOutside);
 			if(otherPoint == null){
 				return;
 			}
@@ -321,15 +317,15 @@ public class AStar : MonoBehaviour {
 	}
 
 	private APoint BestOpenListPoint(){ //Sort in this case would be more performant then unclever search
-		float dist = 10000000000.0F;
-		APoint p = null;
+		float bestF = 10000000000.0F;
+		APoint bestPoint = null;
 		foreach(APoint a in openList){
-			if(a.aStarF < dist){
-				dist = a.aStarF;
-				p = a;
+			if(a.aStarF < bestF){
+				bestF = a.aStarF;
+				bestPoint = a;
 			}
 		}
-		return p;
+		return bestPoint;
 	}
 
 	private float Heuristic(APoint p, Player tplayer){
