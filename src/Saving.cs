@@ -357,7 +357,7 @@ public class Saving : MonoBehaviour {
 
 
 		for (int i = 0; i < d.circleDatas.Count; i++) {
-			Circle tc = generateMap.CreateCircle (d.circleDatas [i].x, d.circleDatas [i].y, manageContent.terrainTypes [d.circleDatas [i].terrainTypeId], d.circleDatas [i].difficulty, d.circleDatas [i].richness, dontUnDiscover:1);
+			generateMap.CreateCircle (d.circleDatas [i].x, d.circleDatas [i].y, manageContent.terrainTypes [d.circleDatas [i].terrainTypeId], d.circleDatas [i].difficulty, d.circleDatas [i].richness, dontUnDiscover:1);
 
 		}
 
@@ -425,7 +425,7 @@ public class Saving : MonoBehaviour {
 				}
 
 			}
-			Thing tthing = generateMap.CreateThing (d.thingDatas [i].x, d.thingDatas [i].y, manageContent.thingTypes [d.thingDatas [i].thingTypeId], tc, general.players [d.thingDatas [i].playerId], twp, ignoreFreePlaceFinding:1, wasBought:0);
+			generateMap.CreateThing (d.thingDatas [i].x, d.thingDatas [i].y, manageContent.thingTypes [d.thingDatas [i].thingTypeId], tc, general.players [d.thingDatas [i].playerId], twp, ignoreFreePlaceFinding:1, wasBought:0);
 		}
 
 		for (int i = 0; i < d.thingDatas.Count; i++) {
@@ -498,8 +498,8 @@ public class Saving : MonoBehaviour {
 			}
 
 			for (int k = 0; k < d.thingDatas [i].noTargetSpawnedThingsIds.Count; k++) {
-				int tinty = d.thingDatas [i].noTargetSpawnedThingsIds [k];
-				if (tinty >= 0) {
+				int spawnedThingId = d.thingDatas [i].noTargetSpawnedThingsIds [k];
+				if (spawnedThingId >= 0) {
 					tthing.noTargetSpawnedThings.Add (general.allThings [d.thingDatas [i].noTargetSpawnedThingsIds [k]]);
 				} else {
 					Debug.LogWarning("noTargetSpawnedThingsIds [k] < 0, meaning we saved a reference to a thing that existed before saving but doesn't exist after loading");
