@@ -43,8 +43,8 @@ public class CircleData {
 		reUnDiscoverTimer = circle.reUnDiscoverTimer;
 
 		connectedCirclesIds.Clear ();
-		foreach (Circle circle2 in circle.connectedCircles) {
-			connectedCirclesIds.Add(general.circles.IndexOf(circle2));
+		foreach (Circle connectedCircle in circle.connectedCircles) {
+			connectedCirclesIds.Add(general.circles.IndexOf(connectedCircle));
 		}
 		connectedCircleDirections = circle.connectedCircleDirections;
 		connectionsIds.Clear ();

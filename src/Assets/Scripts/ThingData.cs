@@ -76,8 +76,7 @@ public class ThingData{
 	}
 
 	public void Refresh(){
-		GameObject manager = GameObject.FindGameObjectWithTag("Manager");
-		General general = manager.GetComponent<General>();
+		General general = GameObject.FindGameObjectWithTag("Manager").GetComponent<General>();
 		Thing _thing = general.allThings[id];
 		x = _thing.currentPos.x;
 		y = _thing.currentPos.y;

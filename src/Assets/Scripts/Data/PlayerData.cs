@@ -18,14 +18,14 @@ public class PlayerData
     }
     public void Refresh()
     {
-        General g = GameObject.Find("Manager").GetComponent<General>();
-        Player p = g.players[id];
-        this.levelsGainedEver = p.levelsGainedEver;
-        this.startCircleId = g.circles.IndexOf(p.startCircle);
-        this.resources = p.resources;
-        this.resourcesHarvestedEver = p.resourcesHarvestedEver;
-        this.thingsOfTypeCreatedEver = p.thingsOfTypeCreatedEver;
-        this.thingsOfTypeFraggedEver = p.thingsOfTypeFraggedEver;
-        this.techTypeIsResearched = p.techTypeIsResearched;
+        General general = GameObject.Find("Manager").GetComponent<General>();
+        Player player = general.players[id];
+        this.levelsGainedEver = player.levelsGainedEver;
+        this.startCircleId = general.circles.IndexOf(player.startCircle);
+        this.resources = player.resources;
+        this.resourcesHarvestedEver = player.resourcesHarvestedEver;
+        this.thingsOfTypeCreatedEver = player.thingsOfTypeCreatedEver;
+        this.thingsOfTypeFraggedEver = player.thingsOfTypeFraggedEver;
+        this.techTypeIsResearched = player.techTypeIsResearched;
     }
 }
