@@ -208,7 +208,7 @@ public class AStar : MonoBehaviour {
 		startPoint.aStarG = 0;
 
 		int errorTimer = aPointCount;
-		int succesfulPath = 0;
+		int successfulPath = 0;
 		float testF;
 		APoint currentP;
 		APoint testP;
@@ -243,17 +243,17 @@ public class AStar : MonoBehaviour {
 				}
 			}
 			if(closedList.Contains(targetPoint)){
-				succesfulPath = 1;
+				successfulPath = 1;
 				break;
 			}
 			if(openList.Count <= 0){
 				Debug.Log("Didnt find path because openlist is empty");
-				succesfulPath = 0;
+				successfulPath = 0;
 				break;
 			}
 			
 		}
-		if(succesfulPath == 0){ //Pathfinding not succesful
+		if(successfulPath == 0){ //Pathfinding not succesful
 			Debug.Log ("Astar didn't find path. Errortimer: " + errorTimer);
 			CleanStartAndTargetPoints(startPoint, targetPoint);
 			return null;
@@ -267,7 +267,7 @@ public class AStar : MonoBehaviour {
 		APoint backwardsPoint = targetPoint;
 
 		returnPath.Add(backwardsPoint.currentPos); //Otherwise we kind of avoid going ontop of the castle with the next when we skip the first pos...
-		succesfulPath = 0;
+		successfulPath = 0;
 		while(errorTimer > 0){
 			errorTimer --;
 			if(backwardsPoint == null){
@@ -282,11 +282,11 @@ public class AStar : MonoBehaviour {
 			backwardsPoint = backwardsPoint.aStarParent;
 			returnPath.Insert(0, backwardsPoint.currentPos);
 			if(backwardsPoint == startPoint){
-				succesfulPath = 1;
+				successfulPath = 1;
 				break;
 			}
 		}
-		if(succesfulPath == 0){
+		if(successfulPath == 0){
 			Debug.Log("Astar path construction didn't work");
 			CleanStartAndTargetPoints(startPoint, targetPoint);
 			return null;
