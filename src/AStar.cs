@@ -99,13 +99,11 @@ public class AStar : MonoBehaviour {
 
 			//Outer to outer case
 
-			Vector2 v2;
 			Circle otherOuterCircle = tpoint.circle.ConnectedCircleInDirection(tpoint.wallpoint.circleAreaToSplit);
 			WallPoint otherOuterWallPoint = otherOuterCircle.wallPoints[general.OppositeDirection(tpoint.wallpoint.circleAreaToSplit)];
 			
-			v2 = otherOuterWallPoint.attackPointOutside; 
 			
-			otherPoint = FindAPointWithPos(v2);
+			otherPoint = FindAPointWithPos(otherOuterWallPoint.attackPointOutside);
 			otherDist = Vector2.Distance(tpoint.currentPos, otherPoint.currentPos);
 			tpoint.AddNeighbour(otherPoint, otherDist * 0.5F, otherDist * 0.5F);
 		}
@@ -143,13 +141,11 @@ public class AStar : MonoBehaviour {
 
 			//Outer to outer case
 
-			Vector2 v2;
 			Circle otherOuterCircle = tpoint.circle.ConnectedCircleInDirection(ourWallpoint.circleAreaToSplit);
 			WallPoint otherOuterWallPoint = otherOuterCircle.wallPoints[general.OppositeDirection(ourWallpoint.circleAreaToSplit)];
 			
-			v2 = otherOuterWallPoint.attackPointOutside; 
 			
-			otherPoint = FindAPointWithPos(v2);
+			otherPoint = FindAPointWithPos(otherOuterWallPoint.attackPointOutside);
 			if(otherPoint == null){
 				return;
 			}
@@ -212,7 +208,7 @@ public class AStar : MonoBehaviour {
 		startPoint.aStarG = 0;
 
 		int errorTimer = aPointCount;
-		int succesfulPath = 0;
+		int successfulPath = 0;
 		float testF;
 		APoint currentP;
 		APoint testP;
@@ -247,17 +243,17 @@ public class AStar : MonoBehaviour {
 				}
 			}
 			if(closedList.Contains(targetPoint)){
-				succesfulPath = 1;
+				successfulPath = 1;
 				break;
 			}
 			if(openList.Count <= 0){
 				Debug.Log("Didnt find path because openlist is empty");
-				succesfulPath = 0;
+				successfulPath = 0;
 				break;
 			}
 			
 		}
-		if(succesfulPath == 0){ //Pathfinding not succesful
+		if(successfulPath == 0){ //Pathfinding not succesful
 			Debug.Log ("Astar didn't find path. Errortimer: " + errorTimer);
 			CleanStartAndTargetPoints(startPoint, targetPoint);
 			return null;
@@ -271,7 +267,7 @@ public class AStar : MonoBehaviour {
 		APoint backwardsPoint = targetPoint;
 
 		returnPath.Add(backwardsPoint.currentPos); //Otherwise we kind of avoid going ontop of the castle with the next when we skip the first pos...
-		succesfulPath = 0;
+		successfulPath = 0;
 		while(errorTimer > 0){
 			errorTimer --;
 			if(backwardsPoint == null){
@@ -286,11 +282,11 @@ public class AStar : MonoBehaviour {
 			backwardsPoint = backwardsPoint.aStarParent;
 			returnPath.Insert(0, backwardsPoint.currentPos);
 			if(backwardsPoint == startPoint){
-				succesfulPath = 1;
+				successfulPath = 1;
 				break;
 			}
 		}
-		if(succesfulPath == 0){
+		if(successfulPath == 0){
 			Debug.Log("Astar path construction didn't work");
 			CleanStartAndTargetPoints(startPoint, targetPoint);
 			return null;
@@ -321,15 +317,15 @@ public class AStar : MonoBehaviour {
 	}
 
 	private APoint BestOpenListPoint(){ //Sort in this case would be more performant then unclever search
-		float dist = 10000000000.0F;
-		APoint p = null;
+		float bestF = 10000000000.0F;
+		APoint bestPoint = null;
 		foreach(APoint a in openList){
-			if(a.aStarF < dist){
-				dist = a.aStarF;
-				p = a;
+			if(a.aStarF < bestF){
+				bestF = a.aStarF;
+				bestPoint = a;
 			}
 		}
-		return p;
+		return bestPoint;
 	}
 
 	private float Heuristic(APoint p, Player tplayer){
