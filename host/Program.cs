@@ -6,7 +6,7 @@ using System.IO;
 
 namespace Host {
 
-// The start: loads the scene as Unity would, then runs frames driven by input lines (design.md, "The start (host)").
+// The start: loads the scene as Unity would, then runs frames driven by input lines.
 public static class Program {
 
 	public static void Main () {

@@ -5,7 +5,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// Save and load, building, the in-game action buttons, and what runs by itself over time (jobs.md A.6-7, B.17-23, C.26-33)
+// Save and load, building, the in-game action buttons, and what runs by itself over time
 public class EconomyJobs {
 
 	static General g {
@@ -126,7 +126,7 @@ public class EconomyJobs {
 		return Play.Run(Play.With(Play.NewGame, "click Storehouse", "mouse 2 16", "press 0", "wait 0.1"));
 	}
 
-	// ---- Jobs 6-7: save, load
+	// ---- Save, load
 
 	[Fact]
 	public void SaveWritesTheFileAndLoadInGameBringsTheSavedWorldBack () {
@@ -215,7 +215,7 @@ public class EconomyJobs {
 		});
 	}
 
-	// ---- Job 17: build or train
+	// ---- Build or train
 
 	[Fact]
 	public void AThingButtonThenAClickInAnOwnedCircleBuysTheThing () {
@@ -290,7 +290,7 @@ public class EconomyJobs {
 		Assert.Equal(twood - 800, Play.human.resources[0]);
 	}
 
-	// ---- Jobs 18-23: the in-game action buttons
+	// ---- The in-game action buttons
 
 	[Fact]
 	public void ResearchAtAStorehouseSpendsItsPriceAndStrengthensTheUnits () {
@@ -425,7 +425,7 @@ public class EconomyJobs {
 		Assert.Equal(1, Count("Extra Life", 0));
 	}
 
-	// ---- Jobs 26-33: what runs by itself as time passes
+	// ---- What runs by itself as time passes
 
 	static int TypeId (string tname) {
 		return g.manageContent.thingTypes.Find(t => t.name == tname).id;

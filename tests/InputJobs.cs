@@ -46,7 +46,7 @@ public class InputJobs {
 		return Play.general.CircleWithPoint(x, y, 0);
 	}
 
-	// A unit for the human where a person would have trained one (the training itself is another job's)
+	// A unit for the human where a person would have trained one (the training itself is tested in EconomyJobs)
 	static Thing Make (string tname, float x, float y, int tplayer = 1) {
 		General g = Play.general;
 		ThingType ttype = g.manageContent.thingTypes.Find(t => t.name == tname);

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Menus, game setup, pause, settings, quitting, the finished screen, sound, analytics and sharing (jobs.md A.1-3, 5, 8-10, C.35-37, 39)
+// Menus, game setup, pause, settings, quitting, the finished screen, sound, analytics and sharing
 public class MenuJobs {
 
 	static ManageUI ui {
