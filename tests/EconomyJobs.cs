@@ -72,11 +72,11 @@ public class EconomyJobs {
 
 	// Resources a person hands the human (setup only); the frame after, the buttons show them
 	static void Give (int wood, int food, int gold, int diamonds) {
-		Player h = Play.human;
-		h.resources[0] = wood;
-		h.resources[1] = food;
-		h.resources[2] = gold;
-		h.resources[3] = diamonds;
+		Player human = Play.human;
+		human.resources[0] = wood;
+		human.resources[1] = food;
+		human.resources[2] = gold;
+		human.resources[3] = diamonds;
 		Play.Do("wait 0.04");
 	}
 
@@ -222,23 +222,23 @@ public class EconomyJobs {
 		string output = Play.Run(Play.With(Play.NewGame, "screen"));
 		Assert.Contains("Text: Storehouse", output);
 		Assert.DoesNotContain("Text: Worker", output);
-		Player h = Play.human;
+		Player human = Play.human;
 		Circle tstart = CircleAt(0, 14);
 
 		// Placed outside the human's circles: nothing is bought, the build stays pending
 		output = Play.Do("click Storehouse", "mouse 14 16", "press 0");
-		Assert.Equal(100, h.resources[0]);
+		Assert.Equal(100, human.resources[0]);
 		Assert.Null(Find("Storehouse", 1));
 		Assert.Equal(g.manageUI.colorCantHere, g.manageUI.creatingThing.image.color);
 
 		output = Play.Do("mouse 2 16", "press 0", "wait 0.1", "screen");
 		Thing tstore = Find("Storehouse", 1);
 		Assert.NotNull(tstore);
-		Assert.Equal(50, h.resources[0]);
+		Assert.Equal(50, human.resources[0]);
 		Assert.Contains(tstore, tstart.things);
-		Assert.Contains(tstore, h.things);
-		Assert.Equal(1, h.thingsOfType[2]);
-		Assert.Equal(1, h.thingsOfTypeCreatedEver[2]);
+		Assert.Contains(tstore, human.things);
+		Assert.Equal(1, human.thingsOfType[2]);
+		Assert.Equal(1, human.thingsOfTypeCreatedEver[2]);
 		Assert.Null(g.manageUI.creatingThing.thingType);
 		Assert.Contains("Text: Click me for more build options!", output);
 		Assert.Contains("Text: Worker", output);
@@ -247,21 +247,21 @@ public class EconomyJobs {
 		// A Worker for all 150 Food; then nothing is left for another, and the Farm (200 Wood) is out of reach too
 		output = Play.Do("click Worker", "mouse 3 13", "press 0", "wait 0.1");
 		Assert.Equal(3, Count("Worker", 1));
-		Assert.Equal(0, h.resources[1]);
+		Assert.Equal(0, human.resources[1]);
 		Assert.Null(g.manageUI.creatingThing.thingType);
 		output = Play.Do("click Worker", "click Farm", "mouse 3 12", "press 0", "wait 0.1");
 		Assert.Contains("click: Worker is not interactable", output);
 		Assert.Contains("click: Farm is not interactable", output);
 		Assert.Equal(3, Count("Worker", 1));
 		Assert.Equal(0, Count("Farm", 1));
-		Assert.Equal(50, h.resources[0]);
+		Assert.Equal(50, human.resources[0]);
 
 		// Paused, a build button does nothing
 		Give(1000, 1000, 0, 0);
 		output = Play.Do("click ShowIngameMenu", "click Worker", "click ContinueGame", "mouse 3 12", "press 0", "wait 0.1");
 		Assert.DoesNotContain("click:", output);
 		Assert.Equal(3, Count("Worker", 1));
-		Assert.Equal(1000, h.resources[1]);
+		Assert.Equal(1000, human.resources[1]);
 	}
 
 	[Fact]
@@ -299,20 +299,20 @@ public class EconomyJobs {
 		Play.Do("click Knight", "mouse 3 13", "press 0", "wait 0.1");
 		Thing tknight = Find("Knight", 1);
 		int tdamage = tknight.damage;
-		Player h = Play.human;
+		Player human = Play.human;
 
 		// Not enough: the tech button is grey and does nothing
 		Press(Find("Storehouse", 1), 0);
 		string output = Play.Do("wait 0.1", "click Sharper Swords");
 		Assert.Contains("click: Sharper Swords is not interactable", output);
-		Assert.Equal(0, h.techTypeIsResearched[0]);
+		Assert.Equal(0, human.techTypeIsResearched[0]);
 
 		Give(1000, 1000, 0, 0);
 		output = Play.Do("click Sharper Swords", "wait 0.1", "screen");
 		Assert.Contains("Analytics: techResearched", output);
-		Assert.Equal(1, h.techTypeIsResearched[0]);
-		Assert.Equal(700, h.resources[0]);
-		Assert.Equal(700, h.resources[1]);
+		Assert.Equal(1, human.techTypeIsResearched[0]);
+		Assert.Equal(700, human.resources[0]);
+		Assert.Equal(700, human.resources[1]);
 		Assert.True(tknight.damage > tdamage);
 		Assert.DoesNotContain("Text: Sharper Swords\n", output);
 		Assert.Contains("Text: Sharper Swords 2", output);
@@ -321,7 +321,7 @@ public class EconomyJobs {
 	[Fact]
 	public void AWallIsUpgradedRepairedAndUnBuiltWithItsButtons () {
 		string output = Play.Run(Play.NewGame);
-		Player h = Play.human;
+		Player human = Play.human;
 		Give(999, 0, 0, 0);
 		Thing twall = Find("Wood Wall", 1);
 		WallPoint tpoint = twall.wallPoint;
@@ -334,7 +334,7 @@ public class EconomyJobs {
 		// Upgrade: 1000 Wood, the Wood Wall becomes a Stone Wall on the same point, still selected
 		Give(5000, 0, 0, 0);
 		output = Play.Do("click Upgrade", "wait 0.1");
-		Assert.Equal(4000, h.resources[0]);
+		Assert.Equal(4000, human.resources[0]);
 		Thing tstone = tpoint.thing;
 		Assert.Equal("Stone Wall", tstone.thingType.name);
 		Assert.Equal(3, Count("Wood Wall", 1));
@@ -345,12 +345,12 @@ public class EconomyJobs {
 		int tprice = Mathf.CeilToInt(0.5f * tstone.thingType.prices[0] * 0.5f);
 		Play.Do("wait 0.1", "click Repair", "wait 0.1");
 		Assert.Equal(tstone.hpMax, tstone.hp);
-		Assert.Equal(4000 - tprice, h.resources[0]);
+		Assert.Equal(4000 - tprice, human.resources[0]);
 
 		// Un-Build: a part of the price comes back, the wall and its point are gone and free
 		int trefund = Mathf.CeilToInt(tstone.thingType.prices[0] * g.deconstructRefundFactor / 10f) * 10;
 		output = Play.Do("click Un-Build", "wait 0.1");
-		Assert.Equal(4000 - tprice + trefund, h.resources[0]);
+		Assert.Equal(4000 - tprice + trefund, human.resources[0]);
 		Assert.True(tstone == null);
 		Assert.Null(tpoint.thing);
 		Assert.Equal(0, Count("Stone Wall", 1));
@@ -361,7 +361,7 @@ public class EconomyJobs {
 	public void ACartCarriesAUnitAndLifeControlDropsExtraLives () {
 		Play.Run(Play.With(Play.NewGame, "wait 0.2"));
 		Give(5000, 9000, 5000, 0);
-		Player h = Play.human;
+		Player human = Play.human;
 		// A Worker grown to a Master Worker (as harvesting would make it) opens the recipes for carts and Life Control
 		Find("Worker", 1).GainXp(1000);
 		Press(Find("Master Worker", 1), 0);
@@ -370,7 +370,7 @@ public class EconomyJobs {
 		Play.Do("click Life Control", "mouse -2 12", "press 0", "wait 1.5");
 		Thing tcart = Find("Cart", 1);
 		Thing tlife = Find("Life Control", 1);
-		Assert.Equal(4500 - 1000, h.resources[0]);
+		Assert.Equal(4500 - 1000, human.resources[0]);
 
 		// Empty, the cart's Unload and Select Cargo are grey; ordered onto a Worker, it picks it up
 		Press(tcart, 0);
@@ -404,7 +404,7 @@ public class EconomyJobs {
 		// Life Control sells an Extra Life; the Master Worker that breaks it carries that life
 		Press(tlife, 0);
 		Play.Do("wait 0.1", "click Extra Life", "mouse 1 13", "press 0", "press 1");
-		Assert.Equal(4000, h.resources[2]);
+		Assert.Equal(4000, human.resources[2]);
 		Thing tmaster = Find("Master Worker", 1);
 		Press(tmaster, 0);
 		Press(Find("Extra Life", 0), 1);
@@ -414,14 +414,14 @@ public class EconomyJobs {
 		Assert.Equal(1, tmaster.extraLives);
 
 		// Drop Lives (5000 Food): every life in the circle falls to the ground as an Extra Life
-		h.resources[1] = 4999;
+		human.resources[1] = 4999;
 		Press(tlife, 0);
 		output = Play.Do("wait 0.1", "click Drop Lives");
 		Assert.Contains("click: Drop Lives is not interactable", output);
-		Give(h.resources[0], 6000, h.resources[2], 0);
+		Give(human.resources[0], 6000, human.resources[2], 0);
 		Play.Do("click Drop Lives", "wait 0.1");
 		Assert.Equal(0, tmaster.extraLives);
-		Assert.Equal(1000, h.resources[1]);
+		Assert.Equal(1000, human.resources[1]);
 		Assert.Equal(1, Count("Extra Life", 0));
 	}
 
@@ -434,7 +434,7 @@ public class EconomyJobs {
 	[Fact]
 	public void WorkersHarvestBanksPayAndNatureRegrowsOverTime () {
 		NewGameWithStorehouse();
-		Player h = Play.human;
+		Player human = Play.human;
 		Player tgaia = g.players[0];
 		Give(200, 650, 0, 0);
 		Press(Find("Storehouse", 1), 0);
@@ -444,22 +444,22 @@ public class EconomyJobs {
 		Press(tworker, 0);
 		Press(Play.human.startCircle.things.FindLast(t => t.thingType.name == "Tree"), 1);
 		int tbushes = tgaia.thingsOfTypeCreatedEver[TypeId("Berrie Bush")];
-		Assert.Equal(150, h.resources[1]);
+		Assert.Equal(150, human.resources[1]);
 
 		// Paused, nothing is earned
 		Play.Do("click ShowIngameMenu", "wait 10");
-		Assert.Equal(150, h.resources[1]);
-		Assert.Equal(0, h.resources[2]);
+		Assert.Equal(150, human.resources[1]);
+		Assert.Equal(0, human.resources[2]);
 		Play.Do("click ContinueGame", "wait 250");
 
-		Assert.True(h.resourcesHarvestedEver[0] > 0 && h.resources[0] == h.resourcesHarvestedEver[0]);
-		Assert.True(h.resourcesHarvestedEver[1] > 0 && h.resources[1] == 150 + h.resourcesHarvestedEver[1]);
+		Assert.True(human.resourcesHarvestedEver[0] > 0 && human.resources[0] == human.resourcesHarvestedEver[0]);
+		Assert.True(human.resourcesHarvestedEver[1] > 0 && human.resources[1] == 150 + human.resourcesHarvestedEver[1]);
 		// The Bank pays 4 Gold every 4 s and, through its steady XP, has levelled up by now
-		Assert.InRange(h.resources[2], 240, 400);
-		Assert.Equal(h.resourcesHarvestedEver[2], h.resources[2]);
+		Assert.InRange(human.resources[2], 240, 400);
+		Assert.Equal(human.resourcesHarvestedEver[2], human.resources[2]);
 		Assert.Equal(0, Count("Bank", 1));
-		Assert.Equal(1, h.thingsOfType[g.manageContent.thingTypes[TypeId("Bank")].nextLevelThingType.id]);
-		Assert.True(h.levelsGainedEver >= 1);
+		Assert.Equal(1, human.thingsOfType[g.manageContent.thingTypes[TypeId("Bank")].nextLevelThingType.id]);
+		Assert.True(human.levelsGainedEver >= 1);
 		Assert.True(Find("Storehouse", 1).xp > 0);
 		// Harvested bushes grow back
 		Assert.True(tgaia.thingsOfTypeCreatedEver[TypeId("Berrie Bush")] > tbushes);
@@ -468,7 +468,7 @@ public class EconomyJobs {
 	[Fact]
 	public void UnitsFightTakeEffectsDieLeaveLootAndCaptureCircles () {
 		NewGameWithStorehouse();
-		Player h = Play.human;
+		Player human = Play.human;
 		Give(5000, 9000, 5000, 0);
 		Play.Do("click Knight", "mouse 3 13", "press 0", "press 1", "click Guard");
 		for (int i = 0; i < 10; i++) {
@@ -486,10 +486,10 @@ public class EconomyJobs {
 			Play.Do("wait 0.25");
 		}
 		Assert.True(tmushroom == null);
-		Assert.Equal(Mathf.CeilToInt(tknight.hpMax / 20f), h.resources[3]);
+		Assert.Equal(Mathf.CeilToInt(tknight.hpMax / 20f), human.resources[3]);
 		Assert.True(tknight.burnDuration > 0f);
 		Assert.True(tknight.hp < tknight.hpMax / 2);
-		Assert.Equal(1, h.thingsOfTypeFraggedEver[TypeId("Pink Mushroom")]);
+		Assert.Equal(1, human.thingsOfTypeFraggedEver[TypeId("Pink Mushroom")]);
 		int tdead = g.deadThings.Count;
 
 		// The burn finishes the Knight: a corpse lies where it died
@@ -508,25 +508,25 @@ public class EconomyJobs {
 		Press(tguard, 0);
 		Assert.Equal(10, g.manageUI.selectedThings.Count);
 		string output = Play.Do("mouse 14 15", "press 1");
-		for (int i = 0; i < 30 && tfarms.owner != h; i++) {
+		for (int i = 0; i < 30 && tfarms.owner != human; i++) {
 			output += Play.Do("wait 2");
 		}
-		Assert.Equal(h, tfarms.owner);
-		Assert.Equal(3, h.thingsOfTypeFraggedEver[TypeId("Pumpkin-Man")]);
+		Assert.Equal(human, tfarms.owner);
+		Assert.Equal(3, human.thingsOfTypeFraggedEver[TypeId("Pumpkin-Man")]);
 		Assert.Contains(g.manageUI.selectedThings, t => t.xp > 0);
 		// The new owner gets a Tower, and a Storehouse as the human has built one
-		Assert.Single(tfarms.things.FindAll(t => t.thingType.name == "Tower" && t.player == h));
-		Assert.Single(tfarms.things.FindAll(t => t.thingType.name == "Storehouse" && t.player == h));
+		Assert.Single(tfarms.things.FindAll(t => t.thingType.name == "Tower" && t.player == human));
+		Assert.Single(tfarms.things.FindAll(t => t.thingType.name == "Storehouse" && t.player == human));
 		Assert.Equal(1, tbeyond.hasEverBeenDiscovered);
 		Assert.Equal(1, tbeyond.contentIsCreated);
 
 		// On into the Red Kingdom: its dead leave loot to the killer and half of it to their owner (nobody else gives them Wood)
 		Player tred = g.players[2];
 		output += Play.Do("mouse 2 -3", "press 1");
-		for (int i = 0; i < 60 && h.resources[0] == 5000 && g.levelIsFinished == 0; i++) {
+		for (int i = 0; i < 60 && human.resources[0] == 5000 && g.levelIsFinished == 0; i++) {
 			output += Play.Do("wait 1");
 		}
-		Assert.True(h.resources[0] > 5000);
+		Assert.True(human.resources[0] > 5000);
 		Assert.True(tred.resources[0] > 0);
 		Assert.DoesNotContain("Exception", output);
 	}
