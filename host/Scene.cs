@@ -63,7 +63,7 @@ public static class Scene {
 
 		string[] sizes = { "SizeXXS", "SizeXS", "SizeS", "SizeM", "SizeL" };
 		string[] difficulties = { "Very Easy", "Easy", "Normal", "Hard", "Very Hard", "Insane" };
-		for (int i = 0; i < 6; i++) {
+		for (int i = 0; i < difficulties.Length; i++) {
 			Btn(classic, "Difficulty" + (char)('A' + i), difficulties[i], 240 + 160 * i, 480, "DifficultyOption", i);
 		}
 		Btn(classic, "VictoryBoss", "Defeat the Boss", 540, 280, "VictoryConditionOption", 0);
@@ -71,14 +71,14 @@ public static class Scene {
 
 		string[] ais = { "Ais0", "Ais1", "Ais2e", "Ais3" };
 		string[] aiLabels = { "No Computers", "1 Computer", "2 Computers", "3 Computers" };
-		for (int i = 0; i < 4; i++) {
+		for (int i = 0; i < ais.Length; i++) {
 			Btn(computers, ais[i], aiLabels[i], 400 + 160 * i, 480, "AiNumberOption", i);
 		}
 		Btn(computers, "AisEasy", "Easy", 480, 280, "AiDifficultyOption", 0);
 		Btn(computers, "AisNormal", "Normal", 640, 280, "AiDifficultyOption", 1);
 		Btn(computers, "AisStrong", "Strong", 800, 280, "AiDifficultyOption", 2);
 		foreach (Transform menu in new Transform[] { classic, computers }) {
-			for (int i = 0; i < 5; i++) {
+			for (int i = 0; i < sizes.Length; i++) {
 				Btn(menu, sizes[i], sizes[i].Substring(4), 400 + 120 * i, 380, "MapSizeOption", i);
 			}
 			Btn(menu, "NewGameActualStart", "Start", 740, 140);
@@ -109,7 +109,7 @@ public static class Scene {
 		Btn(finishedButtons, "QuitToMainMenu", "Main Menu", 540, 140);
 		Btn(finishedButtons, "QuitApplication", "Quit", 740, 140);
 		string[] shares = { "ShareFB", "Tweet", "ShareGooglePlus" };
-		for (int i = 0; i < 3; i++) {
+		for (int i = 0; i < shares.Length; i++) {
 			GameObject share = Ui(finished, shares[i], 540 + 100 * i, 60, 80, 40, typeof(Image), typeof(Button), typeof(SocialButton));
 			OnClick(share.GetComponent<Button>(), share.GetComponent<SocialButton>(), shares[i]);
 			Txt(share.transform, "Text", shares[i], 540 + 100 * i, 60, 80, 40);
