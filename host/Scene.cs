@@ -69,7 +69,7 @@ public static class Scene {
 		Btn(classic, "VictoryBoss", "Defeat the Boss", 540, 280, "VictoryConditionOption", 0);
 		Btn(classic, "VictoryConquest", "Full Conquest", 740, 280, "VictoryConditionOption", 1);
 
-		string[] ais = { "Ais0", "Ais1", "Ais2e", "Ais3" };
+		string[] ais = { "Ais0", "Ais1", "Ais2", "Ais3" };
 		string[] aiLabels = { "No Computers", "1 Computer", "2 Computers", "3 Computers" };
 		for (int i = 0; i < 4; i++) {
 			Btn(computers, ais[i], aiLabels[i], 400 + 160 * i, 480, "AiNumberOption", i);

@@ -84,7 +84,7 @@ public class InputJobs {
 
 	[Fact]
 	public void SkirmishGameGivesEachComputerAStartAndEscapeDismissesTheIntro () {
-		string output = Play.Run("click NewGameStep1", "click NewGameComputers", "click Ais2e", "click SizeXXS", "click NewGameActualStart", "key Escape", "wait 0.5", "screen");
+		string output = Play.Run("click NewGameStep1", "click NewGameComputers", "click Ais2", "click SizeXXS", "click NewGameActualStart", "key Escape", "wait 0.5", "screen");
 		General g = Play.general;
 		Assert.DoesNotContain("Exception", output);
 		Assert.Equal(1, g.victoryCondition);

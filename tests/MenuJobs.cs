@@ -94,7 +94,7 @@ public class MenuJobs {
 
 	[Fact]
 	public void SkirmishSetupPicksComputersTheirStrengthAndTheMapSize () {
-		string[] ais = { "Ais0", "Ais1", "Ais2e", "Ais3" };
+		string[] ais = { "Ais0", "Ais1", "Ais2", "Ais3" };
 		string[] strengths = { "AisEasy", "AisNormal", "AisStrong" };
 		Play.Run("click NewGameStep1", "click NewGameClassic", "click DifficultyF", "click Back", "click NewGameStep1", "click NewGameComputers");
 		General general = Play.general;
@@ -115,7 +115,7 @@ public class MenuJobs {
 			OnlyGreen(strengths[i], strengths);
 		}
 
-		string output = Play.Do("click Ais2e", "click AisEasy", "click SizeXS", "click Start", "click IntroText", "wait 1");
+		string output = Play.Do("click Ais2", "click AisEasy", "click SizeXS", "click Start", "click IntroText", "wait 1");
 		Assert.DoesNotContain("Exception", output);
 		Assert.Contains("lastAiNumber=2, lastAiDifficulty=0.6,", output);
 		Assert.Equal(9, general.circles.Count);

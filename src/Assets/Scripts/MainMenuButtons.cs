@@ -391,7 +391,7 @@ public class MainMenuButtons : MonoBehaviour
 		general.RefreshPlayersNr ();
 	}
 
-	public void Ais2e()
+	public void Ais2()
 	{
 		this.SetSameTagObjectsPassive ();
 		this.SetActiveVisual ();
