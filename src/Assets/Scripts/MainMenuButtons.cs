@@ -43,8 +43,7 @@ public class MainMenuButtons : MonoBehaviour
 		if (tipText != string.Empty) //do not show if no tiptext was found
 		{
 			    Rect mouseRect;
-				Vector3 helper = this.transform.position;
-				mouseRect = new Rect(helper.x - 0.5f* rectTransform.rect.width,
+				mouseRect = new Rect(this.transform.position.x - 0.5f* rectTransform.rect.width,
 							this.transform.position.y - 0.5f * rectTransform.rect.height,
 							rectTransform.rect.width, 
 							rectTransform.rect.height);
@@ -100,8 +99,8 @@ public class MainMenuButtons : MonoBehaviour
 
 	public void SetTagObjectsPassive(string ttag)
 	{
-		List<GameObject> tTaggedGos = new List<GameObject> (GameObject.FindGameObjectsWithTag (ttag));
-		foreach (GameObject go in tTaggedGos)
+		List<GameObject> taggedGos = new List<GameObject> (GameObject.FindGameObjectsWithTag (ttag));
+		foreach (GameObject go in taggedGos)
 		{
 			go.GetComponent<MainMenuButtons> ().SetPassiveVisual ();
 		} 
@@ -243,8 +242,8 @@ public class MainMenuButtons : MonoBehaviour
 
 	public void RefreshAllDifficultyButtonsActivity()
 	{
-		List<GameObject> ttaggedGos = new List<GameObject> (GameObject.FindGameObjectsWithTag ("DifficultyOption"));
-		foreach (GameObject go in ttaggedGos) 
+		List<GameObject> taggedGos = new List<GameObject> (GameObject.FindGameObjectsWithTag ("DifficultyOption"));
+		foreach (GameObject go in taggedGos) 
 		{
 			go.GetComponent<MainMenuButtons> ().RefreshThisDifficultyButtonActivity();
 		}
