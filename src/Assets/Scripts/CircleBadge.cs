@@ -25,8 +25,8 @@ public class CircleBadge : MonoBehaviour {
 		boxCollider2D = GetComponent<BoxCollider2D> ();
 	}
 
-	public void Init (Circle tcricle) {
-		circle = tcricle;
+	public void Init (Circle tcircle) {
+		circle = tcircle;
 		RefreshInfo ();
 	}
 
