@@ -248,7 +248,7 @@ public class ManageAnalytics : MonoBehaviour
 	{
 		float levelDifficulty = general.difficulty;
 		int levelMapSize = general.mapSize;
-		string name1 = techType.name;
+		string techName = techType.name;
 		float levelduration = Mathf.Round(general.levelDuration);	
 		int lastAiNumber = general.activeAIPlayersNr;
 		float lastAiDifficulty = general.activeAIStrength;
@@ -260,7 +260,7 @@ public class ManageAnalytics : MonoBehaviour
 		parameters.Add ("user id", deviceId);
 		parameters.Add ("difficulty",  levelDifficulty);
 		parameters.Add ("mapSize",  levelMapSize);
-		parameters.Add ("techName", name1 );
+		parameters.Add ("techName", techName );
 		parameters.Add ("levelDurationAtm", levelduration );	
 		parameters.Add ("lastAiNumber", lastAiNumber);	
 		parameters.Add ("lastAiDifficulty", lastAiDifficulty);
