@@ -180,7 +180,7 @@ public class InGameActionButton : MonoBehaviour {
         Thing thing;
         int i;
         int j;
-        int dos;
+        int droppedAnyLife;
         List<int> refund;
         string s;
         switch (type) {
@@ -202,16 +202,16 @@ public class InGameActionButton : MonoBehaviour {
             break;
         case 3:
             if (CanDropExtraLives () > 0) {
-                dos = 0;
+                droppedAnyLife = 0;
                 for (i = 0; i < owningThing.circle.things.Count; i++) {
                     thing = owningThing.circle.things [i];
                     for (j = thing.extraLives; j > 0; j--) {
-                        dos = 1;
+                        droppedAnyLife = 1;
                         thing.LooseExtraLife ();
                         thing.generateMap.CreateThing (thing.currentPos.x, thing.currentPos.y, thing.manageContent.thingTypes [67], thing.circle, thing.player, null, 0, 0);
                     }
                 }
-                if (dos == 1) {
+                if (droppedAnyLife == 1) {
                     general.SpendResourcesList(general.players [1], prices);
                 }
             }
@@ -316,11 +316,9 @@ public class InGameActionButton : MonoBehaviour {
 
     private void CalculateRepairPriceAndUpdateToolTip () {
         toolTip = "Fixes all damage done to that thing.";
-        int price;
         string s;
         for (int i = 0; i < manageContent.resourceTypes.Count; i++) {
-            price = Mathf.RoundToInt (Mathf.Ceil (0.5f * owningThing.thingType.prices [i] * (owningThing.hpMax - owningThing.hp) / owningThing.hpMax));
-            prices [i] = price;
+            prices [i] = Mathf.RoundToInt (Mathf.Ceil (0.5f * owningThing.thingType.prices [i] * (owningThing.hpMax - owningThing.hp) / owningThing.hpMax));
         }
         s = manageContent.PricesString (prices);
         if (s != string.Empty) {
