@@ -111,7 +111,7 @@ public partial class ManageContent : MonoBehaviour {
 		return pricesString;
 	}
 
-	void AdjustThingTypesInMystyeryBoxes () {
+	void AdjustThingTypesInMysteryBoxes () {
 		foreach (ThingType t in thingTypes) {
 			if (t.mysteryBoxRarity != -1) {
 				if (
@@ -258,8 +258,7 @@ public partial class ManageContent : MonoBehaviour {
 	}
 
 	public float HarvestEffortOfThingTypeOnTerrainType (ThingType tthingType, TerrainType tterrainType) {
-		float effort = tthingType.resourceAmountTotal / tthingType.resourceAmountPerHarvest / tterrainType.speedFactor / tthingType.reSpawnDelay * 100f;
-		return effort;
+		return tthingType.resourceAmountTotal / tthingType.resourceAmountPerHarvest / tterrainType.speedFactor / tthingType.reSpawnDelay * 100f;
 	}
 
 }

@@ -392,7 +392,7 @@ public partial class ManageContent : MonoBehaviour {
 		SetAIValuesForCombatThingsThatDontHaveIt();
 		AddApplicableTechsToThingTypes();
 		SetAdditionalAutomaticValues();
-		AdjustThingTypesInMystyeryBoxes();
+		AdjustThingTypesInMysteryBoxes();
 
 		AssembleThingTypesInUiOrder();
 		AssembleTechTypesInUiOrder();
