@@ -6,8 +6,8 @@ public partial class ManageContent : MonoBehaviour
 {
     private void CreateTerrainTypes()
     {
-        int num = 14;
-        for (int i = 0; i < num; i++)
+        int nrOfTerrainTypes = 14;
+        for (int i = 0; i < nrOfTerrainTypes; i++)
         {
             this.terrainTypes.Add(new TerrainType(i, null, null, null, null, null, null));
         }
@@ -19,7 +19,7 @@ public partial class ManageContent : MonoBehaviour
         this.terrainTypes[0].sprite4 = this.terrainGrass4;
         this.terrainTypes[0].spriteBottom = this.terrainGrassBottom;
         this.terrainTypes[0].color = ManageUI.HexToColor("849e21");
-        this.terrainTypes[0].aiFoodPotency = (float)10;
+        this.terrainTypes[0].aiFoodPotency = 10f;
         this.AddThingTypeSetToTerrain(0, 1, 5f, 5f, 1f);
         this.AddThingTypeSetToTerrain(0, 1, 5f, 5f, 12f);
         this.AddThingTypeSetToTerrain(0, 17, 4f, 5f, 1f);
@@ -46,7 +46,7 @@ public partial class ManageContent : MonoBehaviour
         this.terrainTypes[1].canBeAiStart = 0;
         this.terrainTypes[1].rarity = 1.25f;
         this.terrainTypes[1].aiIdealWorkerCount = 4;
-        this.terrainTypes[1].aiFoodPotency = (float)2;
+        this.terrainTypes[1].aiFoodPotency = 2f;
         this.terrainTypes[1].color = ManageUI.HexToColor("6edfd5");
         this.terrainTypes[1].colorDarker = ManageUI.DarkenRgb(this.terrainTypes[1].color, 0.2f);
         this.AddThingTypeSetToTerrain(1, 11, 4f, 12f, 1f);
@@ -68,7 +68,7 @@ public partial class ManageContent : MonoBehaviour
         this.terrainTypes[2].spriteBottom = this.terrainSandBottom;
         this.terrainTypes[2].speedFactor = 0.7f;
         this.terrainTypes[2].aiIdealWorkerCount = 3;
-        this.terrainTypes[2].aiFoodPotency = (float)0;
+        this.terrainTypes[2].aiFoodPotency = 0f;
         this.terrainTypes[2].color = ManageUI.HexToColor("c69c6c");
         this.terrainTypes[2].colorDarker = ManageUI.DarkenRgb(this.terrainTypes[2].color, 0.25f);
         this.AddThingTypeSetToTerrain(2, 12, 4f, 11f, 1f);
@@ -86,7 +86,7 @@ public partial class ManageContent : MonoBehaviour
         this.terrainTypes[3].canBeAiStart = 0;
         this.terrainTypes[3].color = ManageUI.HexToColor("174f2e");
         this.terrainTypes[3].aiIdealWorkerCount = 5;
-        this.terrainTypes[3].aiFoodPotency = (float)0;
+        this.terrainTypes[3].aiFoodPotency = 0f;
         this.AddThingTypeSetToTerrain(3, 1, 8f, 12f, 1f);
         this.AddThingTypeSetToTerrain(3, 5, 0f, 8f, 1f);
         this.AddThingTypeSetToTerrain(3, 93, 1f, 2f, 1f);
@@ -110,7 +110,7 @@ public partial class ManageContent : MonoBehaviour
         this.terrainTypes[4].sprite4 = this.terrainSnow4;
         this.terrainTypes[4].spriteBottom = this.terrainSnowBottom;
         this.terrainTypes[4].aiIdealWorkerCount = 4;
-        this.terrainTypes[4].aiFoodPotency = (float)0;
+        this.terrainTypes[4].aiFoodPotency = 0f;
         this.terrainTypes[4].color = ManageUI.HexToColor("cdd6dc");
         this.terrainTypes[4].colorDarker = ManageUI.DarkenRgb(this.terrainTypes[4].color, 0.25f);
         this.AddThingTypeSetToTerrain(4, 1, 4f, 5f, 1f);
@@ -129,7 +129,7 @@ public partial class ManageContent : MonoBehaviour
         this.terrainTypes[5].minCircleDifficultyToSpawnIn = 350;
         this.terrainTypes[5].rarity = 1.5f;
         this.terrainTypes[5].aiIdealWorkerCount = 4;
-        this.terrainTypes[5].aiFoodPotency = (float)0;
+        this.terrainTypes[5].aiFoodPotency = 0f;
         this.terrainTypes[5].speedFactor = 0.7f;
         this.terrainTypes[5].color = ManageUI.HexToColor("9c3414");
         this.AddThingTypeSetToTerrain(5, 20, 4f, 8f, 1f);
@@ -152,7 +152,7 @@ public partial class ManageContent : MonoBehaviour
         this.terrainTypes[6].color = ManageUI.HexToColor("1c6635");
         this.terrainTypes[6].canBeAiStart = 0;
         this.terrainTypes[6].rarity = 4f;
-        this.terrainTypes[6].aiFoodPotency = (float)2;
+        this.terrainTypes[6].aiFoodPotency = 2f;
         this.AddThingTypeSetToTerrain(6, 1, 1f, 3f, 1f);
         this.AddThingTypeSetToTerrain(6, 3, 4f, 6f, 1f);
         this.AddThingTypeSetToTerrain(6, 21, 1f, 3f, 1f);
@@ -178,7 +178,7 @@ public partial class ManageContent : MonoBehaviour
         this.terrainTypes[7].minCircleDifficultyToSpawnIn = 3100;
         this.terrainTypes[7].rarity = 2.5f;
         this.terrainTypes[7].color = ManageUI.HexToColor("497910");
-        this.terrainTypes[7].aiFoodPotency = (float)3;
+        this.terrainTypes[7].aiFoodPotency = 3f;
         this.AddThingTypeSetToTerrain(7, 1, 7f, 11f, 1f);
         this.AddThingTypeSetToTerrain(7, 4, 5f, 7f, 1f);
         this.AddThingTypeSetToTerrain(7, 4, 10f, 10f, 25f);
@@ -200,7 +200,7 @@ public partial class ManageContent : MonoBehaviour
         this.terrainTypes[8].canBeAiStart = 0;
         this.terrainTypes[8].rarity = 1.5f;
         this.terrainTypes[8].aiIdealWorkerCount = 4;
-        this.terrainTypes[8].aiFoodPotency = (float)0;
+        this.terrainTypes[8].aiFoodPotency = 0f;
         this.terrainTypes[8].minCircleDifficultyToSpawnIn = 2600;
         this.terrainTypes[8].color = ManageUI.HexToColor("cdd6dc");
         this.terrainTypes[8].colorDarker = ManageUI.DarkenRgb(this.terrainTypes[8].color, 0.25f);
@@ -222,7 +222,7 @@ public partial class ManageContent : MonoBehaviour
         this.terrainTypes[9].minCircleDifficultyToSpawnIn = 800;
         this.terrainTypes[9].rarity = 3f;
         this.terrainTypes[9].aiIdealWorkerCount = 4;
-        this.terrainTypes[9].aiFoodPotency = (float)3;
+        this.terrainTypes[9].aiFoodPotency = 3f;
         this.AddThingTypeSetToTerrain(9, 105, 1f, 3f, 1f);
         this.AddThingTypeSetToTerrain(9, 40, 0f, 0.7f, 1f);
         this.AddThingTypeSetToTerrain(9, 1, 2f, 5f, 1f);
@@ -246,7 +246,7 @@ public partial class ManageContent : MonoBehaviour
         this.terrainTypes[10].spriteBottom = this.terrainSandBottom;
         this.terrainTypes[10].speedFactor = 0.7f;
         this.terrainTypes[10].aiIdealWorkerCount = 3;
-        this.terrainTypes[10].aiFoodPotency = (float)0;
+        this.terrainTypes[10].aiFoodPotency = 0f;
         this.terrainTypes[10].aiFaction = 1;
         this.terrainTypes[10].color = ManageUI.HexToColor("c69c6c");
         this.terrainTypes[10].colorDarker = ManageUI.DarkenRgb(this.terrainTypes[10].color, 0.25f);
@@ -265,7 +265,7 @@ public partial class ManageContent : MonoBehaviour
         this.terrainTypes[11].color = ManageUI.HexToColor("174f2e");
         this.terrainTypes[11].rarity = 3f;
         this.terrainTypes[11].aiIdealWorkerCount = 4;
-        this.terrainTypes[11].aiFoodPotency = (float)0;
+        this.terrainTypes[11].aiFoodPotency = 0f;
         this.AddThingTypeSetToTerrain(11, 1, 8f, 12f, 1f);
         this.AddThingTypeSetToTerrain(11, 5, 0f, 4f, 1f);
         this.AddThingTypeSetToTerrain(11, 69, 2f, 9f, 1f);
@@ -287,7 +287,7 @@ public partial class ManageContent : MonoBehaviour
         this.terrainTypes[12].color = ManageUI.HexToColor("1c6635");
         this.terrainTypes[12].rarity = 30f;
         this.terrainTypes[12].aiIdealWorkerCount = 8;
-        this.terrainTypes[12].aiFoodPotency = (float)10;
+        this.terrainTypes[12].aiFoodPotency = 10f;
         this.terrainTypes[12].minCircleDifficultyToSpawnIn = 600;
         this.AddThingTypeSetToTerrain(12, 1, 5f, 6f, 1f);
         this.AddThingTypeSetToTerrain(12, 1, 3f, 5f, 12f);
@@ -315,7 +315,7 @@ public partial class ManageContent : MonoBehaviour
         this.terrainTypes[13].canBeAiStart = 0;
         this.terrainTypes[13].rarity = 3f;
         this.terrainTypes[13].aiIdealWorkerCount = 4;
-        this.terrainTypes[13].aiFoodPotency = (float)2;
+        this.terrainTypes[13].aiFoodPotency = 2f;
         this.terrainTypes[13].minCircleDifficultyToSpawnIn = 200;
         this.terrainTypes[13].color = ManageUI.HexToColor("6edfd5");
         this.terrainTypes[13].colorDarker = ManageUI.DarkenRgb(this.terrainTypes[13].color, 0.2f);
@@ -324,7 +324,7 @@ public partial class ManageContent : MonoBehaviour
         this.AddThingTypeSetToTerrain(13, 11, 5f, 12f, 1f);
         this.AddThingTypeSetToTerrain(13, 31, 4f, 6f, 2f);
         this.AddThingTypeSetToTerrain(13, 119, 1f, 4f, 1f);
-        for (int i = 0; i < num; i++)
+        for (int i = 0; i < nrOfTerrainTypes; i++)
         {
             if (this.terrainTypes[i].colorDarker == Color.black)
             {
