@@ -3142,7 +3142,7 @@ public class Thing : MonoBehaviour {
         else
         {
             healthBarGroup.SetActive(true);
-            healthBarFront.transform.localScale = new Vector3(manageUI.healthBarWithScale * (hp / hpMax), healthBarFront.transform.localScale.y, healthBarFront.transform.localScale.z);
+            healthBarFront.transform.localScale = new Vector3(manageUI.healthBarWidthScale * (hp / hpMax), healthBarFront.transform.localScale.y, healthBarFront.transform.localScale.z);
         }
     }
 
@@ -3155,7 +3155,7 @@ public class Thing : MonoBehaviour {
         else
         {
             xpBarGroup.SetActive(true);
-            xpBarFront.transform.localScale = new Vector3(manageUI.xpBarWithScale * (xp / xpMax), xpBarFront.transform.localScale.y, xpBarFront.transform.localScale.z);
+            xpBarFront.transform.localScale = new Vector3(manageUI.xpBarWidthScale * (xp / xpMax), xpBarFront.transform.localScale.y, xpBarFront.transform.localScale.z);
         }
     }
 

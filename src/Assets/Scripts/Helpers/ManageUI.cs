@@ -58,9 +58,9 @@ public class ManageUI : MonoBehaviour {
 	
 	public float doubleClickDuration;
 	
-	public float healthBarWithScale;
+	public float healthBarWidthScale;
 	
-	public float xpBarWithScale;
+	public float xpBarWidthScale;
 	
 	public List<Thing> selectedThings = new List<Thing>();
 	
@@ -453,8 +453,8 @@ public class ManageUI : MonoBehaviour {
 		flashDuration = 0.1f;
 		doubleClickDuration = 0.5f;
 		
-		healthBarWithScale = 0.5f;
-		xpBarWithScale = 0.25f;
+		healthBarWidthScale = 0.5f;
+		xpBarWidthScale = 0.25f;
 		
 		tooltipMaxLineLength = toolTipTextComponent.text.Length;
 		
