@@ -924,8 +924,8 @@ public class ManageUI : MonoBehaviour {
 			allCurrentBadgeScripts.Add(go.GetComponent<CircleBadge>());
 		}
 		
-		foreach(CircleBadge tempCircleBadge in allCurrentBadgeScripts) {
-			if(tempCircleBadge.circle == tcircle) {
+		foreach(CircleBadge circleBadge in allCurrentBadgeScripts) {
+			if(circleBadge.circle == tcircle) {
 				return null;
 			}
 		}
@@ -1067,9 +1067,8 @@ public class ManageUI : MonoBehaviour {
 		toolTipTextComponent.text = lastToolTip;
 		
 		float xx = Mathf.Clamp(tx, 0, Screen.width - toolTipWidth);
-		float yy = ty; 
 		
-		toolTipGroup.transform.position = new Vector3(xx, yy, toolTipGroup.transform.position.z);
+		toolTipGroup.transform.position = new Vector3(xx, ty, toolTipGroup.transform.position.z);
 		
 		hideToolTipTimer = toolTipDuration;
 		
@@ -1199,14 +1198,14 @@ public class ManageUI : MonoBehaviour {
 	}
 	
 	public FlyingLabel CreateFlyingLabel(float xx, float yy, string str, Color tcolor) {
-		Vector3 flyingLablePosition = new Vector3(xx, yy, 0.0f);
+		Vector3 flyingLabelPosition = new Vector3(xx, yy, 0.0f);
 		
-		GameObject flyingLableObject = Instantiate(prefFlyingLabel, flyingLablePosition, Quaternion.identity) as GameObject;
+		GameObject flyingLabelObject = Instantiate(prefFlyingLabel, flyingLabelPosition, Quaternion.identity) as GameObject;
 		
-		FlyingLabel flyingLableScript = flyingLableObject.GetComponent<FlyingLabel>();
-		flyingLableScript.Init(str, tcolor);
+		FlyingLabel flyingLabelScript = flyingLabelObject.GetComponent<FlyingLabel>();
+		flyingLabelScript.Init(str, tcolor);
 		
-		return flyingLableScript;
+		return flyingLabelScript;
 	}
 	
 	public List<Thing> GetThingsUnderMouse() {
@@ -1725,55 +1724,55 @@ public class ManageUI : MonoBehaviour {
 		}
 	}
 	
-	public void AddThingToControlGroupsWithThing(Thing t1, Thing t2) {
+	public void AddThingToControlGroupsWithThing(Thing tthingToAdd, Thing tthingInGroup) {
 		for(int i = 0; i < controlGroup0.Count; i++) {
-			if(controlGroup0[i] == t2) {
-				controlGroup0.Add(t1);
+			if(controlGroup0[i] == tthingInGroup) {
+				controlGroup0.Add(tthingToAdd);
 			}
 		}
 		for(int i = 0; i < controlGroup1.Count; i++) {
-			if(controlGroup1[i] == t2) {
-				controlGroup1.Add(t1);
+			if(controlGroup1[i] == tthingInGroup) {
+				controlGroup1.Add(tthingToAdd);
 			}
 		}
 		for(int i = 0; i < controlGroup2.Count; i++) {
-			if(controlGroup2[i] == t2) {
-				controlGroup2.Add(t1);
+			if(controlGroup2[i] == tthingInGroup) {
+				controlGroup2.Add(tthingToAdd);
 			}
 		}
 		for(int i = 0; i < controlGroup3.Count; i++) {
-			if(controlGroup3[i] == t2) {
-				controlGroup3.Add(t1);
+			if(controlGroup3[i] == tthingInGroup) {
+				controlGroup3.Add(tthingToAdd);
 			}
 		}
 		for(int i = 0; i < controlGroup4.Count; i++) {
-			if(controlGroup4[i] == t2) {
-				controlGroup4.Add(t1);
+			if(controlGroup4[i] == tthingInGroup) {
+				controlGroup4.Add(tthingToAdd);
 			}
 		}
 		for(int i = 0; i < controlGroup5.Count; i++) {
-			if(controlGroup5[i] == t2) {
-				controlGroup5.Add(t1);
+			if(controlGroup5[i] == tthingInGroup) {
+				controlGroup5.Add(tthingToAdd);
 			}
 		}
 		for(int i = 0; i < controlGroup6.Count; i++) {
-			if(controlGroup6[i] == t2) {
-				controlGroup6.Add(t1);
+			if(controlGroup6[i] == tthingInGroup) {
+				controlGroup6.Add(tthingToAdd);
 			}
 		}
 		for(int i = 0; i < controlGroup7.Count; i++) {
-			if(controlGroup7[i] == t2) {
-				controlGroup7.Add(t1);
+			if(controlGroup7[i] == tthingInGroup) {
+				controlGroup7.Add(tthingToAdd);
 			}
 		}
 		for(int i = 0; i < controlGroup8.Count; i++) {
-			if(controlGroup8[i] == t2) {
-				controlGroup8.Add(t1);
+			if(controlGroup8[i] == tthingInGroup) {
+				controlGroup8.Add(tthingToAdd);
 			}
 		}
 		for(int i = 0; i < controlGroup9.Count; i++) {
-			if(controlGroup9[i] == t2) {
-				controlGroup9.Add(t1);
+			if(controlGroup9[i] == tthingInGroup) {
+				controlGroup9.Add(tthingToAdd);
 			}
 		}
 	}
