@@ -75,7 +75,7 @@ public class AI : MonoBehaviour
 		this.mainSafeCircles.Clear();
 	}
 
-	public void StarAIs()
+	public void StartAIs()
 	{
 		this.startDone = 1f;
 		this.sentAttacks = 0;
@@ -102,11 +102,11 @@ public class AI : MonoBehaviour
 			}
 			else if (current.strategyId == 1)
 			{
-				this.BasicAgressiveAwake(current.id);
+				this.BasicAggressiveAwake(current.id);
 			}
 			else if (current.strategyId == 2)
 			{
-				this.BasicConvservativeAwake(current.id);
+				this.BasicConservativeAwake(current.id);
 			}
 			else if (current.strategyId == 3)
 			{
@@ -169,7 +169,7 @@ public class AI : MonoBehaviour
 					}
 					else
 					{
-						this.BasicAgressiveUpdate(i);
+						this.BasicAggressiveUpdate(i);
 					}
 				}
 			}
@@ -182,7 +182,7 @@ public class AI : MonoBehaviour
 		this.aiSlowActionTimerMaxs[i] = -1f;
 	}
 
-	private void BasicAgressiveAwake(int i)
+	private void BasicAggressiveAwake(int i)
 	{
 		this.aiAttackTimerMaxs[i] = 45f * (1.5f + 0.5f * UnityEngine.Random.value) * this.attackFrequencyFactor;
 		if (this.general.difficulty <= this.general.difficultyLevelMultipliers[1])
@@ -192,7 +192,7 @@ public class AI : MonoBehaviour
 		this.aiSlowActionTimerMaxs[i] = -1f;
 	}
 
-	private void BasicConvservativeAwake(int i)
+	private void BasicConservativeAwake(int i)
 	{
 		this.aiAttackTimerMaxs[i] = 45f * (1.5f + 0.5f * UnityEngine.Random.value) * this.attackFrequencyFactor;
 		if (this.general.difficulty <= this.general.difficultyLevelMultipliers[1])
@@ -211,7 +211,7 @@ public class AI : MonoBehaviour
 		this.SelectMainSafeCircle(this.general.players[i]);
 	}
 
-	private void BasicAgressiveUpdate(int i)
+	private void BasicAggressiveUpdate(int i)
 	{
 		if (this.sentAttacks < this.maxAttacks && this.general.levelDuration > this.timeBeforeFirstAttack / Mathf.Min(2f, this.general.difficulty) && this.aiAttackTimers[i] <= 0f)
 		{
@@ -296,7 +296,7 @@ public class AI : MonoBehaviour
 		}
 		if (player.things.Count < num && circle != null && (this.general.HasResourcesToBuy(player, this.manageContent.thingTypes[0]) > 0 || player.thingsOfType[0] + player.thingsOfType[45] > 20 && player.thingsOfType[0] + player.thingsOfType[45] > 0.7 * player.things.Count))
 		{
-			ThingType thingType = this.ChooseBuildableAgressiveThingType(player, circle);
+			ThingType thingType = this.ChooseBuildableAggressiveThingType(player, circle);
 			if (thingType != null)
 			{
 				this.generateMap.Buy(circle.currentPos.x, circle.currentPos.y, thingType, circle, null, player);
@@ -335,7 +335,7 @@ public class AI : MonoBehaviour
 	{
 		if (this.general.levelDuration > this.timeOfLastAttack + this.timeThatConservativesWaitFromLastAttack)
 		{
-			this.BasicAgressiveUpdate(i);
+			this.BasicAggressiveUpdate(i);
 		}
 	}
 
@@ -442,7 +442,7 @@ public class AI : MonoBehaviour
 		return circle;
 	}
 
-	private ThingType ChooseBuildableAgressiveThingType(Player p, Circle c)
+	private ThingType ChooseBuildableAggressiveThingType(Player p, Circle c)
 	{
 		int num = 100;
 		int num2 = 0;

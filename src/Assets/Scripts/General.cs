@@ -244,7 +244,7 @@ public class General : MonoBehaviour {
 		} while (generateMap.ValidatePathing() == 0 && ttries < 10);
 
 		RefreshPlayersCircles();
-		ai.StarAIs();
+		ai.StartAIs();
 
 		manageUI.UpdateDifficultyName();
 		manageUI.UpdateIntroText();
@@ -299,7 +299,7 @@ public class General : MonoBehaviour {
 		List<float> tslowActionTimers = new List<float>(ai.aiSlowActionTimers);
 		List<float> tslowActionTimerMaxs = new List<float>(ai.aiSlowActionTimerMaxs);
 		ai.CleanLastGameAI();
-		ai.StarAIs();
+		ai.StartAIs();
 		ai.aiUpdateTimers = tupdateTimers;
 		ai.aiAttackTimers = tattackTimers;
 		ai.aiAttackTimerMaxs = tattackTimerMaxs;
