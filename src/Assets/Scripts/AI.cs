@@ -86,31 +86,31 @@ public class AI : MonoBehaviour
 		{
 			this.maxAttacks = 1;
 		}
-		foreach (Player current in this.general.players)
+		foreach (Player player in this.general.players)
 		{
 			this.aiUpdateTimers.Add(UnityEngine.Random.Range(0.1f, this.updateTimerMax));
 			this.aiAttackTimers.Add(0f);
 			this.aiAttackTimerMaxs.Add(0f);
 			this.aiSlowActionTimers.Add(0f);
 			this.aiSlowActionTimerMaxs.Add(-1f);
-			this.targetCircles.Add(current.id, new System.Collections.Generic.List<Circle>());
+			this.targetCircles.Add(player.id, new System.Collections.Generic.List<Circle>());
 			this.mainGatherCircles.Add(null);
 			this.mainSafeCircles.Add(null);
-			if (current.strategyId == 0)
+			if (player.strategyId == 0)
 			{
-				this.BasicPassiveAwake(current.id);
+				this.BasicPassiveAwake(player.id);
 			}
-			else if (current.strategyId == 1)
+			else if (player.strategyId == 1)
 			{
-				this.BasicAggressiveAwake(current.id);
+				this.BasicAggressiveAwake(player.id);
 			}
-			else if (current.strategyId == 2)
+			else if (player.strategyId == 2)
 			{
-				this.BasicConservativeAwake(current.id);
+				this.BasicConservativeAwake(player.id);
 			}
-			else if (current.strategyId == 3)
+			else if (player.strategyId == 3)
 			{
-				this.FairExpandingAwake(current.id);
+				this.FairExpandingAwake(player.id);
 			}
 		}
 	}
@@ -216,18 +216,18 @@ public class AI : MonoBehaviour
 		if (this.sentAttacks < this.maxAttacks && this.general.levelDuration > this.timeBeforeFirstAttack / Mathf.Min(2f, this.general.difficulty) && this.aiAttackTimers[i] <= 0f)
 		{
 			this.aiAttackTimers[i] = this.aiAttackTimerMaxs[i];
-			foreach (Circle current in this.general.circles)
+			foreach (Circle circle in this.general.circles)
 			{
-				if ((double)UnityEngine.Random.value <= 0.5 && current.owner == this.general.players[i] && current != this.general.bossCircle && current.HasNoHostiles(this.general.players[i]) == 1 && current.HasPlayersThings(this.general.players[i]) == 1)
+				if (UnityEngine.Random.value <= 0.5 && circle.owner == this.general.players[i] && circle != this.general.bossCircle && circle.HasNoHostiles(this.general.players[i]) == 1 && circle.HasPlayersThings(this.general.players[i]) == 1)
 				{
-					Circle circle = current.ConnectedHostileEverDiscoveredCircleRandom();
-					if (circle == null)
+					Circle targetCircle = circle.ConnectedHostileEverDiscoveredCircleRandom();
+					if (targetCircle == null)
 					{
-						circle = current.ConnectedFriendlyEverDiscoveredCircleRandom();
+						targetCircle = circle.ConnectedFriendlyEverDiscoveredCircleRandom();
 					}
-					if (circle != null && circle != this.general.bossCircle)
+					if (targetCircle != null && targetCircle != this.general.bossCircle)
 					{
-						this.SendCircleToAttackCircle(current, circle, this.general.players[i], 0);
+						this.SendCircleToAttackCircle(circle, targetCircle, this.general.players[i], 0);
 						this.sentAttacks++;
 						this.timeOfLastAttack = this.general.levelDuration;
 						if (this.removeOneSentAttackTimer == -999f)
@@ -248,85 +248,84 @@ public class AI : MonoBehaviour
 	{
 		Player player = this.general.players[i];
 		this.RefreshTargetableCircles(this.general.players[i]);
-		Circle circle = this.SelectMainGatherCircle(player);
+		Circle gatherCircle = this.SelectMainGatherCircle(player);
 		this.SelectMainSafeCircle(player);
-		int num = 200;
+		int maxThings = 200;
 		if (this.general.activeAIStrength < 1f && UnityEngine.Random.Range(0f, Mathf.Min(7f, 1f / this.general.activeAIStrength)) > 1f)
 		{
 			return;
 		}
 		this.BuildHealerInSafeCircleIfNeeded(player);
-		List<Circle> list = new System.Collections.Generic.List<Circle>(player.circles);
-		list.Sort((Circle c1, Circle c2) => c2.terrainType.aiFoodPotency.CompareTo(c1.terrainType.aiFoodPotency));
-		foreach (Circle current in list)
+		List<Circle> circlesByFoodPotency = new System.Collections.Generic.List<Circle>(player.circles);
+		circlesByFoodPotency.Sort((Circle c1, Circle c2) => c2.terrainType.aiFoodPotency.CompareTo(c1.terrainType.aiFoodPotency));
+		foreach (Circle ownCircle in circlesByFoodPotency)
 		{
-			if (this.CircleIsSafe(player, current, Mathf.Min(5f, (float)player.circles.Count)) > 0 && current.IsValidForBuyingForPlayer(player) == 1)
+			if (this.CircleIsSafe(player, ownCircle, Mathf.Min(5f, player.circles.Count)) > 0 && ownCircle.IsValidForBuyingForPlayer(player) == 1)
 			{
-				this.BuildStoreHouseInCircleIfNeeded(player, current);
-				if (player.things.Count < num - 50)
+				this.BuildStoreHouseInCircleIfNeeded(player, ownCircle);
+				if (player.things.Count < maxThings - 50)
 				{
-					this.BuildWorkersInCircleIfNeeded(player, current);
+					this.BuildWorkersInCircleIfNeeded(player, ownCircle);
 				}
-				if (player.things.Count < num - 40)
+				if (player.things.Count < maxThings - 40)
 				{
-					this.BuildFarmsInCircleIfNeeded(player, current);
+					this.BuildFarmsInCircleIfNeeded(player, ownCircle);
 				}
 			}
 		}
-		foreach (Circle current2 in player.circles)
+		foreach (Circle ownCircle in player.circles)
 		{
-			if (this.CircleIsSafe(player, current2, Mathf.Min(5f, (float)player.circles.Count)) <= 0)
+			if (this.CircleIsSafe(player, ownCircle, Mathf.Min(5f, player.circles.Count)) <= 0)
 			{
-				foreach (Circle current3 in current2.connectedCircles)
+				foreach (Circle connectedCircle in ownCircle.connectedCircles)
 				{
-					if (this.CircleIsSafe(player, current3, Mathf.Min(5f, (float)player.circles.Count)) > 0)
+					if (this.CircleIsSafe(player, connectedCircle, Mathf.Min(5f, player.circles.Count)) > 0)
 					{
-						this.RetreatWorkersFromDangerousCircle(player, current2, current3);
+						this.RetreatWorkersFromDangerousCircle(player, ownCircle, connectedCircle);
 					}
 				}
 			}
-			if (current2.HasNoHostiles(player) == 0)
+			if (ownCircle.HasNoHostiles(player) == 0)
 			{
-				this.RetreatReasonableThingToClosestOurCircle(player, current2);
+				this.RetreatReasonableThingToClosestOurCircle(player, ownCircle);
 			}
 			if (this.mainSafeCircles[player.id] != null)
 			{
-				this.RetreatReasonableThingsToSafeCircle(player, current2);
+				this.RetreatReasonableThingsToSafeCircle(player, ownCircle);
 			}
 		}
-		if (player.things.Count < num && circle != null && (this.general.HasResourcesToBuy(player, this.manageContent.thingTypes[0]) > 0 || player.thingsOfType[0] + player.thingsOfType[45] > 20 && player.thingsOfType[0] + player.thingsOfType[45] > 0.7 * player.things.Count))
+		if (player.things.Count < maxThings && gatherCircle != null && (this.general.HasResourcesToBuy(player, this.manageContent.thingTypes[0]) > 0 || player.thingsOfType[0] + player.thingsOfType[45] > 20 && player.thingsOfType[0] + player.thingsOfType[45] > 0.7 * player.things.Count))
 		{
-			ThingType thingType = this.ChooseBuildableAggressiveThingType(player, circle);
+			ThingType thingType = this.ChooseBuildableAggressiveThingType(player, gatherCircle);
 			if (thingType != null)
 			{
-				this.generateMap.Buy(circle.currentPos.x, circle.currentPos.y, thingType, circle, null, player);
+				this.generateMap.Buy(gatherCircle.currentPos.x, gatherCircle.currentPos.y, thingType, gatherCircle, null, player);
 			}
 		}
 		if (this.aiSlowActionTimers[i] <= 0f)
 		{
 			this.aiSlowActionTimers[i] = this.aiSlowActionTimerMaxs[i];
-			if (circle != null && this.targetCircles[player.id][0] != null)
+			if (gatherCircle != null && this.targetCircles[player.id][0] != null)
 			{
-				foreach (Circle current4 in player.circles)
+				foreach (Circle ownCircle in player.circles)
 				{
-					if (current4.HasNoHostiles(this.general.players[i]) == 1 && current4.HasPlayersThings(this.general.players[i]) == 1 && current4 != this.mainGatherCircles[player.id])
+					if (ownCircle.HasNoHostiles(this.general.players[i]) == 1 && ownCircle.HasPlayersThings(this.general.players[i]) == 1 && ownCircle != this.mainGatherCircles[player.id])
 					{
-						Circle circle2 = this.mainGatherCircles[player.id];
-						this.SendCircleToAttackCircle(current4, circle2, this.general.players[i], 1);
+						this.SendCircleToAttackCircle(ownCircle, this.mainGatherCircles[player.id], this.general.players[i], 1);
 					}
 				}
-				if (circle.HasNoHostiles(this.general.players[i]) == 1 && circle.HasPlayersThings(this.general.players[i]) == 1)
+				if (gatherCircle.HasNoHostiles(this.general.players[i]) == 1 && gatherCircle.HasPlayersThings(this.general.players[i]) == 1)
 				{
-					Circle circle3 = this.targetCircles[player.id][0];
-					if (this.ThingListAttackCaseStrength(player, circle.things) > 1.7f * circle3.ownerCombinedAIValue + 20f)
+					Circle targetCircle = this.targetCircles[player.id][0];
+					if (this.ThingListAttackCaseStrength(player, gatherCircle.things) > 1.7f * targetCircle.ownerCombinedAIValue + 20f)
 					{
-						this.SendCircleToAttackCircle(circle, circle3, this.general.players[i], 1);
+						this.SendCircleToAttackCircle(gatherCircle, targetCircle, this.general.players[i], 1);
 					}
 				}
 			}
-			foreach (Circle current5 in player.circles)
+			foreach (Circle ownCircle in player.circles)
 			{
-				this.MoveWorkersToAnotherCircleIfNeeded(player, current5);
+				this.MoveWorkersToAnotherCircleIfNeeded(player, ownCircle);
 			}
 		}
 	}
@@ -341,24 +340,24 @@ public class AI : MonoBehaviour
 
 	private void SendCircleToAttackCircle(Circle c, Circle goToCircle, Player tplayer, int skipUnitsSmartly)
 	{
-		int num = 0;
-		foreach (Thing current in c.things)
+		int sentThings = 0;
+		foreach (Thing thing in c.things)
 		{
-			if (current.player == tplayer && current.thingType.isMobile > 0 && (current.thingType.canAttack > 0 || current.thingType.isTransporter > 0) && current.ignoreTargetSeekingUntilStop <= 0 && (this.ThingIsReasonableToRetreat(current) <= 0 && current.thingType.isDomesticUnitForAI <= 0 || skipUnitsSmartly == 0))
+			if (thing.player == tplayer && thing.thingType.isMobile > 0 && (thing.thingType.canAttack > 0 || thing.thingType.isTransporter > 0) && thing.ignoreTargetSeekingUntilStop <= 0 && (this.ThingIsReasonableToRetreat(thing) <= 0 && thing.thingType.isDomesticUnitForAI <= 0 || skipUnitsSmartly == 0))
 			{
-				if (current.thingType.canWalkInWater == 1 && goToCircle.terrainType.isWater == 1 || current.thingType.canWalkOnGround == 1 && goToCircle.terrainType.isGround == 1)
+				if (thing.thingType.canWalkInWater == 1 && goToCircle.terrainType.isWater == 1 || thing.thingType.canWalkOnGround == 1 && goToCircle.terrainType.isGround == 1)
 				{
-					current.ScreamCharge();
-					current.MoveToRandomPointInCircle(goToCircle);
+					thing.ScreamCharge();
+					thing.MoveToRandomPointInCircle(goToCircle);
 					if (this.general.activeAIStrength >= 0.5f)
 					{
-						current.seekTargetsInConnectedCircle = goToCircle;
+						thing.seekTargetsInConnectedCircle = goToCircle;
 					}
-					num++;
+					sentThings++;
 				}
 			}
 		}
-		if (num > 0 && goToCircle.owner == this.general.players[1] && this.general.manageUI.cameraMoves.DistanceFromV2Point(goToCircle.currentPos) > 7f && this.general.manageUI.EventBadgeOfTypeForPointExists(0, goToCircle.currentPos) <= 0)
+		if (sentThings > 0 && goToCircle.owner == this.general.players[1] && this.general.manageUI.cameraMoves.DistanceFromV2Point(goToCircle.currentPos) > 7f && this.general.manageUI.EventBadgeOfTypeForPointExists(0, goToCircle.currentPos) <= 0)
 		{
 			this.general.manageUI.CreateEventBadge(0, goToCircle.currentPos);
 		}
@@ -376,15 +375,15 @@ public class AI : MonoBehaviour
 	private void RefreshTargetableCircles(Player p)
 	{
 		this.targetCircles[p.id].Clear();
-		foreach (Circle current in this.general.circles)
+		foreach (Circle circle in this.general.circles)
 		{
-			if (current.owner != p && !(current == this.general.bossCircle))
+			if (circle.owner != p && !(circle == this.general.bossCircle))
 			{
-				foreach (Circle current2 in current.connectedCircles)
+				foreach (Circle connectedCircle in circle.connectedCircles)
 				{
-					if (current2.owner == p)
+					if (connectedCircle.owner == p)
 					{
-						this.targetCircles[p.id].Add(current);
+						this.targetCircles[p.id].Add(circle);
 						break;
 					}
 				}
@@ -397,12 +396,12 @@ public class AI : MonoBehaviour
 	{
 		if (this.targetCircles[p.id].Count > 0)
 		{
-			foreach (Circle current in this.targetCircles[p.id][0].connectedCircles)
+			foreach (Circle connectedCircle in this.targetCircles[p.id][0].connectedCircles)
 			{
-				if (current.owner == p)
+				if (connectedCircle.owner == p)
 				{
-					this.mainGatherCircles[p.id] = current;
-					return current;
+					this.mainGatherCircles[p.id] = connectedCircle;
+					return connectedCircle;
 				}
 			}
 		}
@@ -424,17 +423,17 @@ public class AI : MonoBehaviour
 		{
 			circle = this.mainSafeCircles[p.id];
 		}
-		float num = this.general.levelDuration - circle.aiLastBattleEndedMoments[p.id];
-		foreach (Circle current in p.circles)
+		float timeSinceLastBattle = this.general.levelDuration - circle.aiLastBattleEndedMoments[p.id];
+		foreach (Circle ownCircle in p.circles)
 		{
-			if (this.CircleIsSafe(p, current, num + 1f) > 0)
+			if (this.CircleIsSafe(p, ownCircle, timeSinceLastBattle + 1f) > 0)
 			{
-				foreach (Circle current2 in current.connectedCircles)
+				foreach (Circle connectedCircle in ownCircle.connectedCircles)
 				{
-					if (this.CircleIsSafe(p, current2, 1f) > 0)
+					if (this.CircleIsSafe(p, connectedCircle, 1f) > 0)
 					{
-						this.mainSafeCircles[p.id] = current;
-						return current;
+						this.mainSafeCircles[p.id] = ownCircle;
+						return ownCircle;
 					}
 				}
 			}
@@ -444,32 +443,32 @@ public class AI : MonoBehaviour
 
 	private ThingType ChooseBuildableAggressiveThingType(Player p, Circle c)
 	{
-		int num = 100;
-		int num2 = 0;
+		int triesLeft = 100;
+		int maxGoldPrice = 0;
 		if (p.thingsOfType[15] > 0)
 		{
-			num2 = 99999;
+			maxGoldPrice = 99999;
 		}
 		ThingType thingType;
 		if (p.things.Count - p.thingsOfType[0] - p.thingsOfType[45] - p.thingsOfType[2] - p.thingsOfType[114] - p.thingsOfType[3] <= 50)
 		{
-			thingType = this.manageContent.buildableInitially[Mathf.FloorToInt(UnityEngine.Random.Range(0f, (float)this.manageContent.buildableInitially.Count - 0.01f))];
-			while (num > 0 && (thingType.isMobile <= 0 || thingType.isWorker == 1 || thingType.healAmount > 0 || thingType.prices[2] > num2))
+			thingType = this.manageContent.buildableInitially[Mathf.FloorToInt(UnityEngine.Random.Range(0f, this.manageContent.buildableInitially.Count - 0.01f))];
+			while (triesLeft > 0 && (thingType.isMobile <= 0 || thingType.isWorker == 1 || thingType.healAmount > 0 || thingType.prices[2] > maxGoldPrice))
 			{
-				thingType = this.manageContent.buildableInitially[Mathf.FloorToInt(UnityEngine.Random.Range(0f, (float)this.manageContent.buildableInitially.Count - 0.01f))];
-				num--;
+				thingType = this.manageContent.buildableInitially[Mathf.FloorToInt(UnityEngine.Random.Range(0f, this.manageContent.buildableInitially.Count - 0.01f))];
+				triesLeft--;
 			}
 		}
 		else
 		{
-			thingType = this.manageContent.buildableInitiallyElite[Mathf.FloorToInt(UnityEngine.Random.Range(0f, (float)this.manageContent.buildableInitiallyElite.Count - 0.01f))];
-			while (num > 0 && (thingType.isMobile <= 0 || thingType.isWorker == 1 || thingType.healAmount > 0 || p.thingsOfType[thingType.id] >= thingType.activeAIRecommendedMaxNrOfThis))
+			thingType = this.manageContent.buildableInitiallyElite[Mathf.FloorToInt(UnityEngine.Random.Range(0f, this.manageContent.buildableInitiallyElite.Count - 0.01f))];
+			while (triesLeft > 0 && (thingType.isMobile <= 0 || thingType.isWorker == 1 || thingType.healAmount > 0 || p.thingsOfType[thingType.id] >= thingType.activeAIRecommendedMaxNrOfThis))
 			{
-				thingType = this.manageContent.buildableInitiallyElite[Mathf.FloorToInt(UnityEngine.Random.Range(0f, (float)this.manageContent.buildableInitiallyElite.Count - 0.01f))];
-				num--;
+				thingType = this.manageContent.buildableInitiallyElite[Mathf.FloorToInt(UnityEngine.Random.Range(0f, this.manageContent.buildableInitiallyElite.Count - 0.01f))];
+				triesLeft--;
 			}
 		}
-		if (num <= 0)
+		if (triesLeft <= 0)
 		{
 			return null;
 		}
@@ -482,20 +481,20 @@ public class AI : MonoBehaviour
 		{
 			return;
 		}
-		int num = 0;
-		int num2 = 1;
-		foreach (Thing current in c.things)
+		int dropOffs = 0;
+		int wantedDropOffs = 1;
+		foreach (Thing thing in c.things)
 		{
-			if (current.thingType.isDropOff == 1 && current.player == p)
+			if (thing.thingType.isDropOff == 1 && thing.player == p)
 			{
-				num++;
-				if (num >= num2)
+				dropOffs++;
+				if (dropOffs >= wantedDropOffs)
 				{
 					break;
 				}
 			}
 		}
-		for (int i = 0; i < num2 - num; i++)
+		for (int i = 0; i < wantedDropOffs - dropOffs; i++)
 		{
 			this.generateMap.Buy(c.currentPos.x, c.currentPos.y, this.manageContent.thingTypes[2], c, null, p);
 		}
@@ -507,39 +506,39 @@ public class AI : MonoBehaviour
 		{
 			return;
 		}
-		int num = 0;
-		float num2 = c.totalHarvestEffort;
+		int workers = 0;
+		float harvestEffort = c.totalHarvestEffort;
 		if (this.CircleTerrainIsForFarming(c) > 0)
 		{
-			num2 += 2f * this.manageContent.HarvestEffortOfThingTypeOnTerrainType(this.manageContent.thingTypes[3], c.terrainType);
+			harvestEffort += 2f * this.manageContent.HarvestEffortOfThingTypeOnTerrainType(this.manageContent.thingTypes[3], c.terrainType);
 		}
-		int num3 = Mathf.RoundToInt(Mathf.Ceil(num2 / 80f));
-		int num4 = 0;
-		foreach (Thing current in c.things)
+		int wantedWorkers = Mathf.RoundToInt(Mathf.Ceil(harvestEffort / 80f));
+		int hasDropOff = 0;
+		foreach (Thing dropOff in c.things)
 		{
-			if (current.thingType.isDropOff > 0)
+			if (dropOff.thingType.isDropOff > 0)
 			{
-				num4 = 1;
+				hasDropOff = 1;
 				break;
 			}
 		}
-		if (num4 == 0)
+		if (hasDropOff == 0)
 		{
 			return;
 		}
-		foreach (Thing current2 in c.things)
+		foreach (Thing worker in c.things)
 		{
-			if (current2.thingType.isWorker == 1 && current2.player == p)
+			if (worker.thingType.isWorker == 1 && worker.player == p)
 			{
-				num++;
-				if (num >= num3)
+				workers++;
+				if (workers >= wantedWorkers)
 				{
 					break;
 				}
 			}
 		}
-		int num5 = Mathf.Min(num3 - num, 10);
-		for (int i = 0; i < num5; i++)
+		int workersToBuy = Mathf.Min(wantedWorkers - workers, 10);
+		for (int i = 0; i < workersToBuy; i++)
 		{
 			Thing thing = this.generateMap.Buy(c.currentPos.x, c.currentPos.y, this.manageContent.thingTypes[0], c, null, p);
 			if (thing != null)
@@ -571,20 +570,20 @@ public class AI : MonoBehaviour
 		{
 			return;
 		}
-		int num = 0;
-		int num2 = 2;
-		foreach (Thing current in c.things)
+		int farms = 0;
+		int wantedFarms = 2;
+		foreach (Thing thing in c.things)
 		{
-			if (current.thingType.isHarvestable == 1 && current.thingType.resourceType == this.manageContent.resourceTypes[1])
+			if (thing.thingType.isHarvestable == 1 && thing.thingType.resourceType == this.manageContent.resourceTypes[1])
 			{
-				num++;
-				if (num >= num2)
+				farms++;
+				if (farms >= wantedFarms)
 				{
 					break;
 				}
 			}
 		}
-		for (int i = 0; i < num2 - num; i++)
+		for (int i = 0; i < wantedFarms - farms; i++)
 		{
 			this.generateMap.Buy(c.currentPos.x, c.currentPos.y, this.manageContent.thingTypes[3], c, null, p);
 		}
@@ -605,9 +604,9 @@ public class AI : MonoBehaviour
 		{
 			return;
 		}
-		foreach (Thing current in circle.things)
+		foreach (Thing thing in circle.things)
 		{
-			if (current.thingType.healAmount > 0)
+			if (thing.thingType.healAmount > 0)
 			{
 				return;
 			}
@@ -617,19 +616,19 @@ public class AI : MonoBehaviour
 
 	private void MoveWorkersToAnotherCircleIfNeeded(Player p, Circle c)
 	{
-		int num = 0;
+		int workers = 0;
 		int aiIdealWorkerCount = c.terrainType.aiIdealWorkerCount;
-		foreach (Thing current in c.things)
+		foreach (Thing thing in c.things)
 		{
-			if (current.thingType.isWorker == 1 && current.player == p && ++num > aiIdealWorkerCount && current.IsCertainlyMovingToAnotherCircleOrCircleArea() == 0)
+			if (thing.thingType.isWorker == 1 && thing.player == p && ++workers > aiIdealWorkerCount && thing.IsCertainlyMovingToAnotherCircleOrCircleArea() == 0)
 			{
-				Circle circle = p.circles[Mathf.FloorToInt(UnityEngine.Random.Range(0f, (float)p.circles.Count - 0.001f))];
-				if (this.CircleIsSafe(p, circle, Mathf.Min(5f, (float)p.circles.Count)) > 0)
+				Circle otherCircle = p.circles[Mathf.FloorToInt(UnityEngine.Random.Range(0f, p.circles.Count - 0.001f))];
+				if (this.CircleIsSafe(p, otherCircle, Mathf.Min(5f, p.circles.Count)) > 0)
 				{
-					current.StopAllMovements();
-					current.ResetTargetThing();
-					current.MoveToRandomPointInCircle(circle);
-					current.ignoreTargetSeekingUntilStop = 1;
+					thing.StopAllMovements();
+					thing.ResetTargetThing();
+					thing.MoveToRandomPointInCircle(otherCircle);
+					thing.ignoreTargetSeekingUntilStop = 1;
 				}
 			}
 		}
@@ -637,45 +636,45 @@ public class AI : MonoBehaviour
 
 	private void RetreatWorkersFromDangerousCircle(Player p, Circle c, Circle destinationCircle)
 	{
-		foreach (Thing current in c.things)
+		foreach (Thing thing in c.things)
 		{
-			if (current.thingType.isWorker == 1 && current.player == p && current.ignoreTargetSeekingUntilStop == 0)
+			if (thing.thingType.isWorker == 1 && thing.player == p && thing.ignoreTargetSeekingUntilStop == 0)
 			{
-				current.StopAllMovements();
-				current.ResetTargetThing();
-				current.MoveToRandomPointInCircle(destinationCircle);
-				current.ignoreTargetSeekingUntilStop = 1;
+				thing.StopAllMovements();
+				thing.ResetTargetThing();
+				thing.MoveToRandomPointInCircle(destinationCircle);
+				thing.ignoreTargetSeekingUntilStop = 1;
 			}
 		}
 	}
 
 	private void RetreatReasonableThingsToSafeCircle(Player p, Circle c)
 	{
-		foreach (Thing current in c.things)
+		foreach (Thing thing in c.things)
 		{
-			if (current.player == p && current.ignoreTargetSeekingUntilStop == 0 && this.ThingIsReasonableToRetreat(current) > 0)
+			if (thing.player == p && thing.ignoreTargetSeekingUntilStop == 0 && this.ThingIsReasonableToRetreat(thing) > 0)
 			{
-				current.StopAllMovements();
-				current.ResetTargetThing();
-				current.MoveToRandomPointInCircle(this.mainSafeCircles[p.id]);
-				current.ignoreTargetSeekingUntilStop = 1;
+				thing.StopAllMovements();
+				thing.ResetTargetThing();
+				thing.MoveToRandomPointInCircle(this.mainSafeCircles[p.id]);
+				thing.ignoreTargetSeekingUntilStop = 1;
 			}
 		}
 	}
 
 	private void RetreatReasonableThingToClosestOurCircle(Player p, Circle c)
 	{
-		foreach (Thing current in c.things)
+		foreach (Thing thing in c.things)
 		{
-			if (current.player == p && current.ignoreTargetSeekingUntilStop == 0 && this.ThingIsReasonableToRetreat(current) > 0)
+			if (thing.player == p && thing.ignoreTargetSeekingUntilStop == 0 && this.ThingIsReasonableToRetreat(thing) > 0)
 			{
-				current.StopAllMovements();
-				current.ResetTargetThing();
-				Circle circle = this.general.ClosestCircleToPointFromCircleList(current.currentPos.x, current.currentPos.y, c.connectedCircles, p);
+				thing.StopAllMovements();
+				thing.ResetTargetThing();
+				Circle circle = this.general.ClosestCircleToPointFromCircleList(thing.currentPos.x, thing.currentPos.y, c.connectedCircles, p);
 				if (circle != null)
 				{
-					current.MoveToRandomPointInCircle(circle);
-					current.ignoreTargetSeekingUntilStop = 1;
+					thing.MoveToRandomPointInCircle(circle);
+					thing.ignoreTargetSeekingUntilStop = 1;
 				}
 			}
 		}
@@ -704,7 +703,7 @@ public class AI : MonoBehaviour
 		{
 			return 1;
 		}
-		if (tthing.hp < (double)tthing.hpMax * 0.5 || (tthing.hp < 50f && tthing.hpMax > 70f))
+		if (tthing.hp < tthing.hpMax * 0.5 || (tthing.hp < 50f && tthing.hpMax > 70f))
 		{
 			if (tthing.thingType.level > 0)
 			{
@@ -714,7 +713,7 @@ public class AI : MonoBehaviour
 			{
 				return 1;
 			}
-			if (tthing.hp < (double)tthing.hpMax * 0.25 || (tthing.hp < 15f && tthing.hpMax > 25f))
+			if (tthing.hp < tthing.hpMax * 0.25 || (tthing.hp < 15f && tthing.hpMax > 25f))
 			{
 				return 1;
 			}
@@ -724,15 +723,15 @@ public class AI : MonoBehaviour
 
 	private float ThingListAttackCaseStrength(Player p, List<Thing> tthings)
 	{
-		float num = 0f;
-		foreach (Thing current in tthings)
+		float strength = 0f;
+		foreach (Thing thing in tthings)
 		{
-			if (current != null && current.player == p && this.UsableForAttacking(current) > 0)
+			if (thing != null && thing.player == p && this.UsableForAttacking(thing) > 0)
 			{
-				num += current.thingType.aiValue;
+				strength += thing.thingType.aiValue;
 			}
 		}
-		return num;
+		return strength;
 	}
 
 	private int UsableForAttacking(Thing t)
@@ -758,7 +757,7 @@ public class AI : MonoBehaviour
 
 	private int CircleTerrainIsForFarming(Circle c)
 	{
-		if ((double)c.terrainType.speedFactor > 0.7)
+		if (c.terrainType.speedFactor > 0.7)
 		{
 			return 1;
 		}
