@@ -152,7 +152,7 @@ public class GenerateMap : MonoBehaviour {
 		if(general.activeAIPlayersNr <= 0)
 		{
 			//Structure boss
-			float boss_minDistFromPlayer = (general.circleSizeInNodes + 2 * general.halfConnectionLength) * 0.5f * (float)general.mapSize;
+			float boss_minDistFromPlayer = (general.circleSizeInNodes + 2 * general.halfConnectionLength) * 0.5f * general.mapSize;
 
 			if(general.mapSize <= 3)
 			{
@@ -181,8 +181,8 @@ public class GenerateMap : MonoBehaviour {
 				}
 			}
 
-			float distance = (general.circleSizeInNodes + 2 * general.halfConnectionLength) * 0.4f * (float)general.mapSize;
-			general.bossCircle.difficulty = Mathf.Min(general.bossDifficultyMultiplierMax, (float)general.mapSize * 2f) * GetDifficulty(general.bossCircle, distance);
+			float distance = (general.circleSizeInNodes + 2 * general.halfConnectionLength) * 0.4f * general.mapSize;
+			general.bossCircle.difficulty = Mathf.Min(general.bossDifficultyMultiplierMax, general.mapSize * 2f) * GetDifficulty(general.bossCircle, distance);
 		}
 		else
 		{
@@ -210,20 +210,20 @@ public class GenerateMap : MonoBehaviour {
 		if(general.dateManager.CurrentMonthCompare(12) > 0)
 		{
 			UnityEngine.Debug.LogWarning("Christmas");
-			Circle success = null;
+			Circle santaCircle = null;
 			if(general.players[(int)General.PlayerType.Active].startCircle.connectedCircles.Count > 0)
 			{
-				success = general.players[(int)General.PlayerType.Active].startCircle.connectedCircles[0];
+				santaCircle = general.players[(int)General.PlayerType.Active].startCircle.connectedCircles[0];
 			}
 			else
 			{
-				success = general.players[(int)General.PlayerType.Active].startCircle;
+				santaCircle = general.players[(int)General.PlayerType.Active].startCircle;
 			}
 
-			if(success != null)
+			if(santaCircle != null)
 			{
 				Debug.Log("Spawning santa");
-				CreateThing(success.currentPos.x, success.currentPos.y, manageContent.thingTypes[129], success, general.players[(int)General.PlayerType.Gaia],
+				CreateThing(santaCircle.currentPos.x, santaCircle.currentPos.y, manageContent.thingTypes[129], santaCircle, general.players[(int)General.PlayerType.Gaia],
 				            null, 0, 0);
 			}
 		}
@@ -363,9 +363,9 @@ public class GenerateMap : MonoBehaviour {
 		}
 		
 		
-		GameObject temp = Instantiate(prefThing, tpos, Quaternion.identity) as GameObject;
-		temp.transform.SetParent(thingsGroup.transform);
-		Thing thing = temp.GetComponent<Thing>();
+		GameObject thingObject = Instantiate(prefThing, tpos, Quaternion.identity) as GameObject;
+		thingObject.transform.SetParent(thingsGroup.transform);
+		Thing thing = thingObject.GetComponent<Thing>();
 		
 		if(general.saving.loadingIsInProgress == 0) tplayer.thingsOfTypeCreatedEver[tthingType.id]++;
 
@@ -393,9 +393,9 @@ public class GenerateMap : MonoBehaviour {
 		Vector3 tpos = new Vector3(general.ToGrid(xx), general.ToGrid(yy), 0);
 		
 		
-		GameObject temp = Instantiate(prefCircle, tpos, Quaternion.identity) as GameObject;
-		temp.transform.SetParent(thingsGroup.transform);
-		Circle circle = temp.GetComponent<Circle>();
+		GameObject circleObject = Instantiate(prefCircle, tpos, Quaternion.identity) as GameObject;
+		circleObject.transform.SetParent(thingsGroup.transform);
+		Circle circle = circleObject.GetComponent<Circle>();
 		
 		general.circles.Add(circle);	
 		
@@ -414,13 +414,13 @@ public class GenerateMap : MonoBehaviour {
 		Vector3 tpos = new Vector3(xx, yy, 0);
 		
 		
-		GameObject temp = Instantiate(prefSplashEffect, tpos, Quaternion.identity) as GameObject;
-		temp.transform.SetParent(thingsGroup.transform);
-		SplashEffect thing = temp.GetComponent<SplashEffect>();
+		GameObject splashEffectObject = Instantiate(prefSplashEffect, tpos, Quaternion.identity) as GameObject;
+		splashEffectObject.transform.SetParent(thingsGroup.transform);
+		SplashEffect splashEffect = splashEffectObject.GetComponent<SplashEffect>();
 		
-		thing.Init(tthingType);
+		splashEffect.Init(tthingType);
 		
-		return thing;
+		return splashEffect;
 	}
 
 	public Thing Buy(float xx, float yy, 
@@ -428,9 +428,9 @@ public class GenerateMap : MonoBehaviour {
 	{
 		if(general.HasResourcesToBuy(tplayer, tthingType) == 1)
 		{
-			Thing t2c = CreateThing(xx, yy, tthingType, tcircle, tplayer, wallPoint, 0, 1);
+			Thing thing = CreateThing(xx, yy, tthingType, tcircle, tplayer, wallPoint, 0, 1);
 			general.RemoveResourcesForBuying(tplayer, tthingType);
-			return t2c;
+			return thing;
 		}
 		return null;
 	}
@@ -440,9 +440,9 @@ public class GenerateMap : MonoBehaviour {
 		Vector3 tpos = new Vector3(xx, yy, 0);
 		
 		
-		GameObject temp = Instantiate(prefDead, tpos, Quaternion.identity) as GameObject;
-		temp.transform.SetParent(thingsGroup.transform);
-		DeadThing deadThing = temp.GetComponent<DeadThing>();
+		GameObject deadThingObject = Instantiate(prefDead, tpos, Quaternion.identity) as GameObject;
+		deadThingObject.transform.SetParent(thingsGroup.transform);
+		DeadThing deadThing = deadThingObject.GetComponent<DeadThing>();
 
 		deadThing.Init(tcircle, tthingType, killingThing);
 		
@@ -480,9 +480,9 @@ public class GenerateMap : MonoBehaviour {
 		if(pref != null)
 		{
 		
-			GameObject temp = Instantiate(pref, tpos, Quaternion.identity) as GameObject;
-			temp.transform.SetParent(thingsGroup.transform);
-			ParticlesInWorld pInWorld = temp.GetComponent<ParticlesInWorld>();
+			GameObject particlesObject = Instantiate(pref, tpos, Quaternion.identity) as GameObject;
+			particlesObject.transform.SetParent(thingsGroup.transform);
+			ParticlesInWorld pInWorld = particlesObject.GetComponent<ParticlesInWorld>();
 			
 			return pInWorld;
 			
@@ -499,9 +499,9 @@ public class GenerateMap : MonoBehaviour {
 	public Orb CreateOrb(Thing targetThing, int ttype, Vector3 pos)
 	{
 		
-		GameObject temp = Instantiate(prefOrb, pos, Quaternion.identity) as GameObject;
-		temp.transform.SetParent(thingsGroup.transform);
-		Orb orb = temp.GetComponent<Orb>();
+		GameObject orbObject = Instantiate(prefOrb, pos, Quaternion.identity) as GameObject;
+		orbObject.transform.SetParent(thingsGroup.transform);
+		Orb orb = orbObject.GetComponent<Orb>();
 		
 		orb.Init(targetThing, ttype);
 		
@@ -511,9 +511,9 @@ public class GenerateMap : MonoBehaviour {
 	public Prop CreateProp(Circle targetCircle, int ttype, Vector3 pos)
 	{
 		
-		GameObject temp = Instantiate(prefProp, pos, Quaternion.identity) as GameObject;
-		temp.transform.SetParent(targetCircle.propsGroup.transform);
-		Prop prop = temp.GetComponent<Prop>();
+		GameObject propObject = Instantiate(prefProp, pos, Quaternion.identity) as GameObject;
+		propObject.transform.SetParent(targetCircle.propsGroup.transform);
+		Prop prop = propObject.GetComponent<Prop>();
 		
 		prop.Init(targetCircle, ttype);
 		
@@ -574,41 +574,41 @@ public class GenerateMap : MonoBehaviour {
 	
 	public void CreateInitialConnections()
 	{
-		List<Circle> tempCircles = new List<Circle>();
+		List<Circle> nearCircles = new List<Circle>();
 		foreach(Circle c1 in general.circles)
 		{
-			tempCircles.Clear();
+			nearCircles.Clear();
 			foreach(Circle c2 in general.circles)
 			{
 				if(c1 != c2)
 				{
 					if(Vector2.Distance(c1.currentPos, c2.currentPos) <= 1.2f * general.circleSizeInNodes)
 					{
-						tempCircles.Add(c2);
+						nearCircles.Add(c2);
 					}
 				}
-				if(tempCircles.Count >= 4)
+				if(nearCircles.Count >= 4)
 				{
 					break;
 				}
 			}
 			
-			int itemp = ConnectionsWithCircle(c1);
+			int connectionCount = ConnectionsWithCircle(c1);
 			
 			for(int i = 0; i < 4; i++)
 			{
-				if(tempCircles.Count > 0)
+				if(nearCircles.Count > 0)
 				{
-					if(itemp > 0 && UnityEngine.Random.Range(0, itemp) > 0.1f && general.IsAPlayersStartCircle(c1) == 0)
+					if(connectionCount > 0 && UnityEngine.Random.Range(0, connectionCount) > 0.1f && general.IsAPlayersStartCircle(c1) == 0)
 					{
 						break;
 					}
-					int index = Mathf.RoundToInt(Mathf.Floor(UnityEngine.Random.Range(0, tempCircles.Count - 0.01f)));
-					if(ValidForNewConnection(c1, tempCircles[index]) == 1)
+					int index = Mathf.RoundToInt(Mathf.Floor(UnityEngine.Random.Range(0, nearCircles.Count - 0.01f)));
+					if(ValidForNewConnection(c1, nearCircles[index]) == 1)
 					{
-						CreateConnection(c1, tempCircles[index], null, general.players[2]);
-						tempCircles.RemoveAt(index);
-						itemp++;
+						CreateConnection(c1, nearCircles[index], null, general.players[2]);
+						nearCircles.RemoveAt(index);
+						connectionCount++;
 					}
 				}
 				
