@@ -483,13 +483,13 @@ public class Thing : MonoBehaviour {
 
         if (movementList.Count > 0)
         {
-            Circle tcirc = general.CircleWithPoint(movementList[0].x, movementList[0].y, 0);
-            int newCircleArea = tcirc.AreaWithPoint(movementList[0].x, movementList[0].y, 1);
+            Circle nextCircle = general.CircleWithPoint(movementList[0].x, movementList[0].y, 0);
+            int newCircleArea = nextCircle.AreaWithPoint(movementList[0].x, movementList[0].y, 1);
             if (currentCircleArea != newCircleArea)
             {
                 if (currentCircleArea == 4 || newCircleArea == 4)
                 {
-                    if (circle == tcirc)
+                    if (circle == nextCircle)
                     {
                         if (thingType.canAttack > 0)
                         {
@@ -759,7 +759,7 @@ public class Thing : MonoBehaviour {
                     if (thingType.passiveIncomes[i] != 0)
                     {
 
-                        int thisGain = Mathf.RoundToInt((float)thingType.passiveIncomes[i] * profitFactor);
+                        int thisGain = Mathf.RoundToInt(thingType.passiveIncomes[i] * profitFactor);
                         player.GainResource(i, thisGain);
 
 
@@ -1164,18 +1164,18 @@ public class Thing : MonoBehaviour {
                             Debug.LogError("Mousemovement circle null!");
                         }
 
-                        Vector2 found = tcircle.FindUnReservedNode(targetPos);
+                        Vector2 node = tcircle.FindUnReservedNode(targetPos);
 
-                        if (found == Vector2.zero)
+                        if (node == Vector2.zero)
                         {
                             Debug.Log("FindUnReservedPos didnt find");
-                            found = tcircle.reservationsValidNodes[Mathf.FloorToInt(UnityEngine.Random.Range(0, tcircle.reservationsValidNodes.Count - 1))];
+                            node = tcircle.reservationsValidNodes[Mathf.FloorToInt(UnityEngine.Random.Range(0, tcircle.reservationsValidNodes.Count - 1))];
                         }
  
-                        int ffx = (Mathf.FloorToInt(found.x));
-                        int ffy = (Mathf.FloorToInt(found.y));
-                        tcircle.reservations[ffx, ffy] = general.levelDuration + 0.001f;
-                        Vector2 actualPoint = tcircle.lowerLeftCornerPos + 0.5f * found;
+                        int nodeX = (Mathf.FloorToInt(node.x));
+                        int nodeY = (Mathf.FloorToInt(node.y));
+                        tcircle.reservations[nodeX, nodeY] = general.levelDuration + 0.001f;
+                        Vector2 actualPoint = tcircle.lowerLeftCornerPos + 0.5f * node;
                         actualPoint += new Vector2(0.25f, 0.25f);
 
                         MoveToPoint(actualPoint.x, actualPoint.y); 
@@ -1389,20 +1389,20 @@ public class Thing : MonoBehaviour {
             {
                 if (thingType.loots[i] != 0 && UnityEngine.Random.Range(0f, thingType.lootChances[i]) < 1)
                 {
-                    int gainAm = thingType.loots[i];
-                    int myAm = Mathf.RoundToInt(gainAm / 2);
+                    int fraggerLoot = thingType.loots[i];
+                    int ownerLoot = Mathf.RoundToInt(fraggerLoot / 2);
 
-                    fraggingPlayer.resources[i] += gainAm;
-                    player.resources[i] += myAm;
+                    fraggingPlayer.resources[i] += fraggerLoot;
+                    player.resources[i] += ownerLoot;
 
                     if (fraggingPlayer == general.players[1])
                     {
-                        manageUI.CreateFlyingLabel(currentPos.x, currentPos.y, "+" + gainAm, manageContent.resourceTypes[i].color);
+                        manageUI.CreateFlyingLabel(currentPos.x, currentPos.y, "+" + fraggerLoot, manageContent.resourceTypes[i].color);
                     }
 
                     if (player == general.players[1])
                     {
-                        manageUI.CreateFlyingLabel(currentPos.x, currentPos.y, "+" + myAm, manageContent.resourceTypes[i].color);
+                        manageUI.CreateFlyingLabel(currentPos.x, currentPos.y, "+" + ownerLoot, manageContent.resourceTypes[i].color);
                     }
                 }    
             }
@@ -1639,9 +1639,9 @@ public class Thing : MonoBehaviour {
             }
             else if (ThingThatCollidesUsAtPosition(toFixV3.x, toFixV3.y, tminDist) != null)
             {
-                float xxa = UnityEngine.Random.Range(-locationFixingSpeed, locationFixingSpeed);
-                float yya = UnityEngine.Random.Range(-locationFixingSpeed, locationFixingSpeed);
-                toFixV3 += new Vector3(xxa, yya, 0);
+                float randomX = UnityEngine.Random.Range(-locationFixingSpeed, locationFixingSpeed);
+                float randomY = UnityEngine.Random.Range(-locationFixingSpeed, locationFixingSpeed);
+                toFixV3 += new Vector3(randomX, randomY, 0);
             }
             else
             {
@@ -1715,8 +1715,8 @@ public class Thing : MonoBehaviour {
     {
         if (ignoreTargetSeekingUntilStop <= 0 && circle.connectedCircles.Count > 0)
         {
-            List<Circle> curList = general.ListCircleShuffled(circle.connectedCircles);
-            foreach (Circle c in curList)
+            List<Circle> shuffledCircles = general.ListCircleShuffled(circle.connectedCircles);
+            foreach (Circle c in shuffledCircles)
             {
                 if (c != null && c.isVisible > 0)
                 {
@@ -1842,15 +1842,15 @@ public class Thing : MonoBehaviour {
     {   
         Vector2 targetPos = new Vector2(xx, yy);
         
-        List<Vector2> found = general.DoAstar(currentPos, new Vector2(xx, yy), player);
+        List<Vector2> path = general.DoAstar(currentPos, new Vector2(xx, yy), player);
 
-        if (found != null)
+        if (path != null)
         {
             UnSetCertainPos();
 
             movementList.Clear();
             
-            List<Vector2> tcopy = new List<Vector2>(found);
+            List<Vector2> tcopy = new List<Vector2>(path);
             
             for (int i = 0; i < tcopy.Count; i++)
             {          
@@ -2635,17 +2635,17 @@ public class Thing : MonoBehaviour {
             int toSpawnAmount = Mathf.Min(thingType.noTargetSpawnCount, thingType.noTargetSpawnCountMaxPerCircle - noTargetSpawnedThings.Count);
             for (int i = 0; i < toSpawnAmount; i++)
             {      
-                int moCheck;
+                int ignoreFreePlaceFinding;
                 if (toSpawnType.isMobile > 0 || thingType.isMobile > 0)
                 {
-                    moCheck = 1;
+                    ignoreFreePlaceFinding = 1;
                 }
                 else
                 {
-                    moCheck = 0;
+                    ignoreFreePlaceFinding = 0;
                 }
                 //Spawn on site
-                noTargetSpawnedThings.Add(generateMap.CreateThing(currentPos.x, currentPos.y, toSpawnType, circle, player, null, moCheck, 0));
+                noTargetSpawnedThings.Add(generateMap.CreateThing(currentPos.x, currentPos.y, toSpawnType, circle, player, null, ignoreFreePlaceFinding, 0));
 
                 if (thingType.id == 129 && UnityEngine.Random.value < 0.2f)
                 {
@@ -2729,8 +2729,7 @@ public class Thing : MonoBehaviour {
 
         // Shuffling makes ai attack random thing from lowest damage taking category
 
-        List<Thing> list1 = new List<Thing>(tcircle.things);
-        List<Thing> tthings = general.ListThingShuffled(list1);
+        List<Thing> tthings = general.ListThingShuffled(new List<Thing>(tcircle.things));
 
         for (int i = tthings.Count - 1; i >= 0; i--)
         {
@@ -2871,16 +2870,16 @@ public class Thing : MonoBehaviour {
     public Arrow CreateArrow(float offX, float offY, Thing shootingThing, Thing wasTransportingThing, int tdamage)
     {
         Vector3 tcurrentPosV3 = new Vector3(currentPos.x + offX, currentPos.y + offY, 0);
-        GameObject tthing = Instantiate(prefArrow, tcurrentPosV3, Quaternion.identity) as GameObject;
-        tthing.transform.SetParent(generateMap.thingsGroup.transform);
-        Arrow tthingArrow = tthing.GetComponent<Arrow>();
-        tthingArrow.Init(thingType, circle, player, targetThing, shootingThing, wasTransportingThing, tdamage);
+        GameObject arrowObject = Instantiate(prefArrow, tcurrentPosV3, Quaternion.identity) as GameObject;
+        arrowObject.transform.SetParent(generateMap.thingsGroup.transform);
+        Arrow arrow = arrowObject.GetComponent<Arrow>();
+        arrow.Init(thingType, circle, player, targetThing, shootingThing, wasTransportingThing, tdamage);
 
-        if (!general.arrows.Contains(tthingArrow))
+        if (!general.arrows.Contains(arrow))
         {
-            general.arrows.Add(tthingArrow);
+            general.arrows.Add(arrow);
         }
-        return tthingArrow;
+        return arrow;
     }
 
     public void UnLoadTransportingThing(int destroy)
@@ -3818,7 +3817,7 @@ public class Thing : MonoBehaviour {
 
     public void TriggerAltar(Thing destroyedThing, float multiplier )
     {
-        int multis;
+        int levelableThings;
 
         switch (thingType.altarType)
         {
@@ -3826,17 +3825,17 @@ public class Thing : MonoBehaviour {
             {
                 if (UnityEngine.Random.Range(0, 5) <=1)
                 {
-                    multis = 0;
+                    levelableThings = 0;
                     for (int i = 0; i < circle.things.Count; i++)
                     {
                         if (circle.things[i] != destroyedThing && circle.things[i].thingType.nextLevelThingType!=null)
                         {
-                            multis += 1;
+                            levelableThings += 1;
                         }
                     }
-                    multis = Mathf.Max(multis, 1);
+                    levelableThings = Mathf.Max(levelableThings, 1);
 
-                    int bonusXp = Mathf.RoundToInt(Mathf.Ceil(0.1f + 0.1f * multiplier * destroyedThing.hpMax / multis));
+                    int bonusXp = Mathf.RoundToInt(Mathf.Ceil(0.1f + 0.1f * multiplier * destroyedThing.hpMax / levelableThings));
                     for (int i = 0; i < circle.things.Count; i++)
                     {
                         if (circle.things[i] != destroyedThing && circle.things[i].thingType.nextLevelThingType != null)
@@ -4017,8 +4016,8 @@ public class Thing : MonoBehaviour {
             return;
         }
 
-        GameObject tCopy2 = Instantiate(prefSleepingZ, currentPos, Quaternion.identity) as GameObject;
-        tCopy2.transform.SetParent(generateMap.thingsGroup.transform);
+        GameObject sleepingZObject = Instantiate(prefSleepingZ, currentPos, Quaternion.identity) as GameObject;
+        sleepingZObject.transform.SetParent(generateMap.thingsGroup.transform);
     }
 
     public void ResetTraits()
