@@ -77,7 +77,7 @@ public class Circle : MonoBehaviour
 	public SpriteRenderer flagFlag;
 	public GameObject flagPoleObject;
 	public SpriteRenderer flagPole;
-	public GameObject flaghadowObject;
+	public GameObject flagShadowObject;
 	public SpriteRenderer flagBadge;
 	public float shortTimer;
 	public float shortTimerDuration;
@@ -138,7 +138,7 @@ public class Circle : MonoBehaviour
 		flagFlagObject = flagGroup.transform.FindChild ("FlagFlag").gameObject;
 		flagFlag = flagFlagObject.GetComponent<SpriteRenderer>();
 		flagPole = flagPoleObject.GetComponent<SpriteRenderer>();
-		flaghadowObject = flagGroup.transform.FindChild ("FlagShadow").gameObject;
+		flagShadowObject = flagGroup.transform.FindChild ("FlagShadow").gameObject;
 
 		SetCurrentPos (new Vector2(transform.position.x, transform.position.y));
 		lowerLeftCornerPos = new Vector2 (currentPos.x - 0.5f*general.circleSizeInNodes - general.halfConnectionLength, 
@@ -338,7 +338,7 @@ public class Circle : MonoBehaviour
 		}
 		if (terrainType.isWater == 1) {
 			flagPole.sprite = manageContent.flagPoleWater;
-			flaghadowObject.SetActive(false);
+			flagShadowObject.SetActive(false);
 		}
 		spriteRendererCircleEdge.color = terrainType.colorDarker;
 		spriteRendererCRightEdge.color = terrainType.colorDarker;
@@ -576,12 +576,12 @@ public class Circle : MonoBehaviour
 			if (UnityEngine.Random.Range(0f, terrainType.thingTypeRarityOnThisTerrain[a]) <= 1
 			    && difficultyRemaining >= terrainType.thingTypes[a].aiValue
 			    && richnessRemaining >= terrainType.thingTypes[a].richnessValue) {
-				int cjCount = Mathf.RoundToInt(UnityEngine.Random.Range(terrainType.thingTypeCountMin[a], terrainType.thingTypeCountMax[a]));
+				int thingCount = Mathf.RoundToInt(UnityEngine.Random.Range(terrainType.thingTypeCountMin[a], terrainType.thingTypeCountMax[a]));
 				if (this.thisCircle == general.bossCircle) {
-					cjCount = Mathf.RoundToInt(terrainType.thingTypeCountMax[a]);
+					thingCount = Mathf.RoundToInt(terrainType.thingTypeCountMax[a]);
 				}
 
-				for (int b = 0; b < cjCount; b++) {
+				for (int b = 0; b < thingCount; b++) {
 
 					if (difficultyRemaining >= terrainType.thingTypes[a].aiValue) {
 
@@ -905,9 +905,9 @@ public class Circle : MonoBehaviour
 				if (tthing.thingType.ownerIsCircleOwner == 1) {
 					tthing.player = owner;
 					tthing.RefreshOwnerSprite ();
-					foreach (Thing ttt in things) {
-						if (ttt.targetThing == tthing && ttt.player == tthing.player && ttt.thingType.canAttack > 0) {
-							ttt.ResetTargetThing();
+					foreach (Thing otherThing in things) {
+						if (otherThing.targetThing == tthing && otherThing.player == tthing.player && otherThing.thingType.canAttack > 0) {
+							otherThing.ResetTargetThing();
 						}
 					}
 				}
@@ -915,9 +915,9 @@ public class Circle : MonoBehaviour
 			
 			if (owner.isVisible == 1 && general.levelDuration >= 1f) {
 				manageSound.PlaySound (manageSound.circleGetSound);
-				foreach (Thing ttt in things) {
-					if (ttt.player == owner) {
-						ttt.ScreamPowerToName ();
+				foreach (Thing tthing in things) {
+					if (tthing.player == owner) {
+						tthing.ScreamPowerToName ();
 						break;
 					}
 				}
@@ -962,9 +962,9 @@ public class Circle : MonoBehaviour
 		
 		RefreshAIValue ();
 		if (this.owner == tthing.player && ownerCombinedAIValueWithoutCapturables <= 0f) {
-			foreach (Thing ttt in things) {
-				if (this.owner != ttt.player && ttt.thingType.aiValue > 0f) {
-					RefreshOwnerAndTheAIValue (ttt.player);
+			foreach (Thing otherThing in things) {
+				if (this.owner != otherThing.player && otherThing.thingType.aiValue > 0f) {
+					RefreshOwnerAndTheAIValue (otherThing.player);
 					return;
 				}
 			}
@@ -1006,13 +1006,13 @@ public class Circle : MonoBehaviour
 	public WallPoint WallPointClosestToPoint (float xx, float yy)
 	{
 		float closestDistance = 9.999999e+06f;
-		float tempDistance;
+		float distance;
 		Vector2 currentPoint = new Vector2 (xx, yy);
 		WallPoint closestWallPoint = null;
 		foreach (WallPoint wp in wallPoints) {
-			tempDistance = Vector2.Distance (new Vector2 (wp.currentPos.x, wp.currentPos.y), currentPoint);
-			if (tempDistance < closestDistance) {
-				closestDistance = tempDistance;
+			distance = Vector2.Distance (new Vector2 (wp.currentPos.x, wp.currentPos.y), currentPoint);
+			if (distance < closestDistance) {
+				closestDistance = distance;
 				closestWallPoint = wp;
 			}
 		}
@@ -1128,7 +1128,7 @@ public class Circle : MonoBehaviour
 					reservations [x, y] = 9999f;
 				} else {
 					reservations [x, y] = 0f;
-					reservationsValidNodes.Add (new Vector2 ((float)x, (float)y));
+					reservationsValidNodes.Add (new Vector2 (x, y));
 				}
 			}
 		}
@@ -1141,7 +1141,7 @@ public class Circle : MonoBehaviour
 		tx = Mathf.Clamp (tx, 0, reservationsGridSize - 1);
 		ty = Mathf.Clamp (ty, 0, reservationsGridSize - 1);
 		if (reservations [tx, ty] < general.levelDuration) {
-			return new Vector2 ((float)tx, (float)ty);
+			return new Vector2 (tx, ty);
 		}
 		
 		for (int dist = 1; dist < reservationsGridSize*0.7f; dist++) {
@@ -1150,7 +1150,7 @@ public class Circle : MonoBehaviour
 			if (yy >= 0 && yy < reservationsGridSize) {
 				for (xx = tx - dist; xx <= tx + dist; xx++) {
 					if (xx >= 0 && xx < reservationsGridSize && reservations [xx, yy] < general.levelDuration) {
-						return new Vector2 ((float)xx, (float)yy);
+						return new Vector2 (xx, yy);
 					}
 				}
 			}
@@ -1158,7 +1158,7 @@ public class Circle : MonoBehaviour
 			if (xx >= 0 && xx < reservationsGridSize) {
 				for (yy = ty - dist; yy <= ty + dist; yy++) {
 					if (yy >= 0 && yy < reservationsGridSize && reservations [xx, yy] < general.levelDuration) {
-						return new Vector2 ((float)xx, (float)yy);
+						return new Vector2 (xx, yy);
 					}
 				}
 			}
@@ -1166,7 +1166,7 @@ public class Circle : MonoBehaviour
 			if (yy >= 0 && yy < reservationsGridSize) {
 				for (xx = tx - dist; xx <= tx + dist; xx++) {
 					if (xx >= 0 && xx < reservationsGridSize && reservations [xx, yy] < general.levelDuration) {
-						return new Vector2 ((float)xx, (float)yy);
+						return new Vector2 (xx, yy);
 					}
 				}
 			}
@@ -1174,7 +1174,7 @@ public class Circle : MonoBehaviour
 			if (xx >= 0 && xx < reservationsGridSize) {
 				for (yy = ty - dist; yy <= ty + dist; yy++) {
 					if (yy >= 0 && yy < reservationsGridSize && reservations [xx, yy] < general.levelDuration) {
-						return new Vector2 ((float)xx, (float)yy);
+						return new Vector2 (xx, yy);
 					}
 				}
 			}
