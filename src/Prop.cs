@@ -18,7 +18,6 @@ public class Prop : MonoBehaviour {
 	}
 
 	public void Init(Circle tcircle, int ttype){
-		int asdasd = ttype;//to remove unused warning atm
 		spriteRenderer.sprite = manageContent.stoneSprites [Mathf.FloorToInt (Random.Range (0, manageContent.stoneSprites.Count-0.001f))];
 
 

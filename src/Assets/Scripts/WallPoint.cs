@@ -9,13 +9,13 @@ public class WallPoint {
 	public Circle circle;
 	public Thing thing;
 
-	public WallPoint (Circle tcircle, int ca) {
+	public WallPoint (Circle tcircle, int tcircleAreaToSplit) {
 		float attackPointOffset = 0.3f;
 		float edgeInset = 0.05f;
 		general = GameObject.Find ("Manager").GetComponent<General> ();
 		float distanceFromCenter = general.circleSizeInNodes / 2 - edgeInset;
 		circle = tcircle;
-		circleAreaToSplit = ca;
+		circleAreaToSplit = tcircleAreaToSplit;
 		thing = null;
 
 		switch (circleAreaToSplit) {
