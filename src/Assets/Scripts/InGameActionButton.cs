@@ -207,7 +207,7 @@ public class InGameActionButton : MonoBehaviour {
                     thing = owningThing.circle.things [i];
                     for (j = thing.extraLives; j > 0; j--) {
                         dos = 1;
-                        thing.LooseExtraLife ();
+                        thing.LoseExtraLife ();
                         thing.generateMap.CreateThing (thing.currentPos.x, thing.currentPos.y, thing.manageContent.thingTypes [67], thing.circle, thing.player, null, 0, 0);
                     }
                 }

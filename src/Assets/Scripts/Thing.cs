@@ -1361,7 +1361,7 @@ public class Thing : MonoBehaviour {
 
         if (extraLives > 0 && ignoreExtraLives <= 0)
         {
-            LooseExtraLife();
+            LoseExtraLife();
             hp = hpMax;
             if (circle.isVisible == 1)
             {
@@ -3881,7 +3881,7 @@ public class Thing : MonoBehaviour {
         }     
     }
 
-    public void LooseExtraLife()
+    public void LoseExtraLife()
     {
         extraLives--;
         for (int i = 0; i < orbs.Count; i++)
