@@ -1073,7 +1073,6 @@ public class Thing : MonoBehaviour {
         currentCircleArea = circle.AreaWithPoint(currentPos.x, currentPos.y, 1);
     }
     
-    //LogicComplete
     int ThingCanTargetOtherThing(Thing myThing, Thing otherThing)
     {
         if (otherThing == null)
@@ -1138,7 +1137,6 @@ public class Thing : MonoBehaviour {
                 if (transportedBy == null && manageUI.ClickedOnUI() == 0 && selectedStatus == 1)
                 {
                     List<Thing> everythingUnderMouse = manageUI.GetThingsUnderMouse();
-                    //LogicComplete
 
                     int targetThingUnderMouse = 0;
                     foreach (Thing tthing in everythingUnderMouse)
@@ -1451,7 +1449,6 @@ public class Thing : MonoBehaviour {
         DestroyDetailed(fraggingPlayer, null, 0, ignoreExtraLives);
     }
 
-    //LogicComplete
     public int ThingsCollideAtOffSet(Thing thing1, Thing thing2, float offX, float offY)
     {
         if (thing1.circle != thing2.circle)
@@ -1496,7 +1493,6 @@ public class Thing : MonoBehaviour {
         return 1;
     }
     
-    //LogicComplete
     public Thing ThingThatCollidesUsAtOffset(float offX, float offY)
     {
         foreach (Thing thing2 in circle.things)
@@ -1524,7 +1520,6 @@ public class Thing : MonoBehaviour {
         return null;
     }
 
-    //LogicComplete
     public int CanMoveToPoint(float xx, float yy, float padding)
     {
         if (thingType.isMobile == 0)
@@ -1556,7 +1551,6 @@ public class Thing : MonoBehaviour {
         return 1;
     }
 
-    //LogicComplete
     public int CanMoveToCircle(Circle tcircle)
     {
         if (tcircle.terrainType.isGround == 1 && thingType.canWalkOnGround == 1)
@@ -1592,7 +1586,6 @@ public class Thing : MonoBehaviour {
         moveAgainToTargetTimer = 0;
     }
 
-    //LogicComplete
     public int JumpToFreeLocation( float initialMinDist, float minDistReduction)
     {
         Vector3 toPutV3 = currentPosV3;
@@ -1663,7 +1656,6 @@ public class Thing : MonoBehaviour {
         return 0;
     }
 
-    //LogicComplete
     public void MoveToRandomNearbyPoint()
     {
 
@@ -1695,7 +1687,6 @@ public class Thing : MonoBehaviour {
             }
         }
     }
-    //LogicComplete
     public void MoveToRandomPointInCircle(Circle c)
     {
         float edgeMod = general.circleSizeInNodes / 4f;
@@ -1728,7 +1719,6 @@ public class Thing : MonoBehaviour {
         }
     }
     
-    //LogicComplete
     public void RefreshCircle(Circle specificCircle)
     {
         if (circle.PointIsInCircle(currentPos.x, currentPos.y, 0) == 0 || (specificCircle != null && specificCircle != circle))
@@ -1796,7 +1786,6 @@ public class Thing : MonoBehaviour {
             
         }
     }
-    //LogicComplete
     public void MoveToThing(Thing tthing)
     {
         // Some uncertainity on positions to not all end up at same spot
@@ -1837,7 +1826,6 @@ public class Thing : MonoBehaviour {
         }
     }
 
-    //LogicComplete
     public void MoveToPoint(float xx, float yy)
     {   
         Vector2 targetPos = new Vector2(xx, yy);
@@ -1861,14 +1849,12 @@ public class Thing : MonoBehaviour {
         }
     }
 
-    //LogicComplete
     public void ResetTargetThing()
     {
         targetThing = null;
         seekTargetsInConnectedCircle = null;
     }
 
-    //LogicComplete
     void SeekHarvest()
     {
         // Harvest only if there is a player dropoff building in this circle
@@ -1907,7 +1893,6 @@ public class Thing : MonoBehaviour {
         }                
     }
   
-    //LogicComplete
     void SeekDropOff()
     {
         Thing bestDropOff = null;
@@ -1939,7 +1924,6 @@ public class Thing : MonoBehaviour {
         targetThing = bestDropOff;
     }
 
-    //LogicComplete
     void SeekWorkTarget()
     {
         if (targetThing != null)
@@ -1968,7 +1952,7 @@ public class Thing : MonoBehaviour {
         
     }
 
-    //LogicComplete: healed thing seek own thing
+    //healed thing seek own thing
     void SeekHealTarget()
     {
         if (targetThing != null)
@@ -2019,7 +2003,6 @@ public class Thing : MonoBehaviour {
         }
     }
 
-    //LogicComplete 
     void SeekNecromancyTarget()
     {
         if (thingType.isNecromancer == 0)
@@ -2048,7 +2031,6 @@ public class Thing : MonoBehaviour {
 
         if (targetThing != null)
         {
-            //LogicComplete
             if (targetThing.circle == circle || targetThing.thingType.isWall == 1)
             {
                 if (Vector2.Distance(targetThing.currentPos, currentPos) > thingType.range)
@@ -2063,7 +2045,6 @@ public class Thing : MonoBehaviour {
         }
     }
 
-    //LogicComplete
     void SeekStealTarget()
     {
         if (targetThing != null)
@@ -2086,7 +2067,6 @@ public class Thing : MonoBehaviour {
             return;
         }
 
-        //LogicComplete
         if (player == general.players[1])
         {
             return;
@@ -2107,7 +2087,6 @@ public class Thing : MonoBehaviour {
         }
     }
 
-    //LogicComplete
     void IdleGetOutOfConnection()
     {
         if (thingType.isMobile <= 0)
@@ -2134,7 +2113,6 @@ public class Thing : MonoBehaviour {
         }
     }
 
-    // LogicComplete
     void WorkAtTarget()
     {    
         if (targetThing == null)
@@ -2304,7 +2282,6 @@ public class Thing : MonoBehaviour {
 
             if (player != general.players[1])
             {
-                //LogicComplete
                 foreach (Circle ccircle in circle.connectedCircles)
                 {
                     if (ccircle.owner == player)
@@ -2612,7 +2589,6 @@ public class Thing : MonoBehaviour {
         }
     }
 
-    //LogicComplete
     void WorkWithoutTarget()
     {
         if (thingType.noTargetSpawnThingTypes.Count > 0)
@@ -2686,7 +2662,6 @@ public class Thing : MonoBehaviour {
         }
     }
 
-    // LogicComplete
     void NecromancyAtTarget()
     {
         if (targetThing == null)
@@ -2722,7 +2697,6 @@ public class Thing : MonoBehaviour {
         }
     }
 
-    //LogicComplete
     Thing SeekFightTargetInCircle(Circle tcircle)
     {
         Thing tthing = null;
@@ -2812,7 +2786,6 @@ public class Thing : MonoBehaviour {
         return tthing;
     }
 
-    //LogicComplete
     void SeekFightTarget()
     {
         if (targetThing != null)
@@ -2895,7 +2868,6 @@ public class Thing : MonoBehaviour {
         }
     }
 
-    //LogicComplete
     public int CanBeFoughtByPlayer(Player tplayer)
     {
         if (tplayer == player)
@@ -2910,7 +2882,6 @@ public class Thing : MonoBehaviour {
         return 0;
     }
 
-    //LogicComplete
     public void TakeDamage(float toriginalAmount, Thing dealingThing, int ignoreVisualAndXpGain, int dontTargetDealingThing, Vector2 knockingPos, float knockBackDistance, int dontGetXp, float tarmorMultiplier)
     {
         float amount = (1 - (tarmorMultiplier * (1 - damageTakeFactor))) * toriginalAmount;
@@ -3510,7 +3481,6 @@ public class Thing : MonoBehaviour {
         }
     }
 
-    //LogicComplete
     void RefreshShadowAndSpriteFromTerrainType()
     {
         shadow.SetActive(false);
