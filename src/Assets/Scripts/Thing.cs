@@ -1363,7 +1363,7 @@ public class Thing : MonoBehaviour {
             hp = hpMax;
             if (circle.isVisible == 1)
             {
-                generateMap.CreateParticlesInWorld(currentPos, 4); // extralife particles
+                generateMap.CreateParticlesInWorld(currentPos, (int)General.Particles.Resurrect); // extralife particles
             }
             return;
         }
@@ -2155,7 +2155,7 @@ public class Thing : MonoBehaviour {
                 {
                     if (circle.isVisible == 1)
                     {
-                        generateMap.CreateParticlesInWorld(targetThing.currentPos, 1);
+                        generateMap.CreateParticlesInWorld(targetThing.currentPos, (int)General.Particles.Dust);
                     }
                     targetThing.DestroyDetailed(player, null, 0, 0);
                 }
@@ -3218,7 +3218,7 @@ public class Thing : MonoBehaviour {
             {
                 if (general.levelDuration >= 2 && circle.isVisible == 1)
                 {
-                    generateMap.CreateParticlesInWorld(currentPos, 0); // levelup particles
+                    generateMap.CreateParticlesInWorld(currentPos, (int)General.Particles.Sparkles); // levelup particles
                     if (player == general.players[1] && thingType.makesLevelUpSound > 0)
                     {
                         manageSound.PlaySoundInWorld(manageSound.levelUpSound, currentPos);
