@@ -811,7 +811,7 @@ public class Thing : MonoBehaviour {
         }    
     }
 
-    void selectWorkersInMyCircle()
+    void SelectWorkersInMyCircle()
     {
         foreach (Thing tthing in circle.things)
         {
@@ -825,7 +825,7 @@ public class Thing : MonoBehaviour {
         }
     }
 
-    void selectMeleeInMyCircle()
+    void SelectMeleeInMyCircle()
     {
         foreach (Thing tthing in circle.things)
         {
@@ -839,7 +839,7 @@ public class Thing : MonoBehaviour {
         }
     }
 
-    void selectRangedInMyCircle()
+    void SelectRangedInMyCircle()
     {
         foreach (Thing tthing in circle.things)
         {
@@ -853,7 +853,7 @@ public class Thing : MonoBehaviour {
         }
     }
 
-    void selectHealerInMyCircle()
+    void SelectHealerInMyCircle()
     {
         foreach (Thing tthing in circle.things)
         {
@@ -867,7 +867,7 @@ public class Thing : MonoBehaviour {
         }
     }
 
-    void selectSameThingTypeInMyCircle()
+    void SelectSameThingTypeInMyCircle()
     {
         foreach (Thing tthing in circle.things)
         {
@@ -904,25 +904,25 @@ public class Thing : MonoBehaviour {
                 {
                     if (thingType.isWorker == 1)
                     {
-                        selectWorkersInMyCircle();
+                        SelectWorkersInMyCircle();
                     }
 
                     if (thingType.range <= general.meleeRange && thingType.isWorker == 0 && thingType.healAmount == 0 && thingType.isTransporter == 0)
                     {
-                        selectMeleeInMyCircle();
+                        SelectMeleeInMyCircle();
                     }
 
                     if (thingType.range > general.meleeRange && thingType.isThingLauncher <= 0)
                     {
-                        selectRangedInMyCircle();
+                        SelectRangedInMyCircle();
                     }
 
                     if (thingType.healAmount > 0)
                     {
-                        selectHealerInMyCircle();
+                        SelectHealerInMyCircle();
                     } 
 
-                    selectSameThingTypeInMyCircle();
+                    SelectSameThingTypeInMyCircle();
 
                 }
                 else
@@ -2072,8 +2072,8 @@ public class Thing : MonoBehaviour {
             return;
         }
 
-        List <Thing> opTrans = general.ListThingShuffled(circle.things);
-        foreach (Thing tthing in opTrans)
+        List <Thing> shuffledThings = general.ListThingShuffled(circle.things);
+        foreach (Thing tthing in shuffledThings)
         {
             if (tthing.player != player)
             {
@@ -3896,9 +3896,9 @@ public class Thing : MonoBehaviour {
 
     // Use and UnSet this at additional upstream functions, which are line movetopoint.
     // The downstream ones, e.g. after pathing is done, dont need to set or unset
-    void SetCertainPos(Vector2 v2)
+    void SetCertainPos(Vector2 tcertainPos)
     {
-        certainPos = v2;
+        certainPos = tcertainPos;
         certainPosIsSet = 1;
     }
 
@@ -4016,12 +4016,12 @@ public class Thing : MonoBehaviour {
         {
             float ratioXp = xp / xpMax;
             xpMax = Mathf.Ceil(traitXpMaxFactor * thingType.xpToNextLevel);
-            float XpDifference = Mathf.Max(0, (ratioXp * xpMax) - xp);
-            if (XpDifference < 1)
+            float xpDifference = Mathf.Max(0, (ratioXp * xpMax) - xp);
+            if (xpDifference < 1)
             {
-                XpDifference = 0;
+                xpDifference = 0;
             }
-            GainXp(XpDifference);
+            GainXp(xpDifference);
         }
 
         CalcDamage();
@@ -4042,9 +4042,9 @@ public class Thing : MonoBehaviour {
         }
         
         List<int> indexes = new List<int>();
-        int TotalTraits = 9;
+        int totalTraits = 9;
         int numberOfTraits = 1;
-        for (int i = 0; i < TotalTraits; i++)
+        for (int i = 0; i < totalTraits; i++)
         {
             indexes.Add(i + 1);
         }
