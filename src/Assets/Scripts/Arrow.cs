@@ -92,8 +92,8 @@ public class Arrow : MonoBehaviour {
 		if (thingType.attackIsLazer == 1) {
 			hspeed = 0;
 			vspeed = 0;
-			float rand = 1.0f;
-			SetCurrentPos(targetThing.currentPos + new Vector2(Random.Range(-rand, rand), Random.Range(-rand, rand))); 
+			float spread = 1.0f;
+			SetCurrentPos(targetThing.currentPos + new Vector2(Random.Range(-spread, spread), Random.Range(-spread, spread))); 
 		}
 		Vector3 dir = new Vector3(targetX, targetY, currentPosV3.z) - currentPosV3;
 		float angle = Mathf.Atan2(dir.y, dir.x) * Mathf.Rad2Deg;

@@ -1085,9 +1085,9 @@ public class Circle : MonoBehaviour
 	
 	public Circle ConnectedHostileEverDiscoveredCircleRandom ()
 	{
-		List<Circle> tgroup = new List<Circle> (connectedCircles);
-		tgroup = general.ListCircleShuffled (tgroup);
-		foreach (Circle tcircle in tgroup) {
+		List<Circle> shuffledCircles = new List<Circle> (connectedCircles);
+		shuffledCircles = general.ListCircleShuffled (shuffledCircles);
+		foreach (Circle tcircle in shuffledCircles) {
 			if (tcircle.hasEverBeenDiscovered == 1 && tcircle.owner != owner) {
 				return tcircle;
 			}
@@ -1107,9 +1107,9 @@ public class Circle : MonoBehaviour
 	
 	public Circle ConnectedFriendlyEverDiscoveredCircleRandom ()
 	{
-		List<Circle> tgroup = new List<Circle> (connectedCircles);
-		tgroup = general.ListCircleShuffled (tgroup);
-		foreach (Circle tcircle in tgroup) {
+		List<Circle> shuffledCircles = new List<Circle> (connectedCircles);
+		shuffledCircles = general.ListCircleShuffled (shuffledCircles);
+		foreach (Circle tcircle in shuffledCircles) {
 			if (tcircle.hasEverBeenDiscovered == 1 && tcircle.owner == owner) {
 				return tcircle;
 			}

@@ -315,15 +315,15 @@ public class GenerateMap : MonoBehaviour {
 
 	public void RemoveAllGameObjects()
 	{
-		List<GameObject> toRemove = new List<GameObject>(GameObject.FindGameObjectsWithTag("Arrow"));
-		for(int n = 0; n < toRemove.Count; n++)
+		List<GameObject> arrowsToRemove = new List<GameObject>(GameObject.FindGameObjectsWithTag("Arrow"));
+		for(int n = 0; n < arrowsToRemove.Count; n++)
 		{
-			Destroy(toRemove[n].gameObject);
+			Destroy(arrowsToRemove[n].gameObject);
 		}
-		List<GameObject> toRemove3 = new List<GameObject>(GameObject.FindGameObjectsWithTag("DeadThing"));
-		for(int n = 0; n < toRemove3.Count; n++)
+		List<GameObject> deadThingsToRemove = new List<GameObject>(GameObject.FindGameObjectsWithTag("DeadThing"));
+		for(int n = 0; n < deadThingsToRemove.Count; n++)
 		{
-			Destroy(toRemove3[n].gameObject);
+			Destroy(deadThingsToRemove[n].gameObject);
 		}
 		
 		for(int i = 0; i < general.allThings.Count; i++)
@@ -338,10 +338,10 @@ public class GenerateMap : MonoBehaviour {
 		}
 		general.circles.Clear();
 		
-		List<ThingButton> toRemove2 = new List<ThingButton>(manageUI.thingButtonsGroup.GetComponentsInChildren<ThingButton>());
-		for(int n = 0; n < toRemove2.Count; n++)
+		List<ThingButton> thingButtonsToRemove = new List<ThingButton>(manageUI.thingButtonsGroup.GetComponentsInChildren<ThingButton>());
+		for(int n = 0; n < thingButtonsToRemove.Count; n++)
 		{
-			Destroy(toRemove2[n].gameObject);
+			Destroy(thingButtonsToRemove[n].gameObject);
 		}
 		
 		general.connections.Clear();
