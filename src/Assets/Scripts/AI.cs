@@ -357,7 +357,7 @@ public class AI : MonoBehaviour
 				}
 			}
 		}
-		if (sentThings > 0 && goToCircle.owner == this.general.players[1] && this.general.manageUI.cameraMoves.DistanceFromV2Point(goToCircle.currentPos) > 7f && this.general.manageUI.EventBadgeOfTypeForPointExists(0, goToCircle.currentPos) <= 0)
+		if (sentThings > 0 && goToCircle.owner == this.general.players[(int)General.PlayerType.Active] && this.general.manageUI.cameraMoves.DistanceFromV2Point(goToCircle.currentPos) > 7f && this.general.manageUI.EventBadgeOfTypeForPointExists(0, goToCircle.currentPos) <= 0)
 		{
 			this.general.manageUI.CreateEventBadge(0, goToCircle.currentPos);
 		}

@@ -315,7 +315,7 @@ public class Arrow : MonoBehaviour {
 				}
 			}
 			wasTransportingThing.JumpToPoint(v2Pos);
-			if(wasTransportingThing.player == general.players[1] || wasTransportingThing.circle.isVisible == 1) {
+			if(wasTransportingThing.player == general.players[(int)General.PlayerType.Active] || wasTransportingThing.circle.isVisible == 1) {
 				wasTransportingThing.ShowVisual();
 			}
 		}

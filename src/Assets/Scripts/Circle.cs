@@ -187,7 +187,7 @@ public class Circle : MonoBehaviour
 		terrainType = tterrainType;
 		richness = trichness;
 		difficulty = tdifficulty;
-		RefreshOwnerAndTheAIValue (general.players [0]);
+		RefreshOwnerAndTheAIValue (general.players [(int)General.PlayerType.Gaia]);
 		
 		RefreshWithTerrainType ();
 		UnDiscover ();
@@ -248,7 +248,7 @@ public class Circle : MonoBehaviour
 						thingsToSpawnCooldowns[a] -= shortTimerDuration;
 						if  (thingsToSpawnCooldowns[a] <= 0f) {
 							thingsToSpawnCooldowns[a] = manageContent.thingTypes[a].reSpawnDelay;
-							generateMap.CreateThing (currentPos.x, currentPos.y, manageContent.thingTypes[a], thisCircle, general.players[0], null, 0, 0);
+							generateMap.CreateThing (currentPos.x, currentPos.y, manageContent.thingTypes[a], thisCircle, general.players[(int)General.PlayerType.Gaia], null, 0, 0);
 						}
 					}
 				}
@@ -417,11 +417,11 @@ public class Circle : MonoBehaviour
 			}
 			CreateCircleNaturalContent ();
 			if (UnityEngine.Random.value < 0.33f &&
-			    Vector2.Distance (currentPos, general.players [1].startCircle.currentPos) >= general.players [3].minSpawnDistanceFromStart &&
+			    Vector2.Distance (currentPos, general.players [(int)General.PlayerType.Active].startCircle.currentPos) >= general.players [3].minSpawnDistanceFromStart &&
 			    this.thisCircle != general.bossCircle) {
 				CreateCircleAIContent (3);
 			} else if (UnityEngine.Random.value < 0.5f &&
-				Vector2.Distance (currentPos, general.players [1].startCircle.currentPos) >= general.players [4].minSpawnDistanceFromStart &&
+				Vector2.Distance (currentPos, general.players [(int)General.PlayerType.Active].startCircle.currentPos) >= general.players [4].minSpawnDistanceFromStart &&
 				this.thisCircle != general.bossCircle) {
 				CreateCircleAIContent (4);
 			} else {
@@ -585,7 +585,7 @@ public class Circle : MonoBehaviour
 
 					if (difficultyRemaining >= terrainType.thingTypes[a].aiValue) {
 
-						generateMap.CreateThing (currentPos.x, currentPos.y, terrainType.thingTypes[a], thisCircle, general.players[0], null, 0, 0);
+						generateMap.CreateThing (currentPos.x, currentPos.y, terrainType.thingTypes[a], thisCircle, general.players[(int)General.PlayerType.Gaia], null, 0, 0);
 						difficultyRemaining -= terrainType.thingTypes[a].aiValue;
 						richnessRemaining -= terrainType.thingTypes[a].richnessValue;
 						if (difficultyRemaining <= 0f) {
@@ -599,8 +599,8 @@ public class Circle : MonoBehaviour
 			}
 		}
 
-		ShareXpToCircleContent (general.players [0], difficultyRemaining * 0.9f);
-		ShareExtraLivesToCircleContent (general.players [0], (difficultyRemaining * 0.1f));
+		ShareXpToCircleContent (general.players [(int)General.PlayerType.Gaia], difficultyRemaining * 0.9f);
+		ShareExtraLivesToCircleContent (general.players [(int)General.PlayerType.Gaia], (difficultyRemaining * 0.1f));
 
 		foreach (Thing newThing in things) {
 			maxThingsToSpawn[newThing.thingType.id] = maxThingsToSpawn[newThing.thingType.id] + 1;
@@ -979,7 +979,7 @@ public class Circle : MonoBehaviour
 		hasBeenOwnedByPlayers [receivingPlayer.id] = 1;
 		generateMap.CreateThing (currentPos.x, currentPos.y, manageContent.thingTypes[23], thisCircle, receivingPlayer, null, 0, 0);
 		if (receivingPlayer.canDiscover == 1) {
-			if (manageContent.thingTypes [2].hasBeenBuiltInThisMap == 1 || receivingPlayer != this.general.players [1]) {
+			if (manageContent.thingTypes [2].hasBeenBuiltInThisMap == 1 || receivingPlayer != this.general.players [(int)General.PlayerType.Active]) {
 				generateMap.CreateThing (currentPos.x, currentPos.y, manageContent.thingTypes[2], thisCircle, receivingPlayer, null, 0, 0);
 			}
 		}

@@ -71,7 +71,7 @@ public class CreatingThing : MonoBehaviour {
 		if (manageUI.currentCircle == null) {
 			image.color = manageUI.colorCantHere;
 		} else {
-			if ( manageUI.currentCircle.IsValidForBuyingForPlayer( general.players[1] ) == 0 ) {
+			if ( manageUI.currentCircle.IsValidForBuyingForPlayer( general.players[(int)General.PlayerType.Active] ) == 0 ) {
 				image.color = manageUI.colorCantHere;
 			} else {
 				image.color = Color.white;
@@ -81,12 +81,12 @@ public class CreatingThing : MonoBehaviour {
 		if (Input.GetMouseButtonDown (0)) {
 			if ( thingType.isWall == 0 ) {
 				if (manageUI.currentCircle != null) {
-					if (manageUI.currentCircle.IsValidForBuyingForPlayer (general.players [1]) == 1) {
+					if (manageUI.currentCircle.IsValidForBuyingForPlayer (general.players [(int)General.PlayerType.Active]) == 1) {
 						general.manageSound.PlaySound (general.manageSound.createSound);
 						
 						general.manageAnalytics.ThingTrained (thingType, manageUI.mouseWorldPos.x, manageUI.mouseWorldPos.y);
 
-						if ( generateMap.Buy (manageUI.mouseWorldPos.x, manageUI.mouseWorldPos.y, thingType, manageUI.currentCircle, null, general.players [1]) == null ) {
+						if ( generateMap.Buy (manageUI.mouseWorldPos.x, manageUI.mouseWorldPos.y, thingType, manageUI.currentCircle, null, general.players [(int)General.PlayerType.Active]) == null ) {
 							Clear ();
 						}
 						if (thingType != null) {
@@ -103,13 +103,13 @@ public class CreatingThing : MonoBehaviour {
 					Debug.Log("Checking wallpoint");
 					if ( wallPointClosestToMouse != null ) {
 						Debug.Log("wallpoint found");
-						if ( wallPointClosestToMouse.circle.IsValidForBuyingForPlayer( general.players[1] ) == 1 ) {
+						if ( wallPointClosestToMouse.circle.IsValidForBuyingForPlayer( general.players[(int)General.PlayerType.Active] ) == 1 ) {
 							if ( wallPointClosestToMouse.thing == null ) {
 								Debug.Log("wallpoint thing null");
-								if ( generateMap.Buy( wallPointClosestToMouse.currentPos.x, wallPointClosestToMouse.currentPos.y, thingType, manageUI.currentClosestCircle, wallPointClosestToMouse, general.players[1] ) == null ) {
+								if ( generateMap.Buy( wallPointClosestToMouse.currentPos.x, wallPointClosestToMouse.currentPos.y, thingType, manageUI.currentClosestCircle, wallPointClosestToMouse, general.players[(int)General.PlayerType.Active] ) == null ) {
 									Clear ();
 								} else {
-									if (general.HasResourcesToBuy(general.players[1], thingType) == 0) {
+									if (general.HasResourcesToBuy(general.players[(int)General.PlayerType.Active], thingType) == 0) {
 										Clear ();
 									}
 								}
@@ -119,7 +119,7 @@ public class CreatingThing : MonoBehaviour {
 				}
 			}
 			if (thingType != null) {
-				if (general.HasResourcesToBuy(general.players[1], thingType) == 0) {
+				if (general.HasResourcesToBuy(general.players[(int)General.PlayerType.Active], thingType) == 0) {
 					Clear ();
 				}
 			}

@@ -338,7 +338,7 @@ public class Thing : MonoBehaviour {
         passiveIncomeCoolDown = thingType.passiveIncomeCoolDown;
 
         unSpawnDelay = thingType.unSpawnDelay;
-        if (player != general.players[1])
+        if (player != general.players[(int)General.PlayerType.Active])
         {
             unSpawnDelay *= thingType.aiUnspawnDelayFactor;	
         }
@@ -400,7 +400,7 @@ public class Thing : MonoBehaviour {
 
         UpdateWallSpritesAndColliders(twallPoint);
 
-        if (player == general.players[1])
+        if (player == general.players[(int)General.PlayerType.Active])
         {
             if (thingType.hasBeenBuiltInThisMap == 0)
             {
@@ -429,7 +429,7 @@ public class Thing : MonoBehaviour {
 
         GainAllValidTechs();
 
-        if (general.saving.loadingIsInProgress <= 0 && player == general.players[1] && thingType.id == 2 && player.thingsOfTypeCreatedEver[2] < 2)
+        if (general.saving.loadingIsInProgress <= 0 && player == general.players[(int)General.PlayerType.Active] && thingType.id == 2 && player.thingsOfTypeCreatedEver[2] < 2)
         {
             manageUI.CreateTextBubble("Click me for more build options!", this.gameObject, 3);
         }   
@@ -574,7 +574,7 @@ public class Thing : MonoBehaviour {
             if (noTargetWorkTimer <= 0)
             {
                 noTargetWorkTimer = thingType.noTargetWorkCooldown;
-                if (player != general.players[1])
+                if (player != general.players[(int)General.PlayerType.Active])
                 {
                     noTargetWorkTimer /= Mathf.Min(general.difficulty * 0.5f, 2);
                 }
@@ -664,7 +664,7 @@ public class Thing : MonoBehaviour {
                 {
                     if (moveAgainToTargetTimer <= 0f)
                     {
-						if (player != general.players[1] && circle.PointIsInCircleOrConnectedCircles(targetThing.currentPos.x, targetThing.currentPos.y, 0) == 0)
+						if (player != general.players[(int)General.PlayerType.Active] && circle.PointIsInCircleOrConnectedCircles(targetThing.currentPos.x, targetThing.currentPos.y, 0) == 0)
                         {
                             StopAllMovements();
                             ResetTargetThing();
@@ -705,7 +705,7 @@ public class Thing : MonoBehaviour {
                     haveBeenStandingTime = 0;
                 }
 
-                if (player == general.players[1])
+                if (player == general.players[(int)General.PlayerType.Active])
                 {
                     
 
@@ -887,7 +887,7 @@ public class Thing : MonoBehaviour {
 
         if (manageUI.ClickedOnUI() == 0)
         {
-            if (player == general.players[1] && Input.GetMouseButtonDown(0))
+            if (player == general.players[(int)General.PlayerType.Active] && Input.GetMouseButtonDown(0))
             {            
                 if (Input.GetKey(KeyCode.LeftShift) || Input.GetKey(KeyCode.RightShift))
                 {
@@ -932,7 +932,7 @@ public class Thing : MonoBehaviour {
                 }
             }
 
-            if (player != general.players[1] && Input.GetMouseButton(0) && visualGroup.activeSelf)
+            if (player != general.players[(int)General.PlayerType.Active] && Input.GetMouseButton(0) && visualGroup.activeSelf)
             {
                 manageUI.ShowToolTipFromWorldPoint(currentPos.x, currentPos.y, GetDetailsString());
             }
@@ -1393,12 +1393,12 @@ public class Thing : MonoBehaviour {
                     fraggingPlayer.resources[i] += fraggerLoot;
                     player.resources[i] += ownerLoot;
 
-                    if (fraggingPlayer == general.players[1])
+                    if (fraggingPlayer == general.players[(int)General.PlayerType.Active])
                     {
                         manageUI.CreateFlyingLabel(currentPos.x, currentPos.y, "+" + fraggerLoot, manageContent.resourceTypes[i].color);
                     }
 
-                    if (player == general.players[1])
+                    if (player == general.players[(int)General.PlayerType.Active])
                     {
                         manageUI.CreateFlyingLabel(currentPos.x, currentPos.y, "+" + ownerLoot, manageContent.resourceTypes[i].color);
                     }
@@ -2067,7 +2067,7 @@ public class Thing : MonoBehaviour {
             return;
         }
 
-        if (player == general.players[1])
+        if (player == general.players[(int)General.PlayerType.Active])
         {
             return;
         }
@@ -2172,7 +2172,7 @@ public class Thing : MonoBehaviour {
             {
 
                 float botYieldFactor = 1f;
-                if (player != general.players[1] && player.canDiscover == 1)
+                if (player != general.players[(int)General.PlayerType.Active] && player.canDiscover == 1)
                 {
                     botYieldFactor = Mathf.Max(0.3f, general.activeAIStrength);
                 }
@@ -2280,7 +2280,7 @@ public class Thing : MonoBehaviour {
             }
             GainXp(1);
 
-            if (player != general.players[1])
+            if (player != general.players[(int)General.PlayerType.Active])
             {
                 foreach (Circle ccircle in circle.connectedCircles)
                 {
@@ -2461,7 +2461,7 @@ public class Thing : MonoBehaviour {
                     UpdateVisualWithHorisontal(targetDiffX);
                 }
 
-                if (IsMoving() == 0 && player != general.players[1] && targetThing != null && circle != targetThing.circle && 
+                if (IsMoving() == 0 && player != general.players[(int)General.PlayerType.Active] && targetThing != null && circle != targetThing.circle && 
                     Vector2.Distance(currentPos, targetThing.currentPos) >= thingType.range-0.2f )
                 {
                     if (circle.ContainsHostilesToPlayer(player) <= 0)
@@ -2813,7 +2813,7 @@ public class Thing : MonoBehaviour {
         targetThing = SeekFightTargetInCircle(circle);
         if (targetThing == null)
         {
-            if (player != general.players[1] && seekTargetsInConnectedCircle != null && thingType.range > 0)
+            if (player != general.players[(int)General.PlayerType.Active] && seekTargetsInConnectedCircle != null && thingType.range > 0)
             {
                 if (CanMoveToCircle(seekTargetsInConnectedCircle) == 1 && circle.connectedCircles.Contains(seekTargetsInConnectedCircle))
                 {
@@ -2824,7 +2824,7 @@ public class Thing : MonoBehaviour {
 
         // Ranged things of the player without enemies in their own circle sometimes help in connected circles where a fight is going on
 
-        if (UnityEngine.Random.value < 0.4f && player == general.players[1] && thingType.canAttack > 0 && thingType.isWorker <= 0 && targetThing == null && ignoreTargetSeekingUntilStop <= 0 && thingType.range > general.meleeRange && circle.HasNoHostiles(player) > 0)
+        if (UnityEngine.Random.value < 0.4f && player == general.players[(int)General.PlayerType.Active] && thingType.canAttack > 0 && thingType.isWorker <= 0 && targetThing == null && ignoreTargetSeekingUntilStop <= 0 && thingType.range > general.meleeRange && circle.HasNoHostiles(player) > 0)
         {
             foreach (Circle ccircle in circle.connectedCircles)
             {
@@ -2978,7 +2978,7 @@ public class Thing : MonoBehaviour {
                     {
                         if (tthing.IsMoving() == 0 || tthing.ignoreTargetSeekingUntilStop == 0)
                         {
-                            if (player != general.players[1] || tthing.thingType.range > general.meleeRange)
+                            if (player != general.players[(int)General.PlayerType.Active] || tthing.thingType.range > general.meleeRange)
                             {
                                 if (tthing.CanMoveToPoint(dealingThing.currentPos.x, dealingThing.currentPos.y, 0) == 1 || Vector2.Distance(tthing.currentPos, dealingThing.currentPos) < tthing.thingType.range)
                                 {
@@ -3219,7 +3219,7 @@ public class Thing : MonoBehaviour {
                 if (general.levelDuration >= 2 && circle.isVisible == 1)
                 {
                     generateMap.CreateParticlesInWorld(currentPos, (int)General.Particles.Sparkles); // levelup particles
-                    if (player == general.players[1] && thingType.makesLevelUpSound > 0)
+                    if (player == general.players[(int)General.PlayerType.Active] && thingType.makesLevelUpSound > 0)
                     {
                         manageSound.PlaySoundInWorld(manageSound.levelUpSound, currentPos);
                     }
@@ -3264,7 +3264,7 @@ public class Thing : MonoBehaviour {
                     }
 
 
-                    if (player == general.players[1])
+                    if (player == general.players[(int)General.PlayerType.Active])
                     {
                         manageUI.AddThingToControlGroupsWithThing(newThing, thing);
                     }
@@ -3469,7 +3469,7 @@ public class Thing : MonoBehaviour {
 
     public void RefreshOwnerSprite()
     {
-        if (player == general.players[1] || thingType.canBeAttacked == 0)
+        if (player == general.players[(int)General.PlayerType.Active] || thingType.canBeAttacked == 0)
         {
             ownerSprite.SetActive(false);
         }
@@ -3596,7 +3596,7 @@ public class Thing : MonoBehaviour {
 
         if (toCreate.isDummy == 1 || toCreate.isHarvestable == 1)
         {
-            tplayer = general.players[0];
+            tplayer = general.players[(int)General.PlayerType.Gaia];
         }
 
         Thing tthing = generateMap.CreateThing(currentPos.x, currentPos.y, toCreate, circle, tplayer, null, 1, 0);
@@ -3647,7 +3647,7 @@ public class Thing : MonoBehaviour {
             return;
         }
 
-        if (player == general.players[1])
+        if (player == general.players[(int)General.PlayerType.Active])
         {
             if (thingType.level <= 1)
             {
@@ -3739,7 +3739,7 @@ public class Thing : MonoBehaviour {
         {
             return;
         }
-        if (player == general.players[1])
+        if (player == general.players[(int)General.PlayerType.Active])
         {
             switch (Mathf.RoundToInt(Mathf.Floor(UnityEngine.Random.Range(0f, 1.99f))))
             {
@@ -4300,7 +4300,7 @@ public class Thing : MonoBehaviour {
 {
         string ret = thingType.name;
 
-        if (player != general.players[1] || thingType.altarType >= 0)
+        if (player != general.players[(int)General.PlayerType.Active] || thingType.altarType >= 0)
         {
             if (thingType.description != string.Empty)
             {
