@@ -44,11 +44,11 @@ public class CreatingThing : MonoBehaviour {
 		float mouseWorldPosX = manageUI.mouseWorldPos.x;
 		float mouseWorldPosY = manageUI.mouseWorldPos.y;
 
-		Vector3 screenCenter;
+		Vector3 worldCenter;
 
 		if ( thingType.isWall == 0 ) {
 
-			screenCenter = new Vector3( mouseWorldPosX, mouseWorldPosY, 0);
+			worldCenter = new Vector3( mouseWorldPosX, mouseWorldPosY, 0);
 		} else {
 
 			WallPoint wallPointClosestToMouse = null;
@@ -58,15 +58,15 @@ public class CreatingThing : MonoBehaviour {
 
 			if (wallPointClosestToMouse != null) {
 				if ( wallPointClosestToMouse.thing == null ) {
-					screenCenter = new Vector3( wallPointClosestToMouse.currentPos.x, wallPointClosestToMouse.currentPos.y, 0);
+					worldCenter = new Vector3( wallPointClosestToMouse.currentPos.x, wallPointClosestToMouse.currentPos.y, 0);
 				} else {
-					screenCenter = new Vector3( mouseWorldPosX, mouseWorldPosY, 0);
+					worldCenter = new Vector3( mouseWorldPosX, mouseWorldPosY, 0);
 				}
 			} else {
-				screenCenter = new Vector3( mouseWorldPosX, mouseWorldPosY, 0);
+				worldCenter = new Vector3( mouseWorldPosX, mouseWorldPosY, 0);
 			}
 		}
-		transform.position = Camera.main.WorldToScreenPoint(screenCenter);
+		transform.position = Camera.main.WorldToScreenPoint(worldCenter);
 
 		if (manageUI.currentCircle == null) {
 			image.color = manageUI.colorCantHere;
