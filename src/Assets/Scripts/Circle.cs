@@ -655,10 +655,10 @@ public class Circle : MonoBehaviour
 				CreateContentThing (61, playerId, contentBudget, 1, 1, 1, 1, 0f, null);
 				Thing bossCandidateThing = null;
 				float bossCandidateValue = -1f;
-				foreach (Thing ttt in thisCircle.things) {
-					if (ttt.thingType.canBeAttacked == 1 && ttt.thingType.aiValue > bossCandidateValue)
+				foreach (Thing tthing in thisCircle.things) {
+					if (tthing.thingType.canBeAttacked == 1 && tthing.thingType.aiValue > bossCandidateValue)
 					{
-						bossCandidateThing = ttt;
+						bossCandidateThing = tthing;
 						bossCandidateValue = bossCandidateThing.thingType.aiValue;
 					}
 				}
@@ -723,27 +723,27 @@ public class Circle : MonoBehaviour
 			return;
 		}
 		List<Thing> tthings = new List<Thing> ();
-		foreach (Thing ttt in things) {
-			if (ttt.player == tplayer && ttt.thingType.nextLevelThingType != null) {
-				tthings.Add (ttt);
+		foreach (Thing tthing in things) {
+			if (tthing.player == tplayer && tthing.thingType.nextLevelThingType != null) {
+				tthings.Add (tthing);
 			}
 		}
-		int cj;
+		int index;
 		Thing t;
 		int dead;
 		if (tthings.Count > 0) {
 			while (aiValueBudget > 0) {
 				aiValueBudget -= 50;
-				cj = Mathf.RoundToInt (UnityEngine.Random.Range (0, tthings.Count));
-				t = tthings [cj];
+				index = Mathf.RoundToInt (UnityEngine.Random.Range (0, tthings.Count));
+				t = tthings [index];
 				dead = t.GainXp (100);
 				if (dead == 1) {
-					tthings.RemoveAt (cj);
+					tthings.RemoveAt (index);
 				}
 				if (tthings.Count <= 0) {
-					foreach (Thing ttt in things) {
-						if (ttt.player == tplayer && ttt.thingType.nextLevelThingType != null) {
-							tthings.Add (ttt);
+					foreach (Thing tthing in things) {
+						if (tthing.player == tplayer && tthing.thingType.nextLevelThingType != null) {
+							tthings.Add (tthing);
 						}
 					}
 					if (tthings.Count <= 0) {
@@ -760,20 +760,20 @@ public class Circle : MonoBehaviour
 			return;
 		}
 		List<Thing> tthings = new List<Thing> ();
-		foreach (Thing ttt in things) {
-			if (ttt.player == tplayer && ttt.thingType.canBeAttacked == 1 && ttt.thingType.aiValue >= 50) {
-				tthings.Add (ttt);
+		foreach (Thing tthing in things) {
+			if (tthing.player == tplayer && tthing.thingType.canBeAttacked == 1 && tthing.thingType.aiValue >= 50) {
+				tthings.Add (tthing);
 			}
 		}
-		int cj;
+		int index;
 		Thing t;
 		if (tthings.Count > 0) {
 			while (aiValueBudget > manageContent.thingTypes[67].richnessValue) {
 				aiValueBudget -= manageContent.thingTypes[67].richnessValue;
-				cj = Mathf.RoundToInt (UnityEngine.Random.Range (0, tthings.Count));
-				t = tthings [cj];
+				index = Mathf.RoundToInt (UnityEngine.Random.Range (0, tthings.Count));
+				t = tthings [index];
 				t.GetExtraLives (1, t.currentPosV3);
-				tthings.RemoveAt (cj);
+				tthings.RemoveAt (index);
 				if (tthings.Count <= 0) {
 					break;
 				}
