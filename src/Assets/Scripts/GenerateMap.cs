@@ -44,11 +44,11 @@ public class GenerateMap : MonoBehaviour {
        	float richness;
        	TerrainType terrainType;
 
-		for(int labWidth = 0; labWidth < mapWidth; labWidth++)
+		for(int gridX = 0; gridX < mapWidth; gridX++)
 		{
-			for(int labHeight = 0; labHeight < mapHeight; labHeight++)
+			for(int gridY = 0; gridY < mapHeight; gridY++)
 			{
-				Vector2 cpos = new Vector2(labWidth * (general.circleSizeInNodes + 2 * general.halfConnectionLength), labHeight * (general.circleSizeInNodes + 2 * general.halfConnectionLength));
+				Vector2 cpos = new Vector2(gridX * (general.circleSizeInNodes + 2 * general.halfConnectionLength), gridY * (general.circleSizeInNodes + 2 * general.halfConnectionLength));
 				CreateCircle(cpos.x, 
                  	cpos.y, 
                  	manageContent.terrainTypes[0], 

@@ -3057,9 +3057,9 @@ public class Thing : MonoBehaviour {
 
     void SetLayer(int layerNr)
     {
-        Transform[] ts = GetComponentsInChildren<Transform>();
+        Transform[] transforms = GetComponentsInChildren<Transform>();
 
-        foreach (Transform t in ts)
+        foreach (Transform t in transforms)
         {
             t.gameObject.layer = layerNr;
         }
@@ -3543,8 +3543,8 @@ public class Thing : MonoBehaviour {
     {
         if (thingType.isMobile == 0)
         {
-            AnimatorStateInfo asi = animator.GetCurrentAnimatorStateInfo(0);
-            if (asi.IsName(thingType.nonMobileAnimation) == false)
+            AnimatorStateInfo stateInfo = animator.GetCurrentAnimatorStateInfo(0);
+            if (stateInfo.IsName(thingType.nonMobileAnimation) == false)
             {
                 animator.CrossFade(thingType.nonMobileAnimation, 0); 
             }
@@ -3553,8 +3553,8 @@ public class Thing : MonoBehaviour {
         {
             if (IsMoving() <= 0 && movementList.Count <= 0)
             {
-                AnimatorStateInfo asi = animator.GetCurrentAnimatorStateInfo(0);
-                if (asi.IsName("Idle") == false)
+                AnimatorStateInfo stateInfo = animator.GetCurrentAnimatorStateInfo(0);
+                if (stateInfo.IsName("Idle") == false)
                 {
                     animator.CrossFade("Idle", 0); 
                 }
@@ -3562,8 +3562,8 @@ public class Thing : MonoBehaviour {
             }
             else
             {
-                AnimatorStateInfo asi = animator.GetCurrentAnimatorStateInfo(0);
-                if (asi.IsName(thingType.mobileAnimation) == false)
+                AnimatorStateInfo stateInfo = animator.GetCurrentAnimatorStateInfo(0);
+                if (stateInfo.IsName(thingType.mobileAnimation) == false)
                 {
                     animator.CrossFade(thingType.mobileAnimation, 0); 
                 }
@@ -3579,10 +3579,10 @@ public class Thing : MonoBehaviour {
         }
 
 
-        List<ThingType> myThings = new List<ThingType>(manageContent.thingTypes);
-        myThings = general.ListThingTypeShuffled(myThings);
+        List<ThingType> shuffledThingTypes = new List<ThingType>(manageContent.thingTypes);
+        shuffledThingTypes = general.ListThingTypeShuffled(shuffledThingTypes);
         ThingType toCreate = manageContent.thingTypes[1];
-        foreach (ThingType ttype in myThings)
+        foreach (ThingType ttype in shuffledThingTypes)
         {
             if (ttype.mysteryBoxRarity != -1)
             {
