@@ -307,18 +307,18 @@ public class Circle : MonoBehaviour
 
 	public void HideNonExistingConnectionVisuals()
 	{
-		if (ConnectionInDirectionExists(0) == 0) {
+		if (ConnectionInDirectionExists((int)General.Direction.Right) == 0) {
 			visualConnectionRight.SetActive(false);
 			visualConnectionRightEdge.SetActive(false);
 		}
-		if (ConnectionInDirectionExists(1) == 0) {
+		if (ConnectionInDirectionExists((int)General.Direction.Up) == 0) {
 			visualConnectionUp.SetActive(false);
 		}
-		if (ConnectionInDirectionExists(2) == 0) {
+		if (ConnectionInDirectionExists((int)General.Direction.Left) == 0) {
 			visualConnectionLeft.SetActive(false);
 			visualConnectionLeftEdge.SetActive(false);
 		}
-		if (ConnectionInDirectionExists(3) == 0) {
+		if (ConnectionInDirectionExists((int)General.Direction.Down) == 0) {
 			visualConnectionDown.SetActive(false);
 		}
 	}

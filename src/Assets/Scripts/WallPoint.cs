@@ -19,22 +19,22 @@ public class WallPoint {
 		thing = null;
 
 		switch (circleAreaToSplit) {
-		case 0:
+		case (int)General.Direction.Right:
 			currentPos = new Vector2 (circle.currentPos.x + distanceFromCenter, circle.currentPos.y);
 			attackPointInside = new Vector2 (currentPos.x - 2f * attackPointOffset, currentPos.y);
 			attackPointOutside = new Vector2 (currentPos.x + attackPointOffset, currentPos.y);
 			break;
-		case 1:
+		case (int)General.Direction.Up:
 			currentPos = new Vector2 (circle.currentPos.x, circle.currentPos.y + distanceFromCenter);
 			attackPointInside = new Vector2 (currentPos.x, currentPos.y - 2f * attackPointOffset);
 			attackPointOutside = new Vector2 (currentPos.x, currentPos.y + attackPointOffset);
 			break;
-		case 2:
+		case (int)General.Direction.Left:
 			currentPos = new Vector2 (circle.currentPos.x - distanceFromCenter, circle.currentPos.y);
 			attackPointInside = new Vector2 (currentPos.x + 2f * attackPointOffset, currentPos.y);
 			attackPointOutside = new Vector2 (currentPos.x - attackPointOffset, currentPos.y);
 			break;
-		case 3:
+		case (int)General.Direction.Down:
 			currentPos = new Vector2 (circle.currentPos.x, circle.currentPos.y - distanceFromCenter);
 			attackPointInside = new Vector2 (currentPos.x, currentPos.y + 2f * attackPointOffset);
 			attackPointOutside = new Vector2 (currentPos.x, currentPos.y - attackPointOffset);
