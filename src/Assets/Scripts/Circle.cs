@@ -77,7 +77,7 @@ public class Circle : MonoBehaviour
 	public SpriteRenderer flagFlag;
 	public GameObject flagPoleObject;
 	public SpriteRenderer flagPole;
-	public GameObject flaghadowObject;
+	public GameObject flagShadowObject;
 	public SpriteRenderer flagBadge;
 	public float shortTimer;
 	public float shortTimerDuration;
@@ -138,7 +138,7 @@ public class Circle : MonoBehaviour
 		flagFlagObject = flagGroup.transform.FindChild ("FlagFlag").gameObject;
 		flagFlag = flagFlagObject.GetComponent<SpriteRenderer>();
 		flagPole = flagPoleObject.GetComponent<SpriteRenderer>();
-		flaghadowObject = flagGroup.transform.FindChild ("FlagShadow").gameObject;
+		flagShadowObject = flagGroup.transform.FindChild ("FlagShadow").gameObject;
 
 		SetCurrentPos (new Vector2(transform.position.x, transform.position.y));
 		lowerLeftCornerPos = new Vector2 (currentPos.x - 0.5f*general.circleSizeInNodes - general.halfConnectionLength, 
@@ -187,7 +187,7 @@ public class Circle : MonoBehaviour
 		terrainType = tterrainType;
 		richness = trichness;
 		difficulty = tdifficulty;
-		RefreshOwnerAndTheAIValue (general.players [0]);
+		RefreshOwnerAndTheAIValue (general.players [(int)General.PlayerType.Gaia]);
 		
 		RefreshWithTerrainType ();
 		UnDiscover ();
@@ -248,7 +248,7 @@ public class Circle : MonoBehaviour
 						thingsToSpawnCooldowns[a] -= shortTimerDuration;
 						if  (thingsToSpawnCooldowns[a] <= 0f) {
 							thingsToSpawnCooldowns[a] = manageContent.thingTypes[a].reSpawnDelay;
-							generateMap.CreateThing (currentPos.x, currentPos.y, manageContent.thingTypes[a], thisCircle, general.players[0], null, 0, 0);
+							generateMap.CreateThing (currentPos.x, currentPos.y, manageContent.thingTypes[a], thisCircle, general.players[(int)General.PlayerType.Gaia], null, 0, 0);
 						}
 					}
 				}
@@ -307,18 +307,18 @@ public class Circle : MonoBehaviour
 
 	public void HideNonExistingConnectionVisuals()
 	{
-		if (ConnectionInDirectionExists(0) == 0) {
+		if (ConnectionInDirectionExists((int)General.Direction.Right) == 0) {
 			visualConnectionRight.SetActive(false);
 			visualConnectionRightEdge.SetActive(false);
 		}
-		if (ConnectionInDirectionExists(1) == 0) {
+		if (ConnectionInDirectionExists((int)General.Direction.Up) == 0) {
 			visualConnectionUp.SetActive(false);
 		}
-		if (ConnectionInDirectionExists(2) == 0) {
+		if (ConnectionInDirectionExists((int)General.Direction.Left) == 0) {
 			visualConnectionLeft.SetActive(false);
 			visualConnectionLeftEdge.SetActive(false);
 		}
-		if (ConnectionInDirectionExists(3) == 0) {
+		if (ConnectionInDirectionExists((int)General.Direction.Down) == 0) {
 			visualConnectionDown.SetActive(false);
 		}
 	}
@@ -338,7 +338,7 @@ public class Circle : MonoBehaviour
 		}
 		if (terrainType.isWater == 1) {
 			flagPole.sprite = manageContent.flagPoleWater;
-			flaghadowObject.SetActive(false);
+			flagShadowObject.SetActive(false);
 		}
 		spriteRendererCircleEdge.color = terrainType.colorDarker;
 		spriteRendererCRightEdge.color = terrainType.colorDarker;
@@ -417,11 +417,11 @@ public class Circle : MonoBehaviour
 			}
 			CreateCircleNaturalContent ();
 			if (UnityEngine.Random.value < 0.33f &&
-			    Vector2.Distance (currentPos, general.players [1].startCircle.currentPos) >= general.players [3].minSpawnDistanceFromStart &&
+			    Vector2.Distance (currentPos, general.players [(int)General.PlayerType.Active].startCircle.currentPos) >= general.players [3].minSpawnDistanceFromStart &&
 			    this.thisCircle != general.bossCircle) {
 				CreateCircleAIContent (3);
 			} else if (UnityEngine.Random.value < 0.5f &&
-				Vector2.Distance (currentPos, general.players [1].startCircle.currentPos) >= general.players [4].minSpawnDistanceFromStart &&
+				Vector2.Distance (currentPos, general.players [(int)General.PlayerType.Active].startCircle.currentPos) >= general.players [4].minSpawnDistanceFromStart &&
 				this.thisCircle != general.bossCircle) {
 				CreateCircleAIContent (4);
 			} else {
@@ -576,16 +576,16 @@ public class Circle : MonoBehaviour
 			if (UnityEngine.Random.Range(0f, terrainType.thingTypeRarityOnThisTerrain[a]) <= 1
 			    && difficultyRemaining >= terrainType.thingTypes[a].aiValue
 			    && richnessRemaining >= terrainType.thingTypes[a].richnessValue) {
-				int cjCount = Mathf.RoundToInt(UnityEngine.Random.Range(terrainType.thingTypeCountMin[a], terrainType.thingTypeCountMax[a]));
+				int thingCount = Mathf.RoundToInt(UnityEngine.Random.Range(terrainType.thingTypeCountMin[a], terrainType.thingTypeCountMax[a]));
 				if (this.thisCircle == general.bossCircle) {
-					cjCount = Mathf.RoundToInt(terrainType.thingTypeCountMax[a]);
+					thingCount = Mathf.RoundToInt(terrainType.thingTypeCountMax[a]);
 				}
 
-				for (int b = 0; b < cjCount; b++) {
+				for (int b = 0; b < thingCount; b++) {
 
 					if (difficultyRemaining >= terrainType.thingTypes[a].aiValue) {
 
-						generateMap.CreateThing (currentPos.x, currentPos.y, terrainType.thingTypes[a], thisCircle, general.players[0], null, 0, 0);
+						generateMap.CreateThing (currentPos.x, currentPos.y, terrainType.thingTypes[a], thisCircle, general.players[(int)General.PlayerType.Gaia], null, 0, 0);
 						difficultyRemaining -= terrainType.thingTypes[a].aiValue;
 						richnessRemaining -= terrainType.thingTypes[a].richnessValue;
 						if (difficultyRemaining <= 0f) {
@@ -599,8 +599,8 @@ public class Circle : MonoBehaviour
 			}
 		}
 
-		ShareXpToCircleContent (general.players [0], difficultyRemaining * 0.9f);
-		ShareExtraLivesToCircleContent (general.players [0], (difficultyRemaining * 0.1f));
+		ShareXpToCircleContent (general.players [(int)General.PlayerType.Gaia], difficultyRemaining * 0.9f);
+		ShareExtraLivesToCircleContent (general.players [(int)General.PlayerType.Gaia], (difficultyRemaining * 0.1f));
 
 		foreach (Thing newThing in things) {
 			maxThingsToSpawn[newThing.thingType.id] = maxThingsToSpawn[newThing.thingType.id] + 1;
@@ -655,10 +655,10 @@ public class Circle : MonoBehaviour
 				CreateContentThing (61, playerId, contentBudget, 1, 1, 1, 1, 0f, null);
 				Thing bossCandidateThing = null;
 				float bossCandidateValue = -1f;
-				foreach (Thing ttt in thisCircle.things) {
-					if (ttt.thingType.canBeAttacked == 1 && ttt.thingType.aiValue > bossCandidateValue)
+				foreach (Thing tthing in thisCircle.things) {
+					if (tthing.thingType.canBeAttacked == 1 && tthing.thingType.aiValue > bossCandidateValue)
 					{
-						bossCandidateThing = ttt;
+						bossCandidateThing = tthing;
 						bossCandidateValue = bossCandidateThing.thingType.aiValue;
 					}
 				}
@@ -723,27 +723,27 @@ public class Circle : MonoBehaviour
 			return;
 		}
 		List<Thing> tthings = new List<Thing> ();
-		foreach (Thing ttt in things) {
-			if (ttt.player == tplayer && ttt.thingType.nextLevelThingType != null) {
-				tthings.Add (ttt);
+		foreach (Thing tthing in things) {
+			if (tthing.player == tplayer && tthing.thingType.nextLevelThingType != null) {
+				tthings.Add (tthing);
 			}
 		}
-		int cj;
+		int index;
 		Thing t;
 		int dead;
 		if (tthings.Count > 0) {
 			while (aiValueBudget > 0) {
 				aiValueBudget -= 50;
-				cj = Mathf.RoundToInt (UnityEngine.Random.Range (0, tthings.Count));
-				t = tthings [cj];
+				index = Mathf.RoundToInt (UnityEngine.Random.Range (0, tthings.Count));
+				t = tthings [index];
 				dead = t.GainXp (100);
 				if (dead == 1) {
-					tthings.RemoveAt (cj);
+					tthings.RemoveAt (index);
 				}
 				if (tthings.Count <= 0) {
-					foreach (Thing ttt in things) {
-						if (ttt.player == tplayer && ttt.thingType.nextLevelThingType != null) {
-							tthings.Add (ttt);
+					foreach (Thing tthing in things) {
+						if (tthing.player == tplayer && tthing.thingType.nextLevelThingType != null) {
+							tthings.Add (tthing);
 						}
 					}
 					if (tthings.Count <= 0) {
@@ -760,20 +760,20 @@ public class Circle : MonoBehaviour
 			return;
 		}
 		List<Thing> tthings = new List<Thing> ();
-		foreach (Thing ttt in things) {
-			if (ttt.player == tplayer && ttt.thingType.canBeAttacked == 1 && ttt.thingType.aiValue >= 50) {
-				tthings.Add (ttt);
+		foreach (Thing tthing in things) {
+			if (tthing.player == tplayer && tthing.thingType.canBeAttacked == 1 && tthing.thingType.aiValue >= 50) {
+				tthings.Add (tthing);
 			}
 		}
-		int cj;
+		int index;
 		Thing t;
 		if (tthings.Count > 0) {
 			while (aiValueBudget > manageContent.thingTypes[67].richnessValue) {
 				aiValueBudget -= manageContent.thingTypes[67].richnessValue;
-				cj = Mathf.RoundToInt (UnityEngine.Random.Range (0, tthings.Count));
-				t = tthings [cj];
+				index = Mathf.RoundToInt (UnityEngine.Random.Range (0, tthings.Count));
+				t = tthings [index];
 				t.GetExtraLives (1, t.currentPosV3);
-				tthings.RemoveAt (cj);
+				tthings.RemoveAt (index);
 				if (tthings.Count <= 0) {
 					break;
 				}
@@ -905,9 +905,9 @@ public class Circle : MonoBehaviour
 				if (tthing.thingType.ownerIsCircleOwner == 1) {
 					tthing.player = owner;
 					tthing.RefreshOwnerSprite ();
-					foreach (Thing ttt in things) {
-						if (ttt.targetThing == tthing && ttt.player == tthing.player && ttt.thingType.canAttack > 0) {
-							ttt.ResetTargetThing();
+					foreach (Thing otherThing in things) {
+						if (otherThing.targetThing == tthing && otherThing.player == tthing.player && otherThing.thingType.canAttack > 0) {
+							otherThing.ResetTargetThing();
 						}
 					}
 				}
@@ -915,9 +915,9 @@ public class Circle : MonoBehaviour
 			
 			if (owner.isVisible == 1 && general.levelDuration >= 1f) {
 				manageSound.PlaySound (manageSound.circleGetSound);
-				foreach (Thing ttt in things) {
-					if (ttt.player == owner) {
-						ttt.ScreamPowerToName ();
+				foreach (Thing tthing in things) {
+					if (tthing.player == owner) {
+						tthing.ScreamPowerToName ();
 						break;
 					}
 				}
@@ -962,9 +962,9 @@ public class Circle : MonoBehaviour
 		
 		RefreshAIValue ();
 		if (this.owner == tthing.player && ownerCombinedAIValueWithoutCapturables <= 0f) {
-			foreach (Thing ttt in things) {
-				if (this.owner != ttt.player && ttt.thingType.aiValue > 0f) {
-					RefreshOwnerAndTheAIValue (ttt.player);
+			foreach (Thing otherThing in things) {
+				if (this.owner != otherThing.player && otherThing.thingType.aiValue > 0f) {
+					RefreshOwnerAndTheAIValue (otherThing.player);
 					return;
 				}
 			}
@@ -979,7 +979,7 @@ public class Circle : MonoBehaviour
 		hasBeenOwnedByPlayers [receivingPlayer.id] = 1;
 		generateMap.CreateThing (currentPos.x, currentPos.y, manageContent.thingTypes[23], thisCircle, receivingPlayer, null, 0, 0);
 		if (receivingPlayer.canDiscover == 1) {
-			if (manageContent.thingTypes [2].hasBeenBuiltInThisMap == 1 || receivingPlayer != this.general.players [1]) {
+			if (manageContent.thingTypes [2].hasBeenBuiltInThisMap == 1 || receivingPlayer != this.general.players [(int)General.PlayerType.Active]) {
 				generateMap.CreateThing (currentPos.x, currentPos.y, manageContent.thingTypes[2], thisCircle, receivingPlayer, null, 0, 0);
 			}
 		}
@@ -1006,13 +1006,13 @@ public class Circle : MonoBehaviour
 	public WallPoint WallPointClosestToPoint (float xx, float yy)
 	{
 		float closestDistance = 9.999999e+06f;
-		float tempDistance;
+		float distance;
 		Vector2 currentPoint = new Vector2 (xx, yy);
 		WallPoint closestWallPoint = null;
 		foreach (WallPoint wp in wallPoints) {
-			tempDistance = Vector2.Distance (new Vector2 (wp.currentPos.x, wp.currentPos.y), currentPoint);
-			if (tempDistance < closestDistance) {
-				closestDistance = tempDistance;
+			distance = Vector2.Distance (new Vector2 (wp.currentPos.x, wp.currentPos.y), currentPoint);
+			if (distance < closestDistance) {
+				closestDistance = distance;
 				closestWallPoint = wp;
 			}
 		}
@@ -1085,9 +1085,9 @@ public class Circle : MonoBehaviour
 	
 	public Circle ConnectedHostileEverDiscoveredCircleRandom ()
 	{
-		List<Circle> tgroup = new List<Circle> (connectedCircles);
-		tgroup = general.ListCircleShuffled (tgroup);
-		foreach (Circle tcircle in tgroup) {
+		List<Circle> shuffledCircles = new List<Circle> (connectedCircles);
+		shuffledCircles = general.ListCircleShuffled (shuffledCircles);
+		foreach (Circle tcircle in shuffledCircles) {
 			if (tcircle.hasEverBeenDiscovered == 1 && tcircle.owner != owner) {
 				return tcircle;
 			}
@@ -1107,9 +1107,9 @@ public class Circle : MonoBehaviour
 	
 	public Circle ConnectedFriendlyEverDiscoveredCircleRandom ()
 	{
-		List<Circle> tgroup = new List<Circle> (connectedCircles);
-		tgroup = general.ListCircleShuffled (tgroup);
-		foreach (Circle tcircle in tgroup) {
+		List<Circle> shuffledCircles = new List<Circle> (connectedCircles);
+		shuffledCircles = general.ListCircleShuffled (shuffledCircles);
+		foreach (Circle tcircle in shuffledCircles) {
 			if (tcircle.hasEverBeenDiscovered == 1 && tcircle.owner == owner) {
 				return tcircle;
 			}
@@ -1128,7 +1128,7 @@ public class Circle : MonoBehaviour
 					reservations [x, y] = 9999f;
 				} else {
 					reservations [x, y] = 0f;
-					reservationsValidNodes.Add (new Vector2 ((float)x, (float)y));
+					reservationsValidNodes.Add (new Vector2 (x, y));
 				}
 			}
 		}
@@ -1141,7 +1141,7 @@ public class Circle : MonoBehaviour
 		tx = Mathf.Clamp (tx, 0, reservationsGridSize - 1);
 		ty = Mathf.Clamp (ty, 0, reservationsGridSize - 1);
 		if (reservations [tx, ty] < general.levelDuration) {
-			return new Vector2 ((float)tx, (float)ty);
+			return new Vector2 (tx, ty);
 		}
 		
 		for (int dist = 1; dist < reservationsGridSize*0.7f; dist++) {
@@ -1150,7 +1150,7 @@ public class Circle : MonoBehaviour
 			if (yy >= 0 && yy < reservationsGridSize) {
 				for (xx = tx - dist; xx <= tx + dist; xx++) {
 					if (xx >= 0 && xx < reservationsGridSize && reservations [xx, yy] < general.levelDuration) {
-						return new Vector2 ((float)xx, (float)yy);
+						return new Vector2 (xx, yy);
 					}
 				}
 			}
@@ -1158,7 +1158,7 @@ public class Circle : MonoBehaviour
 			if (xx >= 0 && xx < reservationsGridSize) {
 				for (yy = ty - dist; yy <= ty + dist; yy++) {
 					if (yy >= 0 && yy < reservationsGridSize && reservations [xx, yy] < general.levelDuration) {
-						return new Vector2 ((float)xx, (float)yy);
+						return new Vector2 (xx, yy);
 					}
 				}
 			}
@@ -1166,7 +1166,7 @@ public class Circle : MonoBehaviour
 			if (yy >= 0 && yy < reservationsGridSize) {
 				for (xx = tx - dist; xx <= tx + dist; xx++) {
 					if (xx >= 0 && xx < reservationsGridSize && reservations [xx, yy] < general.levelDuration) {
-						return new Vector2 ((float)xx, (float)yy);
+						return new Vector2 (xx, yy);
 					}
 				}
 			}
@@ -1174,7 +1174,7 @@ public class Circle : MonoBehaviour
 			if (xx >= 0 && xx < reservationsGridSize) {
 				for (yy = ty - dist; yy <= ty + dist; yy++) {
 					if (yy >= 0 && yy < reservationsGridSize && reservations [xx, yy] < general.levelDuration) {
-						return new Vector2 ((float)xx, (float)yy);
+						return new Vector2 (xx, yy);
 					}
 				}
 			}

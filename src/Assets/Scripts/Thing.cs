@@ -338,7 +338,7 @@ public class Thing : MonoBehaviour {
         passiveIncomeCoolDown = thingType.passiveIncomeCoolDown;
 
         unSpawnDelay = thingType.unSpawnDelay;
-        if (player != general.players[1])
+        if (player != general.players[(int)General.PlayerType.Active])
         {
             unSpawnDelay *= thingType.aiUnspawnDelayFactor;	
         }
@@ -400,7 +400,7 @@ public class Thing : MonoBehaviour {
 
         UpdateWallSpritesAndColliders(twallPoint);
 
-        if (player == general.players[1])
+        if (player == general.players[(int)General.PlayerType.Active])
         {
             if (thingType.hasBeenBuiltInThisMap == 0)
             {
@@ -429,7 +429,7 @@ public class Thing : MonoBehaviour {
 
         GainAllValidTechs();
 
-        if (general.saving.loadingIsInProgress <= 0 && player == general.players[1] && thingType.id == 2 && player.thingsOfTypeCreatedEver[2] < 2)
+        if (general.saving.loadingIsInProgress <= 0 && player == general.players[(int)General.PlayerType.Active] && thingType.id == 2 && player.thingsOfTypeCreatedEver[2] < 2)
         {
             manageUI.CreateTextBubble("Click me for more build options!", this.gameObject, 3);
         }   
@@ -483,13 +483,13 @@ public class Thing : MonoBehaviour {
 
         if (movementList.Count > 0)
         {
-            Circle tcirc = general.CircleWithPoint(movementList[0].x, movementList[0].y, 0);
-            int newCircleArea = tcirc.AreaWithPoint(movementList[0].x, movementList[0].y, 1);
+            Circle nextCircle = general.CircleWithPoint(movementList[0].x, movementList[0].y, 0);
+            int newCircleArea = nextCircle.AreaWithPoint(movementList[0].x, movementList[0].y, 1);
             if (currentCircleArea != newCircleArea)
             {
                 if (currentCircleArea == 4 || newCircleArea == 4)
                 {
-                    if (circle == tcirc)
+                    if (circle == nextCircle)
                     {
                         if (thingType.canAttack > 0)
                         {
@@ -574,7 +574,7 @@ public class Thing : MonoBehaviour {
             if (noTargetWorkTimer <= 0)
             {
                 noTargetWorkTimer = thingType.noTargetWorkCooldown;
-                if (player != general.players[1])
+                if (player != general.players[(int)General.PlayerType.Active])
                 {
                     noTargetWorkTimer /= Mathf.Min(general.difficulty * 0.5f, 2);
                 }
@@ -664,7 +664,7 @@ public class Thing : MonoBehaviour {
                 {
                     if (moveAgainToTargetTimer <= 0f)
                     {
-						if (player != general.players[1] && circle.PointIsInCircleOrConnectedCircles(targetThing.currentPos.x, targetThing.currentPos.y, 0) == 0)
+						if (player != general.players[(int)General.PlayerType.Active] && circle.PointIsInCircleOrConnectedCircles(targetThing.currentPos.x, targetThing.currentPos.y, 0) == 0)
                         {
                             StopAllMovements();
                             ResetTargetThing();
@@ -705,7 +705,7 @@ public class Thing : MonoBehaviour {
                     haveBeenStandingTime = 0;
                 }
 
-                if (player == general.players[1])
+                if (player == general.players[(int)General.PlayerType.Active])
                 {
                     
 
@@ -759,7 +759,7 @@ public class Thing : MonoBehaviour {
                     if (thingType.passiveIncomes[i] != 0)
                     {
 
-                        int thisGain = Mathf.RoundToInt((float)thingType.passiveIncomes[i] * profitFactor);
+                        int thisGain = Mathf.RoundToInt(thingType.passiveIncomes[i] * profitFactor);
                         player.GainResource(i, thisGain);
 
 
@@ -811,7 +811,7 @@ public class Thing : MonoBehaviour {
         }    
     }
 
-    void selectWorkersInMyCircle()
+    void SelectWorkersInMyCircle()
     {
         foreach (Thing tthing in circle.things)
         {
@@ -825,7 +825,7 @@ public class Thing : MonoBehaviour {
         }
     }
 
-    void selectMeleeInMyCircle()
+    void SelectMeleeInMyCircle()
     {
         foreach (Thing tthing in circle.things)
         {
@@ -839,7 +839,7 @@ public class Thing : MonoBehaviour {
         }
     }
 
-    void selectRangedInMyCircle()
+    void SelectRangedInMyCircle()
     {
         foreach (Thing tthing in circle.things)
         {
@@ -853,7 +853,7 @@ public class Thing : MonoBehaviour {
         }
     }
 
-    void selectHealerInMyCircle()
+    void SelectHealerInMyCircle()
     {
         foreach (Thing tthing in circle.things)
         {
@@ -867,7 +867,7 @@ public class Thing : MonoBehaviour {
         }
     }
 
-    void selectSameThingTypeInMyCircle()
+    void SelectSameThingTypeInMyCircle()
     {
         foreach (Thing tthing in circle.things)
         {
@@ -887,7 +887,7 @@ public class Thing : MonoBehaviour {
 
         if (manageUI.ClickedOnUI() == 0)
         {
-            if (player == general.players[1] && Input.GetMouseButtonDown(0))
+            if (player == general.players[(int)General.PlayerType.Active] && Input.GetMouseButtonDown(0))
             {            
                 if (Input.GetKey(KeyCode.LeftShift) || Input.GetKey(KeyCode.RightShift))
                 {
@@ -904,25 +904,25 @@ public class Thing : MonoBehaviour {
                 {
                     if (thingType.isWorker == 1)
                     {
-                        selectWorkersInMyCircle();
+                        SelectWorkersInMyCircle();
                     }
 
                     if (thingType.range <= general.meleeRange && thingType.isWorker == 0 && thingType.healAmount == 0 && thingType.isTransporter == 0)
                     {
-                        selectMeleeInMyCircle();
+                        SelectMeleeInMyCircle();
                     }
 
                     if (thingType.range > general.meleeRange && thingType.isThingLauncher <= 0)
                     {
-                        selectRangedInMyCircle();
+                        SelectRangedInMyCircle();
                     }
 
                     if (thingType.healAmount > 0)
                     {
-                        selectHealerInMyCircle();
+                        SelectHealerInMyCircle();
                     } 
 
-                    selectSameThingTypeInMyCircle();
+                    SelectSameThingTypeInMyCircle();
 
                 }
                 else
@@ -932,7 +932,7 @@ public class Thing : MonoBehaviour {
                 }
             }
 
-            if (player != general.players[1] && Input.GetMouseButton(0) && visualGroup.activeSelf)
+            if (player != general.players[(int)General.PlayerType.Active] && Input.GetMouseButton(0) && visualGroup.activeSelf)
             {
                 manageUI.ShowToolTipFromWorldPoint(currentPos.x, currentPos.y, GetDetailsString());
             }
@@ -1073,7 +1073,6 @@ public class Thing : MonoBehaviour {
         currentCircleArea = circle.AreaWithPoint(currentPos.x, currentPos.y, 1);
     }
     
-    //LogicComplete
     int ThingCanTargetOtherThing(Thing myThing, Thing otherThing)
     {
         if (otherThing == null)
@@ -1138,7 +1137,6 @@ public class Thing : MonoBehaviour {
                 if (transportedBy == null && manageUI.ClickedOnUI() == 0 && selectedStatus == 1)
                 {
                     List<Thing> everythingUnderMouse = manageUI.GetThingsUnderMouse();
-                    //LogicComplete
 
                     int targetThingUnderMouse = 0;
                     foreach (Thing tthing in everythingUnderMouse)
@@ -1164,18 +1162,18 @@ public class Thing : MonoBehaviour {
                             Debug.LogError("Mousemovement circle null!");
                         }
 
-                        Vector2 found = tcircle.FindUnReservedNode(targetPos);
+                        Vector2 node = tcircle.FindUnReservedNode(targetPos);
 
-                        if (found == Vector2.zero)
+                        if (node == Vector2.zero)
                         {
                             Debug.Log("FindUnReservedPos didnt find");
-                            found = tcircle.reservationsValidNodes[Mathf.FloorToInt(UnityEngine.Random.Range(0, tcircle.reservationsValidNodes.Count - 1))];
+                            node = tcircle.reservationsValidNodes[Mathf.FloorToInt(UnityEngine.Random.Range(0, tcircle.reservationsValidNodes.Count - 1))];
                         }
  
-                        int ffx = (Mathf.FloorToInt(found.x));
-                        int ffy = (Mathf.FloorToInt(found.y));
-                        tcircle.reservations[ffx, ffy] = general.levelDuration + 0.001f;
-                        Vector2 actualPoint = tcircle.lowerLeftCornerPos + 0.5f * found;
+                        int nodeX = (Mathf.FloorToInt(node.x));
+                        int nodeY = (Mathf.FloorToInt(node.y));
+                        tcircle.reservations[nodeX, nodeY] = general.levelDuration + 0.001f;
+                        Vector2 actualPoint = tcircle.lowerLeftCornerPos + 0.5f * node;
                         actualPoint += new Vector2(0.25f, 0.25f);
 
                         MoveToPoint(actualPoint.x, actualPoint.y); 
@@ -1361,11 +1359,11 @@ public class Thing : MonoBehaviour {
 
         if (extraLives > 0 && ignoreExtraLives <= 0)
         {
-            LooseExtraLife();
+            LoseExtraLife();
             hp = hpMax;
             if (circle.isVisible == 1)
             {
-                generateMap.CreateParticlesInWorld(currentPos, 4); // extralife particles
+                generateMap.CreateParticlesInWorld(currentPos, (int)General.Particles.Resurrect); // extralife particles
             }
             return;
         }
@@ -1389,20 +1387,20 @@ public class Thing : MonoBehaviour {
             {
                 if (thingType.loots[i] != 0 && UnityEngine.Random.Range(0f, thingType.lootChances[i]) < 1)
                 {
-                    int gainAm = thingType.loots[i];
-                    int myAm = Mathf.RoundToInt(gainAm / 2);
+                    int fraggerLoot = thingType.loots[i];
+                    int ownerLoot = Mathf.RoundToInt(fraggerLoot / 2);
 
-                    fraggingPlayer.resources[i] += gainAm;
-                    player.resources[i] += myAm;
+                    fraggingPlayer.resources[i] += fraggerLoot;
+                    player.resources[i] += ownerLoot;
 
-                    if (fraggingPlayer == general.players[1])
+                    if (fraggingPlayer == general.players[(int)General.PlayerType.Active])
                     {
-                        manageUI.CreateFlyingLabel(currentPos.x, currentPos.y, "+" + gainAm, manageContent.resourceTypes[i].color);
+                        manageUI.CreateFlyingLabel(currentPos.x, currentPos.y, "+" + fraggerLoot, manageContent.resourceTypes[i].color);
                     }
 
-                    if (player == general.players[1])
+                    if (player == general.players[(int)General.PlayerType.Active])
                     {
-                        manageUI.CreateFlyingLabel(currentPos.x, currentPos.y, "+" + myAm, manageContent.resourceTypes[i].color);
+                        manageUI.CreateFlyingLabel(currentPos.x, currentPos.y, "+" + ownerLoot, manageContent.resourceTypes[i].color);
                     }
                 }    
             }
@@ -1451,7 +1449,6 @@ public class Thing : MonoBehaviour {
         DestroyDetailed(fraggingPlayer, null, 0, ignoreExtraLives);
     }
 
-    //LogicComplete
     public int ThingsCollideAtOffSet(Thing thing1, Thing thing2, float offX, float offY)
     {
         if (thing1.circle != thing2.circle)
@@ -1496,7 +1493,6 @@ public class Thing : MonoBehaviour {
         return 1;
     }
     
-    //LogicComplete
     public Thing ThingThatCollidesUsAtOffset(float offX, float offY)
     {
         foreach (Thing thing2 in circle.things)
@@ -1524,7 +1520,6 @@ public class Thing : MonoBehaviour {
         return null;
     }
 
-    //LogicComplete
     public int CanMoveToPoint(float xx, float yy, float padding)
     {
         if (thingType.isMobile == 0)
@@ -1556,7 +1551,6 @@ public class Thing : MonoBehaviour {
         return 1;
     }
 
-    //LogicComplete
     public int CanMoveToCircle(Circle tcircle)
     {
         if (tcircle.terrainType.isGround == 1 && thingType.canWalkOnGround == 1)
@@ -1592,7 +1586,6 @@ public class Thing : MonoBehaviour {
         moveAgainToTargetTimer = 0;
     }
 
-    //LogicComplete
     public int JumpToFreeLocation( float initialMinDist, float minDistReduction)
     {
         Vector3 toPutV3 = currentPosV3;
@@ -1639,9 +1632,9 @@ public class Thing : MonoBehaviour {
             }
             else if (ThingThatCollidesUsAtPosition(toFixV3.x, toFixV3.y, tminDist) != null)
             {
-                float xxa = UnityEngine.Random.Range(-locationFixingSpeed, locationFixingSpeed);
-                float yya = UnityEngine.Random.Range(-locationFixingSpeed, locationFixingSpeed);
-                toFixV3 += new Vector3(xxa, yya, 0);
+                float randomX = UnityEngine.Random.Range(-locationFixingSpeed, locationFixingSpeed);
+                float randomY = UnityEngine.Random.Range(-locationFixingSpeed, locationFixingSpeed);
+                toFixV3 += new Vector3(randomX, randomY, 0);
             }
             else
             {
@@ -1663,7 +1656,6 @@ public class Thing : MonoBehaviour {
         return 0;
     }
 
-    //LogicComplete
     public void MoveToRandomNearbyPoint()
     {
 
@@ -1695,7 +1687,6 @@ public class Thing : MonoBehaviour {
             }
         }
     }
-    //LogicComplete
     public void MoveToRandomPointInCircle(Circle c)
     {
         float edgeMod = general.circleSizeInNodes / 4f;
@@ -1715,8 +1706,8 @@ public class Thing : MonoBehaviour {
     {
         if (ignoreTargetSeekingUntilStop <= 0 && circle.connectedCircles.Count > 0)
         {
-            List<Circle> curList = general.ListCircleShuffled(circle.connectedCircles);
-            foreach (Circle c in curList)
+            List<Circle> shuffledCircles = general.ListCircleShuffled(circle.connectedCircles);
+            foreach (Circle c in shuffledCircles)
             {
                 if (c != null && c.isVisible > 0)
                 {
@@ -1728,7 +1719,6 @@ public class Thing : MonoBehaviour {
         }
     }
     
-    //LogicComplete
     public void RefreshCircle(Circle specificCircle)
     {
         if (circle.PointIsInCircle(currentPos.x, currentPos.y, 0) == 0 || (specificCircle != null && specificCircle != circle))
@@ -1796,7 +1786,6 @@ public class Thing : MonoBehaviour {
             
         }
     }
-    //LogicComplete
     public void MoveToThing(Thing tthing)
     {
         // Some uncertainity on positions to not all end up at same spot
@@ -1837,20 +1826,19 @@ public class Thing : MonoBehaviour {
         }
     }
 
-    //LogicComplete
     public void MoveToPoint(float xx, float yy)
     {   
         Vector2 targetPos = new Vector2(xx, yy);
         
-        List<Vector2> found = general.DoAstar(currentPos, new Vector2(xx, yy), player);
+        List<Vector2> path = general.DoAstar(currentPos, new Vector2(xx, yy), player);
 
-        if (found != null)
+        if (path != null)
         {
             UnSetCertainPos();
 
             movementList.Clear();
             
-            List<Vector2> tcopy = new List<Vector2>(found);
+            List<Vector2> tcopy = new List<Vector2>(path);
             
             for (int i = 0; i < tcopy.Count; i++)
             {          
@@ -1861,14 +1849,12 @@ public class Thing : MonoBehaviour {
         }
     }
 
-    //LogicComplete
     public void ResetTargetThing()
     {
         targetThing = null;
         seekTargetsInConnectedCircle = null;
     }
 
-    //LogicComplete
     void SeekHarvest()
     {
         // Harvest only if there is a player dropoff building in this circle
@@ -1907,7 +1893,6 @@ public class Thing : MonoBehaviour {
         }                
     }
   
-    //LogicComplete
     void SeekDropOff()
     {
         Thing bestDropOff = null;
@@ -1939,7 +1924,6 @@ public class Thing : MonoBehaviour {
         targetThing = bestDropOff;
     }
 
-    //LogicComplete
     void SeekWorkTarget()
     {
         if (targetThing != null)
@@ -1968,7 +1952,7 @@ public class Thing : MonoBehaviour {
         
     }
 
-    //LogicComplete: healed thing seek own thing
+    //healed thing seek own thing
     void SeekHealTarget()
     {
         if (targetThing != null)
@@ -2019,7 +2003,6 @@ public class Thing : MonoBehaviour {
         }
     }
 
-    //LogicComplete 
     void SeekNecromancyTarget()
     {
         if (thingType.isNecromancer == 0)
@@ -2048,7 +2031,6 @@ public class Thing : MonoBehaviour {
 
         if (targetThing != null)
         {
-            //LogicComplete
             if (targetThing.circle == circle || targetThing.thingType.isWall == 1)
             {
                 if (Vector2.Distance(targetThing.currentPos, currentPos) > thingType.range)
@@ -2063,7 +2045,6 @@ public class Thing : MonoBehaviour {
         }
     }
 
-    //LogicComplete
     void SeekStealTarget()
     {
         if (targetThing != null)
@@ -2086,14 +2067,13 @@ public class Thing : MonoBehaviour {
             return;
         }
 
-        //LogicComplete
-        if (player == general.players[1])
+        if (player == general.players[(int)General.PlayerType.Active])
         {
             return;
         }
 
-        List <Thing> opTrans = general.ListThingShuffled(circle.things);
-        foreach (Thing tthing in opTrans)
+        List <Thing> shuffledThings = general.ListThingShuffled(circle.things);
+        foreach (Thing tthing in shuffledThings)
         {
             if (tthing.player != player)
             {
@@ -2107,7 +2087,6 @@ public class Thing : MonoBehaviour {
         }
     }
 
-    //LogicComplete
     void IdleGetOutOfConnection()
     {
         if (thingType.isMobile <= 0)
@@ -2134,7 +2113,6 @@ public class Thing : MonoBehaviour {
         }
     }
 
-    // LogicComplete
     void WorkAtTarget()
     {    
         if (targetThing == null)
@@ -2177,7 +2155,7 @@ public class Thing : MonoBehaviour {
                 {
                     if (circle.isVisible == 1)
                     {
-                        generateMap.CreateParticlesInWorld(targetThing.currentPos, 1);
+                        generateMap.CreateParticlesInWorld(targetThing.currentPos, (int)General.Particles.Dust);
                     }
                     targetThing.DestroyDetailed(player, null, 0, 0);
                 }
@@ -2194,7 +2172,7 @@ public class Thing : MonoBehaviour {
             {
 
                 float botYieldFactor = 1f;
-                if (player != general.players[1] && player.canDiscover == 1)
+                if (player != general.players[(int)General.PlayerType.Active] && player.canDiscover == 1)
                 {
                     botYieldFactor = Mathf.Max(0.3f, general.activeAIStrength);
                 }
@@ -2302,9 +2280,8 @@ public class Thing : MonoBehaviour {
             }
             GainXp(1);
 
-            if (player != general.players[1])
+            if (player != general.players[(int)General.PlayerType.Active])
             {
-                //LogicComplete
                 foreach (Circle ccircle in circle.connectedCircles)
                 {
                     if (ccircle.owner == player)
@@ -2484,7 +2461,7 @@ public class Thing : MonoBehaviour {
                     UpdateVisualWithHorisontal(targetDiffX);
                 }
 
-                if (IsMoving() == 0 && player != general.players[1] && targetThing != null && circle != targetThing.circle && 
+                if (IsMoving() == 0 && player != general.players[(int)General.PlayerType.Active] && targetThing != null && circle != targetThing.circle && 
                     Vector2.Distance(currentPos, targetThing.currentPos) >= thingType.range-0.2f )
                 {
                     if (circle.ContainsHostilesToPlayer(player) <= 0)
@@ -2612,7 +2589,6 @@ public class Thing : MonoBehaviour {
         }
     }
 
-    //LogicComplete
     void WorkWithoutTarget()
     {
         if (thingType.noTargetSpawnThingTypes.Count > 0)
@@ -2635,17 +2611,17 @@ public class Thing : MonoBehaviour {
             int toSpawnAmount = Mathf.Min(thingType.noTargetSpawnCount, thingType.noTargetSpawnCountMaxPerCircle - noTargetSpawnedThings.Count);
             for (int i = 0; i < toSpawnAmount; i++)
             {      
-                int moCheck;
+                int ignoreFreePlaceFinding;
                 if (toSpawnType.isMobile > 0 || thingType.isMobile > 0)
                 {
-                    moCheck = 1;
+                    ignoreFreePlaceFinding = 1;
                 }
                 else
                 {
-                    moCheck = 0;
+                    ignoreFreePlaceFinding = 0;
                 }
                 //Spawn on site
-                noTargetSpawnedThings.Add(generateMap.CreateThing(currentPos.x, currentPos.y, toSpawnType, circle, player, null, moCheck, 0));
+                noTargetSpawnedThings.Add(generateMap.CreateThing(currentPos.x, currentPos.y, toSpawnType, circle, player, null, ignoreFreePlaceFinding, 0));
 
                 if (thingType.id == 129 && UnityEngine.Random.value < 0.2f)
                 {
@@ -2686,7 +2662,6 @@ public class Thing : MonoBehaviour {
         }
     }
 
-    // LogicComplete
     void NecromancyAtTarget()
     {
         if (targetThing == null)
@@ -2722,15 +2697,13 @@ public class Thing : MonoBehaviour {
         }
     }
 
-    //LogicComplete
     Thing SeekFightTargetInCircle(Circle tcircle)
     {
         Thing tthing = null;
 
         // Shuffling makes ai attack random thing from lowest damage taking category
 
-        List<Thing> list1 = new List<Thing>(tcircle.things);
-        List<Thing> tthings = general.ListThingShuffled(list1);
+        List<Thing> tthings = general.ListThingShuffled(new List<Thing>(tcircle.things));
 
         for (int i = tthings.Count - 1; i >= 0; i--)
         {
@@ -2813,7 +2786,6 @@ public class Thing : MonoBehaviour {
         return tthing;
     }
 
-    //LogicComplete
     void SeekFightTarget()
     {
         if (targetThing != null)
@@ -2841,7 +2813,7 @@ public class Thing : MonoBehaviour {
         targetThing = SeekFightTargetInCircle(circle);
         if (targetThing == null)
         {
-            if (player != general.players[1] && seekTargetsInConnectedCircle != null && thingType.range > 0)
+            if (player != general.players[(int)General.PlayerType.Active] && seekTargetsInConnectedCircle != null && thingType.range > 0)
             {
                 if (CanMoveToCircle(seekTargetsInConnectedCircle) == 1 && circle.connectedCircles.Contains(seekTargetsInConnectedCircle))
                 {
@@ -2852,7 +2824,7 @@ public class Thing : MonoBehaviour {
 
         // Ranged things of the player without enemies in their own circle sometimes help in connected circles where a fight is going on
 
-        if (UnityEngine.Random.value < 0.4f && player == general.players[1] && thingType.canAttack > 0 && thingType.isWorker <= 0 && targetThing == null && ignoreTargetSeekingUntilStop <= 0 && thingType.range > general.meleeRange && circle.HasNoHostiles(player) > 0)
+        if (UnityEngine.Random.value < 0.4f && player == general.players[(int)General.PlayerType.Active] && thingType.canAttack > 0 && thingType.isWorker <= 0 && targetThing == null && ignoreTargetSeekingUntilStop <= 0 && thingType.range > general.meleeRange && circle.HasNoHostiles(player) > 0)
         {
             foreach (Circle ccircle in circle.connectedCircles)
             {
@@ -2871,16 +2843,16 @@ public class Thing : MonoBehaviour {
     public Arrow CreateArrow(float offX, float offY, Thing shootingThing, Thing wasTransportingThing, int tdamage)
     {
         Vector3 tcurrentPosV3 = new Vector3(currentPos.x + offX, currentPos.y + offY, 0);
-        GameObject tthing = Instantiate(prefArrow, tcurrentPosV3, Quaternion.identity) as GameObject;
-        tthing.transform.SetParent(generateMap.thingsGroup.transform);
-        Arrow tthingArrow = tthing.GetComponent<Arrow>();
-        tthingArrow.Init(thingType, circle, player, targetThing, shootingThing, wasTransportingThing, tdamage);
+        GameObject arrowObject = Instantiate(prefArrow, tcurrentPosV3, Quaternion.identity) as GameObject;
+        arrowObject.transform.SetParent(generateMap.thingsGroup.transform);
+        Arrow arrow = arrowObject.GetComponent<Arrow>();
+        arrow.Init(thingType, circle, player, targetThing, shootingThing, wasTransportingThing, tdamage);
 
-        if (!general.arrows.Contains(tthingArrow))
+        if (!general.arrows.Contains(arrow))
         {
-            general.arrows.Add(tthingArrow);
+            general.arrows.Add(arrow);
         }
-        return tthingArrow;
+        return arrow;
     }
 
     public void UnLoadTransportingThing(int destroy)
@@ -2896,7 +2868,6 @@ public class Thing : MonoBehaviour {
         }
     }
 
-    //LogicComplete
     public int CanBeFoughtByPlayer(Player tplayer)
     {
         if (tplayer == player)
@@ -2911,7 +2882,6 @@ public class Thing : MonoBehaviour {
         return 0;
     }
 
-    //LogicComplete
     public void TakeDamage(float toriginalAmount, Thing dealingThing, int ignoreVisualAndXpGain, int dontTargetDealingThing, Vector2 knockingPos, float knockBackDistance, int dontGetXp, float tarmorMultiplier)
     {
         float amount = (1 - (tarmorMultiplier * (1 - damageTakeFactor))) * toriginalAmount;
@@ -3008,7 +2978,7 @@ public class Thing : MonoBehaviour {
                     {
                         if (tthing.IsMoving() == 0 || tthing.ignoreTargetSeekingUntilStop == 0)
                         {
-                            if (player != general.players[1] || tthing.thingType.range > general.meleeRange)
+                            if (player != general.players[(int)General.PlayerType.Active] || tthing.thingType.range > general.meleeRange)
                             {
                                 if (tthing.CanMoveToPoint(dealingThing.currentPos.x, dealingThing.currentPos.y, 0) == 1 || Vector2.Distance(tthing.currentPos, dealingThing.currentPos) < tthing.thingType.range)
                                 {
@@ -3087,9 +3057,9 @@ public class Thing : MonoBehaviour {
 
     void SetLayer(int layerNr)
     {
-        Transform[] ts = GetComponentsInChildren<Transform>();
+        Transform[] transforms = GetComponentsInChildren<Transform>();
 
-        foreach (Transform t in ts)
+        foreach (Transform t in transforms)
         {
             t.gameObject.layer = layerNr;
         }
@@ -3248,8 +3218,8 @@ public class Thing : MonoBehaviour {
             {
                 if (general.levelDuration >= 2 && circle.isVisible == 1)
                 {
-                    generateMap.CreateParticlesInWorld(currentPos, 0); // levelup particles
-                    if (player == general.players[1] && thingType.makesLevelUpSound > 0)
+                    generateMap.CreateParticlesInWorld(currentPos, (int)General.Particles.Sparkles); // levelup particles
+                    if (player == general.players[(int)General.PlayerType.Active] && thingType.makesLevelUpSound > 0)
                     {
                         manageSound.PlaySoundInWorld(manageSound.levelUpSound, currentPos);
                     }
@@ -3294,7 +3264,7 @@ public class Thing : MonoBehaviour {
                     }
 
 
-                    if (player == general.players[1])
+                    if (player == general.players[(int)General.PlayerType.Active])
                     {
                         manageUI.AddThingToControlGroupsWithThing(newThing, thing);
                     }
@@ -3499,7 +3469,7 @@ public class Thing : MonoBehaviour {
 
     public void RefreshOwnerSprite()
     {
-        if (player == general.players[1] || thingType.canBeAttacked == 0)
+        if (player == general.players[(int)General.PlayerType.Active] || thingType.canBeAttacked == 0)
         {
             ownerSprite.SetActive(false);
         }
@@ -3511,7 +3481,6 @@ public class Thing : MonoBehaviour {
         }
     }
 
-    //LogicComplete
     void RefreshShadowAndSpriteFromTerrainType()
     {
         shadow.SetActive(false);
@@ -3574,8 +3543,8 @@ public class Thing : MonoBehaviour {
     {
         if (thingType.isMobile == 0)
         {
-            AnimatorStateInfo asi = animator.GetCurrentAnimatorStateInfo(0);
-            if (asi.IsName(thingType.nonMobileAnimation) == false)
+            AnimatorStateInfo stateInfo = animator.GetCurrentAnimatorStateInfo(0);
+            if (stateInfo.IsName(thingType.nonMobileAnimation) == false)
             {
                 animator.CrossFade(thingType.nonMobileAnimation, 0); 
             }
@@ -3584,8 +3553,8 @@ public class Thing : MonoBehaviour {
         {
             if (IsMoving() <= 0 && movementList.Count <= 0)
             {
-                AnimatorStateInfo asi = animator.GetCurrentAnimatorStateInfo(0);
-                if (asi.IsName("Idle") == false)
+                AnimatorStateInfo stateInfo = animator.GetCurrentAnimatorStateInfo(0);
+                if (stateInfo.IsName("Idle") == false)
                 {
                     animator.CrossFade("Idle", 0); 
                 }
@@ -3593,8 +3562,8 @@ public class Thing : MonoBehaviour {
             }
             else
             {
-                AnimatorStateInfo asi = animator.GetCurrentAnimatorStateInfo(0);
-                if (asi.IsName(thingType.mobileAnimation) == false)
+                AnimatorStateInfo stateInfo = animator.GetCurrentAnimatorStateInfo(0);
+                if (stateInfo.IsName(thingType.mobileAnimation) == false)
                 {
                     animator.CrossFade(thingType.mobileAnimation, 0); 
                 }
@@ -3610,10 +3579,10 @@ public class Thing : MonoBehaviour {
         }
 
 
-        List<ThingType> myThings = new List<ThingType>(manageContent.thingTypes);
-        myThings = general.ListThingTypeShuffled(myThings);
+        List<ThingType> shuffledThingTypes = new List<ThingType>(manageContent.thingTypes);
+        shuffledThingTypes = general.ListThingTypeShuffled(shuffledThingTypes);
         ThingType toCreate = manageContent.thingTypes[1];
-        foreach (ThingType ttype in myThings)
+        foreach (ThingType ttype in shuffledThingTypes)
         {
             if (ttype.mysteryBoxRarity != -1)
             {
@@ -3627,7 +3596,7 @@ public class Thing : MonoBehaviour {
 
         if (toCreate.isDummy == 1 || toCreate.isHarvestable == 1)
         {
-            tplayer = general.players[0];
+            tplayer = general.players[(int)General.PlayerType.Gaia];
         }
 
         Thing tthing = generateMap.CreateThing(currentPos.x, currentPos.y, toCreate, circle, tplayer, null, 1, 0);
@@ -3678,7 +3647,7 @@ public class Thing : MonoBehaviour {
             return;
         }
 
-        if (player == general.players[1])
+        if (player == general.players[(int)General.PlayerType.Active])
         {
             if (thingType.level <= 1)
             {
@@ -3770,7 +3739,7 @@ public class Thing : MonoBehaviour {
         {
             return;
         }
-        if (player == general.players[1])
+        if (player == general.players[(int)General.PlayerType.Active])
         {
             switch (Mathf.RoundToInt(Mathf.Floor(UnityEngine.Random.Range(0f, 1.99f))))
             {
@@ -3818,7 +3787,7 @@ public class Thing : MonoBehaviour {
 
     public void TriggerAltar(Thing destroyedThing, float multiplier )
     {
-        int multis;
+        int levelableThings;
 
         switch (thingType.altarType)
         {
@@ -3826,17 +3795,17 @@ public class Thing : MonoBehaviour {
             {
                 if (UnityEngine.Random.Range(0, 5) <=1)
                 {
-                    multis = 0;
+                    levelableThings = 0;
                     for (int i = 0; i < circle.things.Count; i++)
                     {
                         if (circle.things[i] != destroyedThing && circle.things[i].thingType.nextLevelThingType!=null)
                         {
-                            multis += 1;
+                            levelableThings += 1;
                         }
                     }
-                    multis = Mathf.Max(multis, 1);
+                    levelableThings = Mathf.Max(levelableThings, 1);
 
-                    int bonusXp = Mathf.RoundToInt(Mathf.Ceil(0.1f + 0.1f * multiplier * destroyedThing.hpMax / multis));
+                    int bonusXp = Mathf.RoundToInt(Mathf.Ceil(0.1f + 0.1f * multiplier * destroyedThing.hpMax / levelableThings));
                     for (int i = 0; i < circle.things.Count; i++)
                     {
                         if (circle.things[i] != destroyedThing && circle.things[i].thingType.nextLevelThingType != null)
@@ -3882,7 +3851,7 @@ public class Thing : MonoBehaviour {
         }     
     }
 
-    public void LooseExtraLife()
+    public void LoseExtraLife()
     {
         extraLives--;
         for (int i = 0; i < orbs.Count; i++)
@@ -3927,9 +3896,9 @@ public class Thing : MonoBehaviour {
 
     // Use and UnSet this at additional upstream functions, which are line movetopoint.
     // The downstream ones, e.g. after pathing is done, dont need to set or unset
-    void SetCertainPos(Vector2 v2)
+    void SetCertainPos(Vector2 tcertainPos)
     {
-        certainPos = v2;
+        certainPos = tcertainPos;
         certainPosIsSet = 1;
     }
 
@@ -4017,8 +3986,8 @@ public class Thing : MonoBehaviour {
             return;
         }
 
-        GameObject tCopy2 = Instantiate(prefSleepingZ, currentPos, Quaternion.identity) as GameObject;
-        tCopy2.transform.SetParent(generateMap.thingsGroup.transform);
+        GameObject sleepingZObject = Instantiate(prefSleepingZ, currentPos, Quaternion.identity) as GameObject;
+        sleepingZObject.transform.SetParent(generateMap.thingsGroup.transform);
     }
 
     public void ResetTraits()
@@ -4047,12 +4016,12 @@ public class Thing : MonoBehaviour {
         {
             float ratioXp = xp / xpMax;
             xpMax = Mathf.Ceil(traitXpMaxFactor * thingType.xpToNextLevel);
-            float XpDifference = Mathf.Max(0, (ratioXp * xpMax) - xp);
-            if (XpDifference < 1)
+            float xpDifference = Mathf.Max(0, (ratioXp * xpMax) - xp);
+            if (xpDifference < 1)
             {
-                XpDifference = 0;
+                xpDifference = 0;
             }
-            GainXp(XpDifference);
+            GainXp(xpDifference);
         }
 
         CalcDamage();
@@ -4073,9 +4042,9 @@ public class Thing : MonoBehaviour {
         }
         
         List<int> indexes = new List<int>();
-        int TotalTraits = 9;
+        int totalTraits = 9;
         int numberOfTraits = 1;
-        for (int i = 0; i < TotalTraits; i++)
+        for (int i = 0; i < totalTraits; i++)
         {
             indexes.Add(i + 1);
         }
@@ -4331,7 +4300,7 @@ public class Thing : MonoBehaviour {
 {
         string ret = thingType.name;
 
-        if (player != general.players[1] || thingType.altarType >= 0)
+        if (player != general.players[(int)General.PlayerType.Active] || thingType.altarType >= 0)
         {
             if (thingType.description != string.Empty)
             {
