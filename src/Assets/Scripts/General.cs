@@ -66,7 +66,7 @@ public class General : MonoBehaviour {
 	public float knockBackMultiplier = 1f;
 	public float meleeRange = 1.5f;
 	public float speedMax = 0.3f;
-	public float workdDistance = 1.5f;
+	public float workDistance = 1.5f;
 	public float moveAgainToTargetTimer = 1f;
 	public float deconstructRefundFactor = 0.5f;
 	public int layerNrMobiles = 8;

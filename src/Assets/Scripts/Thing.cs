@@ -630,7 +630,7 @@ public class Thing : MonoBehaviour {
 
             if (targetThing != null && sleepingUntil < general.levelDuration)
             {
-                float realWorkRange = general.workdDistance;
+                float realWorkRange = general.workDistance;
                 
                 if (thingType.isThingLauncher == 0 || transportingThing != null)
                 {
