@@ -514,9 +514,9 @@ public class AI : MonoBehaviour
 		}
 		int wantedWorkers = Mathf.RoundToInt(Mathf.Ceil(harvestEffort / 80f));
 		int hasDropOff = 0;
-		foreach (Thing dropOff in c.things)
+		foreach (Thing thing in c.things)
 		{
-			if (dropOff.thingType.isDropOff > 0)
+			if (thing.thingType.isDropOff > 0)
 			{
 				hasDropOff = 1;
 				break;
@@ -526,9 +526,9 @@ public class AI : MonoBehaviour
 		{
 			return;
 		}
-		foreach (Thing worker in c.things)
+		foreach (Thing thing in c.things)
 		{
-			if (worker.thingType.isWorker == 1 && worker.player == p)
+			if (thing.thingType.isWorker == 1 && thing.player == p)
 			{
 				workers++;
 				if (workers >= wantedWorkers)
